@@ -1,0 +1,19 @@
+using System;
+using System.Threading;
+using ixraren.boilerplate.common.module;
+using Grpc.Core;
+using Microsoft.AspNetCore.Http;
+
+namespace ixraren.interactions.em.module.services;
+
+internal class GrpcContext: IGrpcContext, IServiceProvider, IGrpcContextAccessor, IGrpcContextProvider
+{
+    public AsyncLocal<ServerCallContext?> ServerCallContext { get; set; }
+
+    public bool Available => ServerCallContext?.Value != null;
+
+    public object? GetService(Type serviceType)
+    {
+        return ServerCallContext?.Value?.GetHttpContext()?.RequestServices.GetService(serviceType);
+    }
+}

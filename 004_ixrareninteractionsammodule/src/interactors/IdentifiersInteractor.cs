@@ -1,0 +1,162 @@
+using ixraren.data.am.module.models;
+using ixraren.data.am.module.repositories.interfaces;
+using ixraren.interactions.am.module.models;
+
+using Ixraren.Am;
+
+using AutoMapper;
+
+namespace ixraren.interactions.am.module.interactors;
+
+/// <summary>
+/// Maps identifier repository results to an Option that carries an HTTP-style status: 200, 404,
+/// 409, or 500 for any other code.
+/// </summary>
+public class IdentifiersInteractor
+{
+    private readonly ILogger _logger;
+    private readonly IRepository<IdentifierOutput, IdentifierFilterOptions> _repository;
+    private readonly IRepositoriesCollection _repositoriesCollection;
+    private readonly IMapper _mapper;
+
+    public IdentifiersInteractor(IMapper mapper,
+                                 ILogger<IdentifiersInteractor> logger,
+                                 IRepositoriesCollection repositoriesCollection)
+    {
+        _logger = logger;
+        _repositoriesCollection = repositoriesCollection;
+        // The identifier repository is fetched once from the collection. UpdateIdentifier and
+        // CreateIdentifier use that same collection for their transactions.
+        _repository = _repositoriesCollection.GetRepository<IdentifierOutput, IdentifierFilterOptions>();
+        _mapper = mapper;
+    }
+
+    internal async ValueTask<Option<IdentifierDescriptor>> GetIdentifier(Guid id, CancellationToken token)
+    {
+        ValueTask<Result<IdentifierOutput>> query = _repository.Get(new IdentifierOutput(){Id = id},
+                                                                    token);
+
+        Result<IdentifierOutput> result = await query;
+        return result.Success switch
+               {
+                   ResultCode.Ok => new Option<IdentifierDescriptor>(true, 200,
+                                                                     _mapper.Map<IdentifierDescriptor>(
+                                                                      result.Value)),
+                   ResultCode.NotFound => new Option<IdentifierDescriptor>(false, 404),
+                   ResultCode.Conflicted => new Option<IdentifierDescriptor>(false, 409),
+                   _ => new Option<IdentifierDescriptor>(false, 500)
+               };
+    }
+
+    /// <summary>
+    /// Always reports success with status 200. No repository result code is checked here, unlike
+    /// the other methods.
+    /// </summary>
+    internal async ValueTask<Option<ListIdentifiersResponse>> ListIdentifier(ListIdentifiersRequest filter, CancellationToken token)
+    {
+        IdentifierFilterOptions options = _mapper.Map<IdentifierFilterOptions>(filter);
+        ListResult<IdentifierOutput[]> result = await _repository.List(options, token);
+        ListIdentifiersResponse response = new ListIdentifiersResponse();
+        response.Identifiers.AddRange(_mapper.Map<IdentifierDescriptor[]>(result.Value));
+        // Count from the repository is exposed as Size next to the offset and page size, so a
+        // client can work out the next page.
+        response.Token = new PageToken() { PageOffset = result.ResponseToken.PageOffset, PageSize = result.ResponseToken.PageSize, Size = result.ResponseToken.Count };
+        return new Option<ListIdentifiersResponse>() { Success = true, ResultCode = 200, Model = response };
+    }
+
+    /// <summary>
+    /// Adds level links first, then removes level links, then updates identifier fields, all inside
+    /// one transaction. For the same identifier, a level listed in both Added and Removed is
+    /// created and then deleted.
+    /// </summary>
+    internal async ValueTask<Option<IdentifierDescriptor[]>> UpdateIdentifier(UpdateIdentifiersRequest request, CancellationToken token)
+    {
+        using IDisposable? transaction = await _repositoriesCollection.RunTransaction(token);
+        IRepository<IdentifierLevelOutput, BindingFilterOutput> depLevelRepo = _repositoriesCollection.GetRepository<IdentifierLevelOutput, BindingFilterOutput>();
+        // Only packets that carry a full identifier are passed on to the field update. Packets
+        // that carry only a Guid change level links only.
+        IEnumerable<IdentifierDescriptorNoLinks> idOutputs = request.IdentifierPackets.Where(x => x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Identifier).Select(x => x.Identifier);
+        IEnumerable<string> guids = request.IdentifierPackets.Where(x => x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Guid).Select(x => x.Guid);
+
+        // The record id comes from Guid or from Identifier.Id, depending on the oneof case.
+        // Guid.Parse throws on malformed text, which aborts before the commit.
+        foreach ((string id, UpdateIdentifiersRequest.Types.IdentifierCollections? added) in request.IdentifierPackets.Select(x => (x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.Identifier.Id,
+                                                                                                                                   x.Added)))
+        {
+            // Packets without an Added collection or its AccessLevels are skipped.
+            if (added is not { AccessLevels: not null })
+                continue;
+
+            IdentifierLevelOutput[] entities = added.AccessLevels.Select(x => new IdentifierLevelOutput(Guid.Parse(id), Guid.Parse(x.Id))).ToArray();
+            await depLevelRepo.Create(token, entities);
+        }
+
+        foreach ((string id, UpdateIdentifiersRequest.Types.IdentifierCollections? removed) in request.IdentifierPackets.Select(x => (x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.Identifier.Id,
+                                                                                                                                     x.Removed)))
+        {
+            if (removed is not { AccessLevels: not null })
+                continue;
+
+            IdentifierLevelOutput[] entities = removed.AccessLevels.Select(x => new IdentifierLevelOutput(Guid.Parse(id), Guid.Parse(x.Id))).ToArray();
+            await depLevelRepo.Delete(token, entities);
+        }
+
+        // Stays default when no packet carries a full identifier. In that case the result falls
+        // through to the default branch of the status mapping below.
+        Result<IdentifierOutput[]> result = default;
+        if (idOutputs.Any()) {
+            IdentifierOutput[] entities = _mapper.Map<IdentifierOutput[]>(idOutputs);
+            result = await _repository.Update(token, entities);
+        }
+
+        // The commit comes before the status mapping. Link changes are therefore committed even
+        // when the field update reports NotFound or Conflicted.
+        await _repositoriesCollection.CommitTransaction(token);
+
+        return result.Success switch
+               {
+                   ResultCode.Ok => new Option<IdentifierDescriptor[]>(true, 200, _mapper.Map<IdentifierDescriptor[]>(result.Value)),
+                   ResultCode.NotFound => new Option<IdentifierDescriptor[]>(false, 404),
+                   ResultCode.Conflicted => new Option<IdentifierDescriptor[]>(false, 409),
+                   _ => new Option<IdentifierDescriptor[]>(false, 500)
+               };
+    }
+
+    /// <summary>
+    /// Deletes by id alone. Only Id is set on each entity sent to the repository.
+    /// </summary>
+    internal async ValueTask<Option<IdentifierDescriptor[]>> DeleteIdentifier(Guid[] ids, CancellationToken token)
+    {
+        IdentifierOutput[] entities = ids.Select(x => new IdentifierOutput() { Id = x }).ToArray();
+        Result<IdentifierOutput[]> result = await _repository.Delete(token, entities);
+        return result.Success switch
+               {
+                   ResultCode.Ok => new Option<IdentifierDescriptor[]>(true, 200, _mapper.Map<IdentifierDescriptor[]>(result.Value)),
+                   ResultCode.NotFound => new Option<IdentifierDescriptor[]>(false, 404),
+                   ResultCode.Conflicted => new Option<IdentifierDescriptor[]>(false, 409),
+                   _ => new Option<IdentifierDescriptor[]>(false, 500)
+               };
+    }
+
+    /// <summary>
+    /// Creates a single identifier inside a transaction. The result takes the first element of the
+    /// returned array.
+    /// </summary>
+    internal async ValueTask<Option<IdentifierDescriptor>> CreateIdentifier(IdentifierDescriptor identifier, CancellationToken token)
+    {
+        using IDisposable? transaction = await _repositoriesCollection.RunTransaction(token);
+        Result<IdentifierOutput[]> updateResult = await _repository.Create(token, [_mapper.Map<IdentifierOutput>(identifier)]);
+        // The commit runs whatever result code Create returned. The code is only inspected after
+        // the commit.
+        await _repositoriesCollection.CommitTransaction(token);
+        return updateResult.Success switch
+               {
+                   ResultCode.Ok => new Option<IdentifierDescriptor>(true, 200,
+                                                                     _mapper.Map<IdentifierDescriptor>(
+                                                                      updateResult.Value[0])),
+                   ResultCode.NotFound => new Option<IdentifierDescriptor>(false, 404),
+                   ResultCode.Conflicted => new Option<IdentifierDescriptor>(false, 409),
+                   _ => new Option<IdentifierDescriptor>(false, 500)
+               };
+    }
+}

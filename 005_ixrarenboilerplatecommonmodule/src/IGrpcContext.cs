@@ -1,0 +1,9 @@
+namespace ixraren.boilerplate.common.module;
+
+public interface IGrpcContext : IServiceProvider
+{
+    /// <summary>
+    /// Callers should check this before resolving services from the context.
+    /// </summary>
+    bool Available { get; }
+}

@@ -1,0 +1,15 @@
+using ixraren.data.am.module.models;
+using Bogus;
+
+namespace ixraren.data.am.module.faker;
+
+internal class IdentifierPropertySchemaFaker : PropertySchemaFaker<IdentifierPropertySchema>
+{
+    /// <summary>
+    /// Overrides the base rule so that extended params are filled with identifier properties.
+    /// </summary>
+    internal override void RuleForExtendedParams(string childRuleSet = null!)
+    {
+        RuleFor(x => x.ExtendedParams, x => new IdentifierPropertyFaker().Generate(x.Random.Int(1, Options.PropertyCount), childRuleSet));            
+    }
+}

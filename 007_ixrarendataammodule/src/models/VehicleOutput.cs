@@ -1,0 +1,17 @@
+namespace ixraren.data.am.module.models;
+
+/// <summary>
+/// Model and Vin have no defaults here, so they stay null unless mapping sets them.
+/// </summary>
+public record VehicleOutput
+{
+  public int SerialId { get; init; }
+  public Guid Id { get; init; }
+  public string Name { get; init; } = "";
+  public string LicensePlate { get; init; } = "";
+  public string Model { get; init; }
+  public string Vin { get; init; }
+  public Guid? PersonId { get; init; }
+  public DateTime CreatedAt { get; init; }
+  public DateTime UpdatedAt { get; init; }
+}

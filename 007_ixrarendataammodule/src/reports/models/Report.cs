@@ -1,0 +1,7 @@
+namespace ixraren.data.am.module.reports.models;
+
+/// <summary>
+/// Отчет
+/// </summary>
+/// <typeparam name="T">Тип записи</typeparam>
+public record Report<T>(T[] Records, DateTime CreatedAt, TimeSpan Processing);

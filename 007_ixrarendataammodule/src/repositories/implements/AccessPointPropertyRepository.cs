@@ -1,0 +1,75 @@
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.models;
+using ixraren.data.am.module.repositories.extensions;
+using ixraren.data.am.module.repositories.interfaces;
+using AutoMapper;
+using Microsoft.EntityFrameworkCore;
+
+namespace ixraren.data.am.module.repositories.implements;
+
+/// <summary>
+/// Query helpers for per-entry property values of access points.
+/// </summary>
+internal static class AccessPointPropertyQueryExtensions
+{
+    /// <summary>
+    /// Returns the query unchanged, so any narrowing by entry comes only from GetQuery.
+    /// </summary>
+    public static IQueryable<AccessPointProperty> ApplyFilter(this IQueryable<AccessPointProperty> query, PropertyBindingFilterOutput filter)
+    {
+        return query;
+    }
+    
+    /// <summary>
+    /// A default filter is used here, so single and batch lookups also filter on its EntryId.
+    /// </summary>
+    public static IQueryable<AccessPointProperty> GetQuery(this IQueryable<AccessPointProperty> query)
+    {
+        var filter = new PropertyBindingFilterOutput();
+        return query.GetQuery(filter);
+    }
+
+    public static IQueryable<AccessPointProperty> GetQuery(this IQueryable<AccessPointProperty> query, PropertyBindingFilterOutput filter)
+    {
+        query = query.AsNoTracking();
+        query = query.Include(x => x.PropertySchema);
+        // Every read through GetQuery is limited to one entry, so rows with another EntryId never
+        // come back even when the keys match.
+        query = query.Where(x => x.EntryId == filter.EntryId);
+        return query;
+    }
+}
+
+internal class AccessPointPropertyRepository(AmContext context, IMapper mapper)
+    : ReadableRepository<EntryPropertyOutput, PropertyBindingFilterOutput, AccessPointProperty>(
+        context, mapper), IAccessPointPropertyRepository
+{
+    protected override async ValueTask<AccessPointProperty?> Get(AccessPointProperty model, CancellationToken token)
+    {
+        // A property is identified by the pair of entry and schema, not by a single id.
+        return await Set.GetQuery()
+            .FirstOrDefaultAsync(x => x.EntryId == model.EntryId && x.PropertySchemaId == model.PropertySchemaId, token);
+    }
+
+    protected override async ValueTask<IReadOnlyCollection<AccessPointProperty>> Get(IReadOnlyCollection<AccessPointProperty> models, CancellationToken token)
+    {
+        // Keys are compared as anonymous pairs of EntryId and PropertySchemaId.
+        var ids = models.Select(x => new { x.EntryId, x.PropertySchemaId });
+
+        return await Set.GetQuery()
+            .Where(x => ids.Contains(new { x.EntryId, x.PropertySchemaId }))
+            .ToListAsync(token);
+    }
+
+    protected override IQueryable<AccessPointProperty> ListQueryable(ListFilter<PropertyBindingFilterOutput> filter, CancellationToken token)
+    {
+        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
+    }
+
+    protected override async ValueTask<int> Count(PropertyBindingFilterOutput filter, CancellationToken token)
+    {
+        // Unlike ListQueryable, this count has no EntryId condition, so it counts properties
+        // across all entries.
+        return await Set.AsNoTracking().ApplyFilter(filter).CountAsync(token);
+    }
+}

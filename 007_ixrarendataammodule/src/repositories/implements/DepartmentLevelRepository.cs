@@ -1,0 +1,46 @@
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.models;
+using ixraren.data.am.module.repositories.interfaces;
+using AutoMapper;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+
+namespace ixraren.data.am.module.repositories.implements;
+
+using System.Threading;
+using System.Threading.Tasks;
+
+internal class DepartmentLevelRepository(
+	ILogger<DepartmentLevelRepository> logger,
+	AmContext context,
+	ITrackingRepository trackingRepository,
+	IMapper mapper) : BaseRepository<DepartmentLevelOutput, BindingFilterOutput, DepartmentLevel>(logger, context, trackingRepository, mapper)
+{
+
+	public override async ValueTask<ListResult<DepartmentLevelOutput[]>> List(BindingFilterOutput filter, CancellationToken token)
+	{
+		// The query reads People even though the entity type is DepartmentLevel; the mapping to
+		// DepartmentLevelOutput decides the shape.
+		IQueryable<Person> query = Context.People.AsNoTracking();
+		// Total count is taken before paging so the response reports the full size, synchronously.
+		var size = query.Select(x => x.Id).Count();
+
+		// No ordering is applied, so page contents depend on database order. A page size of zero
+		// means 100 rows.
+		query = query.Skip(filter.Token.PageOffset)
+			.Take(filter.Token.PageSize == 0 ? 100 : filter.Token.PageSize);
+
+		await query.LoadAsync(token);
+
+		return new ListResult<DepartmentLevelOutput[]>()
+		{
+			ResponseToken = new()
+			{
+				Count = size,
+				PageOffset = filter.Token.PageOffset,
+				PageSize = filter.Token.PageSize
+			},
+			Value = AutoMapper.Map<DepartmentLevelOutput[]>(query)
+		};
+	}
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.models;
+using ixraren.data.am.module.repositories.extensions;
+using ixraren.data.am.module.repositories.interfaces;
+using AutoMapper;
+using LinqKit;
+using Microsoft.EntityFrameworkCore;
+
+namespace ixraren.data.am.module.repositories.implements;
+
+/// <summary>
+/// The filter extensions for identifier properties. The base filter is empty, and the selection by
+/// entry happens in GetQuery.
+/// </summary>
+internal static class IdentifierPropertyQueryExtensions
+{
+    /// <summary>
+    /// No conditions are added here, so a count built on this alone covers all identifier
+    /// properties, not just those of one entry.
+    /// </summary>
+    public static IQueryable<IdentifierProperty> ApplyFilter(this IQueryable<IdentifierProperty> query,
+        PropertyBindingFilterOutput filter)
+    {
+        return query;
+    }
+
+    /// <summary>
+    /// The default filter leaves EntryId at its default value, so GetQuery without a filter only
+    /// returns properties whose entry id equals that default.
+    /// </summary>
+    public static IQueryable<IdentifierProperty> GetQuery(this IQueryable<IdentifierProperty> query)
+    {
+        var filter = new PropertyBindingFilterOutput();
+        return query.GetQuery(filter);
+    }
+
+    public static IQueryable<IdentifierProperty> GetQuery(this IQueryable<IdentifierProperty> query,
+        PropertyBindingFilterOutput filter)
+    {
+        // The results are read-only and untracked, with the schema loaded for mapping.
+        query = query.AsNoTracking();
+        query = query.Include(x => x.PropertySchema);
+        query = query.Where(x => x.EntryId == filter.EntryId);
+        return query;
+    }
+}
+
+/// <summary>
+/// Each property is keyed by the pair of entry id and property schema id.
+/// </summary>
+internal class IdentifierPropertyRepository : ReadableRepository<EntryPropertyOutput, PropertyBindingFilterOutput, IdentifierProperty>,
+    IIdentifierPropertyRepository
+{
+    public IdentifierPropertyRepository(AmContext context, IMapper mapper) : base(context, mapper)
+    {
+    }
+
+    /// <summary>
+    /// The lookup goes through GetQuery without a filter, so it also carries that query's entry-id
+    /// condition alongside the key match.
+    /// </summary>
+    protected override async ValueTask<IdentifierProperty> Get(IdentifierProperty model, CancellationToken token)
+    {
+        return await Set.GetQuery()
+            .FirstOrDefaultAsync(x => x.EntryId == model.EntryId && x.PropertySchemaId == model.PropertySchemaId,
+                token);
+    }
+
+    protected override async ValueTask<IReadOnlyCollection<IdentifierProperty>> Get(IReadOnlyCollection<IdentifierProperty> models,
+        CancellationToken token)
+    {
+        // The pairs are matched as anonymous objects, so the Npgsql provider has to translate the
+        // Contains call over composite keys.
+        var ids = models.Select(x => new {x.EntryId, x.PropertySchemaId});
+        return await Set.GetQuery().Where(x => ids.Contains(new {x.EntryId, x.PropertySchemaId}))
+            .ToListAsync(token);
+    }
+
+    protected override IQueryable<IdentifierProperty> ListQueryable(ListFilter<PropertyBindingFilterOutput> filter,
+        CancellationToken token)
+    {
+        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
+    }
+
+    /// <summary>
+    /// This count skips the entry-id condition that ListQueryable adds, so it can differ from the
+    /// number of listed rows.
+    /// </summary>
+    protected override async ValueTask<int> Count(PropertyBindingFilterOutput filter, CancellationToken token)
+    {
+        return await Set.AsNoTracking().ApplyFilter(filter).CountAsync(token);
+    }
+}

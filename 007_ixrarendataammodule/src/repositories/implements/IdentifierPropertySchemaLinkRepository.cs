@@ -1,0 +1,24 @@
+using ixraren.data.am.module.repositories.base_implements;
+using ixraren.data.am.module.repositories.interfaces;
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.models;
+using Microsoft.EntityFrameworkCore;
+
+namespace ixraren.data.am.module.repositories.implements;
+
+/// <summary>
+///     Link repository of identifier to property schema
+/// </summary>
+internal class IdentifierPropertySchemaLinkRepository :
+    PropertySchemaLinkRepository<IdentifierPropertySchema, IdentifierProperty>,
+    IIdentifierPropertySchemaLinkRepository
+{
+    private readonly AmContext _context;
+
+    /// <summary>
+    /// The base link logic works on these two sets. They are read through _context, which is never
+    /// assigned in the code shown, so they depend on it being set.
+    /// </summary>
+    public override DbSet<IdentifierPropertySchema> SchemaProperties => _context.IdentifierPropertySchemas;
+    public override DbSet<IdentifierProperty> Properties => _context.IdentifierProperties;
+}

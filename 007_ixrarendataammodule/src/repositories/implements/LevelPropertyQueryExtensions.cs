@@ -1,0 +1,38 @@
+using System.Linq;
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.models;
+using LinqKit;
+using Microsoft.EntityFrameworkCore;
+
+namespace ixraren.data.am.module.repositories.implements;
+
+/// <summary>
+/// These extensions mirror the identifier property ones, but work on level properties.
+/// </summary>
+internal static class LevelPropertyQueryExtensions
+{
+    public static IQueryable<LevelProperty> ApplyFilter(this IQueryable<LevelProperty> query,
+        PropertyBindingFilterOutput filter)
+    {
+        // This is left without conditions on purpose, so Count filters nothing.
+        return query;
+    }
+
+    public static IQueryable<LevelProperty> GetQuery(this IQueryable<LevelProperty> query)
+    {
+        // The default EntryId limits the results to properties whose entry id equals its default
+        // value.
+        var filter = new PropertyBindingFilterOutput();
+        return query.GetQuery(filter);
+    }
+
+    public static IQueryable<LevelProperty> GetQuery(this IQueryable<LevelProperty> query,
+        PropertyBindingFilterOutput filter)
+    {
+        query = query.AsNoTracking();
+        query = query.Include(x => x.PropertySchema);
+        // Only properties of the requested entry are returned.
+        query = query.Where(x => x.EntryId == filter.EntryId);
+        return query;
+    }
+}

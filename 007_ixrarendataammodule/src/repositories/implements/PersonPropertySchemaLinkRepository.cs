@@ -1,0 +1,20 @@
+#region
+
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.models;
+using ixraren.data.am.module.repositories.base_implements;
+using ixraren.data.am.module.repositories.interfaces;
+using Microsoft.EntityFrameworkCore;
+
+#endregion
+
+namespace ixraren.data.am.module.repositories.implements;
+
+/// <summary>
+/// Supplies the base link logic with the person schema and person property sets of this context.
+/// </summary>
+internal class PersonPropertySchemaLinkRepository(AmContext context) : PropertySchemaLinkRepository<PersonPropertySchema, PersonProperty>, IPersonPropertySchemaLinkRepository
+{
+    public override DbSet<PersonPropertySchema> SchemaProperties => context.PersonPropertySchemas;
+    public override DbSet<PersonProperty> Properties => context.PersonProperties;
+}

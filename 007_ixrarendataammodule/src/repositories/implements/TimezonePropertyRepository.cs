@@ -1,0 +1,105 @@
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.models;
+using ixraren.data.am.module.repositories.extensions;
+using ixraren.data.am.module.repositories.interfaces;
+using AutoMapper;
+using Microsoft.EntityFrameworkCore;
+
+namespace ixraren.data.am.module.repositories.implements;
+
+/// <summary>
+/// File-scoped helpers, visible only in this file, so the same names in the interval repository do
+/// not clash.
+/// </summary>
+static file class TimezonePropertyExtensions
+{
+    public static IQueryable<TimezoneProperty> ApplyFilter(this IQueryable<TimezoneProperty> query, PropertyBindingFilterOutput filter)
+    {
+        return query;
+    }
+
+    public static IQueryable<TimezoneProperty> GetQuery(this IQueryable<TimezoneProperty> query)
+    {
+        var filter = new PropertyBindingFilterOutput();
+        return query.GetQuery(filter);
+    }
+
+    public static IQueryable<TimezoneProperty> GetQuery(this IQueryable<TimezoneProperty> query, PropertyBindingFilterOutput filter)
+    {
+        // Read-only query, so no change tracking is kept.
+        query = query.AsNoTracking();
+        // The schema is loaded eagerly so that mapping to the output has it.
+        query = query.Include(x => x.PropertySchema);
+
+        // Always restricts to one entry. The parameterless overload uses a new filter's EntryId.
+        query = query.Where(x => x.EntryId == filter.EntryId);
+
+        return query;
+    }
+}
+
+internal class TimezonePropertyRepository
+    : ReadableRepository<
+        EntryPropertyOutput,
+        PropertyBindingFilterOutput,
+        TimezoneProperty>, ITimezonePropertyRepository
+{
+    public TimezonePropertyRepository(
+        AmContext context,
+        IMapper mapper
+    ) : base(context, mapper) { }
+
+    protected override async ValueTask<TimezoneProperty?> Get(
+        TimezoneProperty model,
+        CancellationToken token
+    )
+    {
+        // A timezone property is found by its entry and schema pair.
+        return await Set
+               .GetQuery()
+               .FirstOrDefaultAsync(x => x.EntryId == model.EntryId
+                                      && x.PropertySchemaId == model.PropertySchemaId,
+                                    token);
+    }
+
+    protected override async ValueTask<IReadOnlyCollection<TimezoneProperty>> Get(
+        IReadOnlyCollection<TimezoneProperty> models,
+        CancellationToken token
+    )
+    {
+        // Rows are matched on the entry and schema pairs of the given models. No models means no
+        // rows.
+        var ids = models.Select(x => new
+        {
+            x.EntryId,
+            x.PropertySchemaId
+        });
+        var query = Set.GetQuery()
+                       .Where(x => ids.Contains(new
+                        {
+                            x.EntryId,
+                            x.PropertySchemaId
+                        }));
+        return await query.ToListAsync(token);
+    }
+
+    protected override IQueryable<TimezoneProperty> ListQueryable(
+        ListFilter<PropertyBindingFilterOutput> filter,
+        CancellationToken token
+    )
+    {
+        // GetQuery supplies the entry condition and include. ApplyFilter leaves the query
+        // unchanged.
+        return Set.GetQuery(filter.Filter)
+                  .ApplyFilter(filter.Filter);
+    }
+
+    protected override async ValueTask<int> Count(
+        PropertyBindingFilterOutput filter,
+        CancellationToken token
+    )
+    {
+        // Built from the bare set with ApplyFilter only, so no include and no GetQuery conditions.
+        return await Set.AsNoTracking().ApplyFilter(filter).CountAsync(token);
+    }
+}
