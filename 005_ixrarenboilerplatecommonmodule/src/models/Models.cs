@@ -132,3 +132,10 @@ public record PgCreds
 public record struct Eof()
 {
 }
+
+/// <summary>
+/// Yielded for a stdin line whose setting name is unknown.
+/// </summary>
+public record struct WrongModel()
+{
+}

@@ -9,4 +9,6 @@ public readonly record struct ValueObject : ISetting
     public string SourceType { get; init; }
     public string Key { get; init; }
     public object Value { get; init; }
+
+    public T? Get<T>() => Value is T value ? value : default;
 }

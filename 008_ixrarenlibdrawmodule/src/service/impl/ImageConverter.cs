@@ -34,10 +34,10 @@ internal class ImageConverter : IImageConverter
         // Both sides set means an exact box; MagickGeometry with one zero scales the other side
         // proportionally, e.g. 400x0 on 1600x1200 gives 400x300.
         if( targetX > 0 && targetY > 0)
-            image.Resize((int)targetX, (int)targetY);
+            image.Resize((uint)targetX, (uint)targetY);
         else
         {
-            var geometry = new MagickGeometry((int)targetX, (int)targetY)
+            var geometry = new MagickGeometry((uint)targetX, (uint)targetY)
             {
                 IgnoreAspectRatio = false,
             };
@@ -61,7 +61,7 @@ internal class ImageConverter : IImageConverter
         using MagickImage image = new(data);
         
         if( _imageSettings.TargetX > 0 && _imageSettings.TargetY > 0)
-            image.Resize((int)_imageSettings.TargetX, (int)_imageSettings.TargetY);
+            image.Resize((uint)_imageSettings.TargetX, (uint)_imageSettings.TargetY);
         else
         {
             // Either configured side being zero discards both and uses height 800, e.g. 1600x1200
@@ -86,7 +86,7 @@ internal class ImageConverter : IImageConverter
         using MagickImage image = new(data);
         
         if( _imageSettings.TargetX > 0 && _imageSettings.TargetY > 0)
-            image.Resize((int)_imageSettings.TargetX, (int)_imageSettings.TargetY);
+            image.Resize((uint)_imageSettings.TargetX, (uint)_imageSettings.TargetY);
         else
         {
             var geometry = new MagickGeometry(0, 800)
@@ -107,10 +107,10 @@ internal class ImageConverter : IImageConverter
         using MagickImage image = new(data);
         
         if( targetX > 0 && targetY > 0)
-            image.Resize((int)targetX, (int)targetY);
+            image.Resize((uint)targetX, (uint)targetY);
         else
         {
-            var geometry = new MagickGeometry((int)targetX, (int)targetY)
+            var geometry = new MagickGeometry((uint)targetX, (uint)targetY)
             {
                 IgnoreAspectRatio = false,
             };
