@@ -3,6 +3,7 @@ using ixraren.interactions.em.module.services;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using ixraren.boilerplate.common.module;
+using ixraren.lib.environmental.module;
 
 namespace ixraren.interactions.em.module
 {
@@ -17,6 +18,7 @@ namespace ixraren.interactions.em.module
             services.AddTransient<ConfigurationsInteractor>();
             services.AddTransient<TemplatesInteractor>();
             services.AddTransient<ServerInfoInteractor>();
+            services.AddSingleton<ServerInfoService>();
 
             services.AddScoped<IGrpcSession, GrpcSession>();
             services.AddSingleton<GrpcContext>();

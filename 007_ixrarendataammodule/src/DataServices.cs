@@ -5,6 +5,13 @@ using ixraren.data.am.module.repositories.implements;
 using ixraren.data.am.module.repositories.interfaces;
 using Quartz;
 using ixraren.data.am.module.workers;
+using ixraren.data.am.module.db;
+using ixraren.data.am.module.reports;
+using ixraren.data.am.module.repositories;
+using ixraren.data.am.module.repositories.decorators;
+using ixraren.data.am.module.repositories.flags;
+using ixraren.data.am.module.services;
+using ixraren.lib.draw.module;
 
 namespace ixraren.data.am.module;
 
@@ -15,6 +22,99 @@ namespace ixraren.data.am.module;
 /// </summary>
 public static class DataServices
 {
+    /// <summary>
+    /// Registers the AM data layer: both contexts and their factories, every repository, the unit
+    /// of work, tracking, reports, the faker, AutoMapper profiles and the Quartz jobs. The
+    /// connection string is read from "ConnectionStrings:Postgres" when a context is built.
+    /// </summary>
+    public static IServiceCollection AddDataServices(this IServiceCollection services, IConfiguration configuration)
+    {
+        AddDbContextFactory<AmContext>(services, configuration);
+        AddDbContextFactory<DynamicContext>(services, configuration);
+
+        services.AddEntityFlags();
+        services.AddAutoMapper(typeof(DataServices));
+        // ThumbnailWorker converts photos with the image converter.
+        services.ConfigureServices(configuration);
+
+        services.AddDepartmentServices();
+        services.AddPersonServices();
+        services.AddBiometricServices();
+        services.AddIdentifierServices();
+        services.AddLevelServices();
+        services.AddAccessPointServices();
+        services.AddTimezoneServices();
+        services.AddTimezoneIntervalServices();
+        services.AddTimezoneShiftworkIntervalServices();
+
+        services.AddRepository<PhotosRepository, IPhotoRepository, models.PhotoOutput, models.PhotoFilterOptions>();
+        services.AddRepository<PinCodesRepository, IPinCodeRepository, models.PinCodeOutput, models.PinCodeFilterOptions>();
+        services.AddRepository<PropertyCategoriesRepository, IPropertyCategoryRepository, models.PropertyCategoryOutput, models.PropertyCategoryFilterOptions>();
+        services.AddRepository<ThumbnailRepository, IThumbnailRepository, models.ThumbnailOutput, models.ThumbnailFilterOptions>();
+        services.AddRepository<VehiclesRepository, IVehicleRepository, models.VehicleOutput, models.VehicleFilterOptions>();
+        services.AddRepository<RegionsRepository, IRegionRepository, models.RegionOutput, models.RegionFilterOptions>();
+        services.AddRepository<PassageLogsRepository, IPassageLogRepository, models.PassageLogOutput, models.PassageLogFilterOptions>();
+        services.AddRepository<RegionPersonRepository, IRegionPersonRepository, models.RegionPersonLinkOutput, models.RegionPersonLinkFilterOptions>();
+
+        services.AddScoped<PropertySchemesRepository>();
+        services.AddScoped<IRepository<models.PropertySchemeOutput, models.PropertySchemeFilterOptions>>(sp =>
+            sp.GetRequiredService<PropertySchemesRepository>());
+
+        // Level links and property values are written through their link repositories.
+        services.AddScoped<IRepository<models.DepartmentLevelOutput, models.BindingFilterOutput>>(sp =>
+            new LinkRepository<models.DepartmentLevelOutput, models.BindingFilterOutput>(sp.GetRequiredService<DepartmentLevelLinkRepository>()));
+        services.AddScoped<IRepository<models.PersonLevelOutput, models.BindingFilterOutput>>(sp =>
+            new LinkRepository<models.PersonLevelOutput, models.BindingFilterOutput>(sp.GetRequiredService<PersonLevelLinkRepository>()));
+        services.AddScoped<IRepository<models.IdentifierLevelOutput, models.BindingFilterOutput>>(sp =>
+            new LinkRepository<models.IdentifierLevelOutput, models.BindingFilterOutput>(sp.GetRequiredService<IdentifierLevelRepository>()));
+
+        // Every IRepository registered so far only stages its changes; each is wrapped so that
+        // its writes are saved.
+        foreach (var descriptor in services.Where(x => !x.IsKeyedService && x.ServiceType.IsGenericType
+                     && x.ServiceType.GetGenericTypeDefinition() == typeof(IRepository<,>)).ToArray())
+        {
+            var decorator = typeof(SaveChangesRepositoryDecorator<,>).MakeGenericType(descriptor.ServiceType.GenericTypeArguments);
+            var factory = descriptor.ImplementationFactory!;
+            services[services.IndexOf(descriptor)] = ServiceDescriptor.Scoped(descriptor.ServiceType,
+                sp => ActivatorUtilities.CreateInstance(sp, decorator, factory(sp)));
+        }
+
+        services.AddKeyedScoped<IRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>>("DepartmentPropertyRepository", (sp, _) =>
+            new SaveChangesRepositoryDecorator<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
+                new LinkRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
+                    sp.GetRequiredService<DepartmentPropertyLinkRepository>(), sp.GetRequiredService<DepartmentPropertyRepository>()),
+                sp.GetRequiredService<IUnitOfWork>()));
+        services.AddKeyedScoped<IRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>>("PersonPropertyRepository", (sp, _) =>
+            new SaveChangesRepositoryDecorator<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
+                new LinkRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
+                    sp.GetRequiredService<PersonPropertyLinkRepository>(), sp.GetRequiredService<PersonPropertyRepository>()),
+                sp.GetRequiredService<IUnitOfWork>()));
+
+        services.AddScoped<IUnitOfWork, UnitOfWork>();
+        services.AddScoped<IRepositoriesCollection, RepositoriesCollection>();
+        // Tracking keeps the subscription cursors, so one instance serves the whole process.
+        services.AddSingleton<ITrackingRepository, TrackingRepository>();
+        services.AddScoped<IAmReportRepository, AmReportRepository>();
+        services.AddScoped<IAmFaker, AmFaker>();
+
+        AddQuartz(services, configuration);
+
+        return services;
+    }
+
+    /// <summary>
+    /// Same pattern as the domain methods below: one scoped instance behind its own interface and
+    /// IRepository.
+    /// </summary>
+    internal static IServiceCollection AddRepository<TRepository, TInterface, T, TFilter>(this IServiceCollection services)
+        where TRepository : class, TInterface, IRepository<T, TFilter>
+        where TInterface : class
+    {
+        services.AddScoped<TRepository>();
+        services.AddScoped<TInterface>(sp => sp.GetRequiredService<TRepository>());
+        services.AddScoped<IRepository<T, TFilter>>(sp => sp.GetRequiredService<TRepository>());
+        return services;
+    }
 
     internal static IServiceCollection AddDepartmentServices(this IServiceCollection services)
     {

@@ -79,11 +79,15 @@ try
 
     var app = builder.Build();
 
+    // Mapped before the stand-in plug-in handlers, which bind no method: the first service mapped
+    // while no method is known adds the one catch-all for unknown services.
+    app.MapGrpcService<EmServerInfoManagementService>();
     app.MapGrpcService<LicenseService>();
     app.MapGrpcService<PluginService>();
     app.MapGrpcService<DiscoveryService>();
     app.MapGrpcService<EventManagerConfigurationService>();
     app.MapGrpcService<TemplatesHandler>();
+    app.MapGrpcHealthChecksService();
     app.MapGrpcReflectionService();
     app.UseAuthorization();
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Ixraren.Em;
-using ixraren.boilerplate.common.constants;
 using ixraren.interactions.em.module.interactors;
 using ixraren.lib.environmental.module;
 using Grpc.Core;

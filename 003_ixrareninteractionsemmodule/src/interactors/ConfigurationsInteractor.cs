@@ -65,7 +65,7 @@ public class ConfigurationsInteractor
                 ? new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 404)
                 : new Option<Ixraren.Em.ConfigurationDescriptor[]>(true, 200, [.. resultData]),
             ResultCode.NotFound => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 404),
-            ResultCode.Conflict => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 409),
+            ResultCode.Duplicate => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 409),
             _ => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 500)
         };
     }
@@ -77,7 +77,7 @@ public class ConfigurationsInteractor
 
         // The caller's login is stamped on every save. It is empty when there is no session or no
         // claims.
-        configuration.Login = Login;
+        configuration = configuration with { Login = Login };
 
         // A descriptor that already has an id skips the lookup and is saved under that id.
         if (string.IsNullOrEmpty(descriptor.Id))
@@ -102,10 +102,10 @@ public class ConfigurationsInteractor
             // Looks for an existing record with the same name and type and keeps its id, so saving
             // without an id overwrites that record. Otherwise a new id is made. Guid.Parse throws
             // if the stored id is not a valid GUID.
-            configuration.Id = resultData.FirstOrDefault(x => x.Name == descriptor.Name && descriptor.Type == x.Type) is
+            configuration = configuration with { Id = resultData.FirstOrDefault(x => x.Name == descriptor.Name && descriptor.Type == x.Type) is
                 { } existing
                 ? Guid.Parse(existing.Id)
-                : Guid.NewGuid();
+                : Guid.NewGuid() };
         }
 
         // Only the first returned value is mapped back. On Success this expects at least one
@@ -117,7 +117,7 @@ public class ConfigurationsInteractor
             ResultCode.Success =>
                 new Option<Ixraren.Em.ConfigurationDescriptor>(true, 200, _mapper.Map<Ixraren.Em.ConfigurationDescriptor>(saveResult.Value.First())),
             ResultCode.NotFound => new Option<Ixraren.Em.ConfigurationDescriptor>(false, 404),
-            ResultCode.Conflict => new Option<Ixraren.Em.ConfigurationDescriptor>(false, 409),
+            ResultCode.Duplicate => new Option<Ixraren.Em.ConfigurationDescriptor>(false, 409),
             _ => new Option<Ixraren.Em.ConfigurationDescriptor>(false, 500)
         };
     }
@@ -178,7 +178,7 @@ public class ConfigurationsInteractor
                     ? new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 404)
                     : new Option<Ixraren.Em.ConfigurationDescriptor[]>(true, 200, [.. resultData]),
                 ResultCode.NotFound => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 404),
-                ResultCode.Conflict => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 409),
+                ResultCode.Duplicate => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 409),
                 _ => new Option<Ixraren.Em.ConfigurationDescriptor[]>(false, 500)
             };
         }

@@ -170,7 +170,7 @@ public class TemplatesInteractor
         {
             ResultCode.Success => new Option<Ixraren.Em.TemplateListItem>(true, 200, _mapper.Map<Ixraren.Em.TemplateListItem>(result.Value.First())),
             ResultCode.NotFound => new Option<Ixraren.Em.TemplateListItem>(false, 404),
-            ResultCode.Conflict => new Option<Ixraren.Em.TemplateListItem>(false, 409),
+            ResultCode.Duplicate => new Option<Ixraren.Em.TemplateListItem>(false, 409),
             _ => new Option<Ixraren.Em.TemplateListItem>(false, 500)
         };
     }

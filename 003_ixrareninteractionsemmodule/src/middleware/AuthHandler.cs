@@ -124,10 +124,10 @@ public class AuthHandler: AuthenticationHandler<AuthenticationSchemeOptions>
         Claim[] claims;
         switch (pluginAccess)
         {
-            case EPluginAccess.Read:
+            case EPluginAccess.PluginAccessRead:
                 claims = [new("http://schemas.microsoft.com/ws/2008/06/identity/claims/role", "Reader")];
                 break;
-            case EPluginAccess.ReadWrite:
+            case EPluginAccess.PluginAccessWrite:
                 claims = [
                     new("http://schemas.microsoft.com/ws/2008/06/identity/claims/role", "Reader"),
                     new("http://schemas.microsoft.com/ws/2008/06/identity/claims/role", "Writer")

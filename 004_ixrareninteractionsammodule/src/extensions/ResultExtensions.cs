@@ -1,6 +1,7 @@
 using ixraren.data.am.module.models;
 using ixraren.interactions.am.module.models;
 
+using AutoMapper;
 using Grpc.Core;
 namespace ixraren.interactions.am.module.extensions;
 
@@ -35,5 +36,14 @@ internal static class ResultExtensions
             ResultCode.Conflict => new Option<TResponseData>(false, 409, default(TResponseData), "", ""),
             _ => new Option<TResponseData>(false, 500, default(TResponseData), "", "")
         };
+    }
+
+    /// <summary>
+    /// Same code mapping, with the first item of the result mapped into the response.
+    /// </summary>
+    public static Option<TResponseData> MakeSingleResponse<TData, TResponseData>(this Result<TData[]> result, IMapper mapper)
+    {
+        var first = result.Value is { Length: > 0 } values ? values[0] : default;
+        return result.MakeResponse(first == null ? default : mapper.Map<TResponseData>(first));
     }
 }

@@ -33,8 +33,9 @@ internal class Cache : ICache
 
     public Tin Set<Tin>(string key, Tin data)
     {
-        // A pending waiter receives the value directly, and the value is still stored in the cache
-        // as well.
+        // The value is stored before a pending waiter receives it, so the waiter's removal of the
+        // entry comes after the store even when it runs inline.
+        var result = _cache.Set(key, data, _option);
         if (_requestBuffer.ContainsKey(key))
         {
             _requestBuffer[key].SetResult(data!);
@@ -47,7 +48,7 @@ internal class Cache : ICache
             _logger.LogTrace("Set cache {key} : Size {size}", key, size);
         }
 
-        return _cache.Set(key, data, _option);
+        return result;
     }
 
     public Tout? Get<Tout>(string key)

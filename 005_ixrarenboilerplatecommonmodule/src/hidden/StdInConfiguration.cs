@@ -57,8 +57,8 @@ public class StdInConfiguration: IIxrarenConfiguration, IDisposable
 
     public string Decrypt(byte[] encryptedBytes)
     {
-        // Expected layout: 16-byte nonce, 16-byte tag, then ciphertext; input shorter than 32
-        // bytes throws.
+        // Expected layout: 16-byte GCM tag (held in `nonce`), 16-byte IV (held in `tag`), then
+        // ciphertext; input shorter than 32 bytes throws.
         var nonce = encryptedBytes[..16];
         
         var tag = encryptedBytes[16..32];
@@ -67,8 +67,8 @@ public class StdInConfiguration: IIxrarenConfiguration, IDisposable
                 
         var keyParam = new KeyParameter(_key);
         
-        // The tag goes in as associated text with a 128-bit MAC size, and the nonce is appended
-        // after the ciphertext.
+        // The IV goes in as the nonce with a 128-bit MAC size, and the GCM tag is appended after
+        // the ciphertext, where the cipher reads it.
         var aeadParams = new AeadParameters(keyParam, 128, tag);
         
         var cipher = new GcmBlockCipher(new AesEngine());

@@ -73,6 +73,8 @@ internal class AmContext : DbContext
     // TABLE: am_l_regions_persons_q
     public DbSet<RegionPersonLink> RegionPersonLinks => Set<RegionPersonLink>();
 
+    public DbSet<PropertyScheme> PropertySchemes => Set<PropertyScheme>();
+
 
     #region " PROPERTIES "
     #region " SCHEMAS "
@@ -247,10 +249,11 @@ internal class AmContext : DbContext
         modelBuilder.ApplyConfiguration(new db.configurations.PassageLogConfiguration());
 
         // TABLE: am_l_regions_persons_q
-        modelBuilder.ApplyConfiguration(new db.configurations.RegionPersonLinkConfiguration());
+        modelBuilder.ApplyConfiguration(new db.configurations.RegionPersonConfiguration());
 
         // TABLE: am_s_categories_d
         modelBuilder.ApplyConfiguration(new db.configurations.properties.PropertyCategoryConfiguration());
+        modelBuilder.ApplyConfiguration(new db.configurations.properties.PropertySchemeConfiguration());
 
         // Continue
         base.OnModelCreating(modelBuilder);

@@ -18,7 +18,7 @@ internal class DynamicContext : DbContext
     /// context instance.
     /// </summary>
     internal DbSet<DynamicChanges> DynamicChanges;
-    public DynamicContext(DbContextOptions options) : base(options)
+    public DynamicContext(DbContextOptions<DynamicContext> options) : base(options)
     {
         DynamicChanges = Set<DynamicChanges>();
     }

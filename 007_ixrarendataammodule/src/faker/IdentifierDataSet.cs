@@ -55,6 +55,6 @@ internal static class IdentifierExtensions
     public static IdentifierDataSet Identifier(this Faker faker)
     {
         // GetOrSet keeps one dataset per faker, but the sequence is still the shared static one.
-        return faker.GetOrSet(() => new IdentifierDataSet()).NextIndentifier();
+        return Bogus.Premium.ContextHelper.GetOrSet(faker, () => new IdentifierDataSet()).NextIndentifier();
     }
 }

@@ -16,7 +16,7 @@ public record PersonFakerOptions
     public int VehicleCount { get; init; } = 10;
 }
 
-internal class PersonFaker : Faker<Person>
+internal class PersonFaker : Faker<models.Person>
 {
     /// <summary>
     /// Rule lambdas read this field when records are generated, not when rules are built.

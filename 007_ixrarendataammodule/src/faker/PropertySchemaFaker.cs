@@ -30,7 +30,7 @@ internal static class PropertySchemaFakerExtensions
     /// </summary>
     /// <param name="faker">Faker</param>
     /// <returns><see cref="PropertySchemaDataSet"/></returns>
-    public static PropertySchemaDataSet PropertySchema(this Faker faker) => faker.GetOrSet(() => new PropertySchemaDataSet());
+    public static PropertySchemaDataSet PropertySchema(this Faker faker) => Bogus.Premium.ContextHelper.GetOrSet(faker, () => new PropertySchemaDataSet());
 }
 
 /// <summary>

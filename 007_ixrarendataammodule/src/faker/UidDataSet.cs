@@ -32,7 +32,7 @@ namespace ixraren.data.am.module.faker
         public static UidDataSet Uid(this Faker faker)
         {
             // One UidDataSet is kept per Faker and reused on later calls.
-            return faker.GetOrSet(() => new UidDataSet());
+            return Bogus.Premium.ContextHelper.GetOrSet(faker, () => new UidDataSet());
         }
     }
 }

@@ -81,6 +81,12 @@ namespace ixraren.data.am.module.mapper {
             CreateMap<ShiftScheduleOutput, ICollection<TimezoneShiftworkInterval>>()
                 .ConvertUsing((x, y, c) => c.Mapper.Map<List<TimezoneShiftworkInterval>>(x.Intervals));
 
+            // A tracked shift-interval change holds one interval, carried as a schedule of it.
+            CreateMap<TimezoneShiftworkInterval, ShiftScheduleOutput>()
+                .ConvertUsing((x, y, c) => x == null ? null! : new ShiftScheduleOutput {
+                    Intervals = c.Mapper.Map<TimezoneShiftworkIntervalOutput[]>(new[] { x })
+                });
+
             CreateMap<AccessPointOutput, AccessPoint>()
                 .ForMember(x => x.TimezoneId, x => x.MapFrom((b, y, z) => b.Timezone?.Id ?? b.TimezoneId))
                 .ForMember(x => x.Name, x => x.Condition(b => !string.IsNullOrWhiteSpace(b.Name)))
@@ -151,6 +157,9 @@ namespace ixraren.data.am.module.mapper {
                 .ReverseMap();
 
             CreateMap<PassageLog, PassageLogOutput>()
+                .ReverseMap();
+
+            CreateMap<PropertyScheme, PropertySchemeOutput>()
                 .ReverseMap();
         }
     }

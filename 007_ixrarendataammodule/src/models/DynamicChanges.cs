@@ -14,13 +14,14 @@ class DynamicChanges
     public Guid Id { get; set; }
 
     /// <summary>
-    /// Stored as jsonb, so the text must be valid JSON when saved.
+    /// Stored as jsonb, so the text must be valid JSON when saved; null on the side a create or a
+    /// delete does not have.
     /// </summary>
     [Column("old_one", TypeName = "jsonb")]
-    public string OldOne { get; set; } = null!;
+    public string? OldOne { get; set; }
 
     [Column("new_one", TypeName = "jsonb")]
-    public string NewOne { get; set; } = null!;
+    public string? NewOne { get; set; }
 
     [Column("created_at")]
     public DateTime CreatedAt { get; set; }

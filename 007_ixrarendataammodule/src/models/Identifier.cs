@@ -2,8 +2,6 @@ using System.Collections.Immutable;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using IXRAREN.Data.Common;
-using IXRAREN.Draw;
 using AutoMapper;
 
 namespace ixraren.data.am.module.models;

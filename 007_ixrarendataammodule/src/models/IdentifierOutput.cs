@@ -1,7 +1,5 @@
 using System.Collections.Immutable;
 using System.ComponentModel.DataAnnotations;
-using IXRAREN.Common;
-using IXRAREN.Common.Abstraction;
 using AutoMapper;
 
 namespace ixraren.data.am.module.models;
@@ -9,88 +7,88 @@ namespace ixraren.data.am.module.models;
 /// <summary>
 /// Идентификаторы
 /// </summary>
-public record IdentifierOutput : IIdentifier
+public record IdentifierOutput
 {
     /// <summary>
     /// Id Идентификатора
     /// </summary>
-    public required Guid Id { get; init; }
+    public Guid Id { get; init; }
 
     /// <summary>
     /// Серийный номер идентификатора в АПК
     /// </summary>
-    public required int SerialId { get; init; }
+    public int SerialId { get; init; }
 
     /// <summary>
     /// Имя
     /// </summary>
-    public required string Name { get; init; } = "";
+    public string Name { get; init; } = "";
 
     /// <summary>
     /// Наследовать доступы уровней из данных сотрудника
     /// </summary>
-    public required bool InheritAccessLevels { get; init; }
+    public bool InheritAccessLevels { get; init; }
 
     /// <summary>
     /// Блокирован
     /// </summary>
-    public required bool? Blocked { get; init; }
+    public bool? Blocked { get; init; }
 
     /// <summary>
     /// Запрет повторного прохода
     /// </summary>
-    public required bool? AntiPassBack { get; init; }
+    public bool? AntiPassBack { get; init; }
 
     /// <summary>
     /// Размер ключа в семи байтах
     /// 7 - 1 семибайт-код, 15 - 2 семибайт-кода
     /// </summary>
-    public required int Size { get; init; }
+    public int Size { get; init; }
 
     /// <summary>
     /// Тип карты
     /// </summary>
-    public required string Type { get; init; } = "";
+    public string Type { get; init; } = "";
 
     /// <summary>
     /// Id сотрудника
     /// </summary>
-    public required Guid? PersonId { get; init; }
+    public Guid? PersonId { get; init; }
 
     /// <summary>
     /// Время начала действия
     /// </summary>
-    public required DateTime? BeginTime { get; init; }
+    public DateTime? BeginTime { get; init; }
 
     /// <summary>
     /// Время истечения срока действия
     /// </summary>
-    public required DateTime? ExpiredTime { get; init; }
+    public DateTime? ExpiredTime { get; init; }
 
     /// <summary>
     /// Уровни доступа
     /// </summary>
-    public required LevelOutput[] AccessLevels { get; init; } = Array.Empty<LevelOutput>();
+    public LevelOutput[] AccessLevels { get; init; } = Array.Empty<LevelOutput>();
 
     /// <summary>
     /// Уровни доступа, наследованные от сотрудника
     /// </summary>
-    public required LevelOutput[] InheritedAccessLevels { get; init; } = Array.Empty<LevelOutput>();
+    public LevelOutput[] InheritedAccessLevels { get; init; } = Array.Empty<LevelOutput>();
 
     /// <summary>
     /// Дата создания
     /// </summary>
-    public required DateTime CreatedAt { get; init; }
+    public DateTime CreatedAt { get; init; }
 
     /// <summary>
     /// Дата обновления
     /// </summary>
-    public required DateTime UpdatedAt { get; init; }
+    public DateTime UpdatedAt { get; init; }
 
     /// <summary>
     /// Идентификатор
     /// </summary>
-    public required IdentifierCard Identifier { get; init; } = new();
+    public IdentifierCard Identifier { get; init; } = new();
 }
 
 /// <summary>

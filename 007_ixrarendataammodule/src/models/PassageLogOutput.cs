@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations.Schema;
-using ixraren.lib.data.linq;
 
 namespace ixraren.data.am.module.models;
 

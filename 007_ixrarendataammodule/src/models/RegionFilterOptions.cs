@@ -1,4 +1,3 @@
-using ixraren.lib.data.linq;
 
 namespace ixraren.data.am.module.models;
 

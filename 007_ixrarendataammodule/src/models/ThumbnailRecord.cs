@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using ixraren.boilerplate.common.Data;
 
 namespace ixraren.data.am.module.models;
 

@@ -9,28 +9,28 @@ namespace ixraren.data.am.module.models;
 internal class Vehicle
 {
   [Column("serial_id")]
-  required public int SerialId { get; init; }
+  public int SerialId { get; init; }
 
   [Column("id")]
-  required public Guid Id { get; init; }
+  public Guid Id { get; init; }
 
   [Column("model")]
-  required public string Model { get; set; }
+  public string Model { get; set; }
 
   [Column("vin")]
-  required public string Vin { get; set; }
+  public string Vin { get; set; }
 
   /// <summary>
   /// Nullable, so a vehicle need not belong to a person.
   /// </summary>
   [Column("person_id")]
-  required public Guid? PersonId { get; init; }
+  public Guid? PersonId { get; init; }
 
   [Column("created_at")]
-  required public DateTime CreatedAt { get; set; }
+  public DateTime CreatedAt { get; set; }
 
   [Column("updated_at")]
-  required public DateTime UpdatedAt { get; set; }
+  public DateTime UpdatedAt { get; set; }
 
   public Person? Person { get; set; }
 

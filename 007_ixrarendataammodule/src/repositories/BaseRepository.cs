@@ -18,12 +18,17 @@ internal abstract class BaseRepository<T, TFilter, TIn>(ILogger logger, AmContex
     IMapper autoMapper)
     : IRepository<T, TFilter>
     where TIn : class, new() 
-    where T : struct
-    where TFilter : struct
 {
     protected readonly AmContext Context = context;
 
     public abstract ValueTask<ListResult<T[]>> List(TFilter filter, CancellationToken token);
+
+    /// <summary>
+    /// The filter's own options decide the page; the ListFilter token is not read.
+    /// </summary>
+    public ValueTask<ListResult<T[]>> List(ListFilter<TFilter> filter, CancellationToken token) => List(filter.Filter, token);
+
+    public IAsyncEnumerable<ListResult<T[]>> StreamData(ListFilter<TFilter> filter, CancellationToken token) => StreamData(filter.Filter, token);
     public abstract ValueTask<Result<T[]>> Get(T[] ids, CancellationToken token);
 
     protected ILogger Logger { get; } = logger;

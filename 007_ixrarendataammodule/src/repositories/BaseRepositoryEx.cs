@@ -9,8 +9,7 @@ namespace ixraren.data.am.module.repositories;
 
 internal abstract class BaseRepositoryEx<T, TFilter, TIn>(ILogger logger, AmContext context, ITrackingRepository trackingRepository, IMapper autoMapper)
     : BaseRepository<T, TFilter, TIn>(logger, context, trackingRepository, autoMapper)
-    where T : struct, IId
-    where TFilter : struct
+    where T : IId
     where TIn : class, IId, new()
 {
     public override async ValueTask<Result<T[]>> Get(T[] ids, CancellationToken token)

@@ -37,14 +37,10 @@ internal class RepositoriesCollection(
 	}
 
 	public IRepository<T, TFilter> GetKeyedRepository<T, TFilter>(string key)
-		where T : struct
-		where TFilter : struct
 	=> _serviceProvider.GetRequiredKeyedService<IRepository<T, TFilter>>(key);
 		
 
 	public IRepository<T, TFilter> GetRepository<T, TFilter>() 
-		where T : struct
-		where TFilter : struct
 	=> _serviceProvider.GetRequiredService<IRepository<T, TFilter>>();
 
 	public async ValueTask<IDisposable> RunTransaction(CancellationToken token)

@@ -7,7 +7,7 @@ namespace ixraren.data.am.module.repositories;
 /// Combines a readable and a writeable repository behind one type and forwards every call unchanged
 /// to the matching one.
 /// </summary>
-internal abstract class Repository<T, TFilter, TIn>: IReadableRepository<T, TFilter>, IWriteableRepository<T>
+internal abstract class Repository<T, TFilter, TIn>: IRepository<T, TFilter>
     where TIn : class, new()
 {
     private ReadableRepository<T, TFilter, TIn> readableRepository;
@@ -37,6 +37,20 @@ internal abstract class Repository<T, TFilter, TIn>: IReadableRepository<T, TFil
     public IAsyncEnumerable<ListResult<T[]>> StreamData(ListFilter<TFilter> filter, CancellationToken token)
     {
         return readableRepository.StreamData(filter, token);
+    }
+
+    /// <summary>
+    /// Every filter options type carries its page in Token, which is read at run time to build the
+    /// ListFilter.
+    /// </summary>
+    public ValueTask<ListResult<T[]>> List(TFilter filter, CancellationToken token)
+    {
+        return readableRepository.List(new ListFilter<TFilter>((PageToken)((dynamic)filter!).Token, filter), token);
+    }
+
+    public IAsyncEnumerable<ListResult<T[]>> StreamData(TFilter filter, CancellationToken token)
+    {
+        return readableRepository.StreamData(new ListFilter<TFilter>((PageToken)((dynamic)filter!).Token, filter), token);
     }
 
     /// <summary>

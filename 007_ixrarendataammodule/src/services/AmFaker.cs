@@ -53,7 +53,7 @@ public class AmFaker : IAmFaker
 
     public PersonOutput FakePerson(params string[] rules)
     {
-        return FakeData<PersonFaker, Person, PersonOutput>(rules);
+        return FakeData<PersonFaker, models.Person, PersonOutput>(rules);
     }
 
     public PhotoOutput FakePhoto(params string[] rules)

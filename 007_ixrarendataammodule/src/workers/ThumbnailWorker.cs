@@ -83,7 +83,7 @@ internal class ThumbnailWorker : IJob
                 byte[] result;
                 try
                 {
-                    result = await _converter.Resize(photo.Blob, 350, 350, ImageFormatsResult.JPG,
+                    result = await _converter.Resize(photo.Blob, 350, 350, ImageFormatsResult.Jpg,
                         c.CancellationToken);
                 }
                 catch (Exception e)

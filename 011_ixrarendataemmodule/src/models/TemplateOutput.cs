@@ -15,4 +15,4 @@ public readonly record struct TemplateListItemOutput (Guid Id, int SerialId, str
 /// </summary>
 public readonly record struct TemplateFilterOptions(PageToken Token, TemplateFilter Filter);
 
-public readonly record struct TemplateFilter(string Id, string Name, int SerialId);
+public readonly record struct TemplateFilter(string Id = "", string Name = "", int SerialId = 0);

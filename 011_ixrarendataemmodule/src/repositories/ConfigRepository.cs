@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using ixraren.boilerplate.common.module;
-using ixraren.boilerplate.common.module.ExtensionMethods;
 using ixraren.data.em.module.db;
 using ixraren.data.em.module.models;
 using AutoMapper;

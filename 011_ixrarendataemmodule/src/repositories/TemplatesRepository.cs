@@ -82,7 +82,7 @@ internal class TemplatesRepository : BaseRepository<TemplateOutput, TemplateFilt
 
             yield return new ListResult<TemplateListItemOutput[]>
             {
-                ResponseToken = { Count = totalCount, PageOffset = offset, PageSize = actualPageSize },
+                ResponseToken = new() { Count = totalCount, PageOffset = offset, PageSize = actualPageSize },
                 Value = items
             };
             
@@ -152,7 +152,7 @@ internal class TemplatesRepository : BaseRepository<TemplateOutput, TemplateFilt
             
             yield return new ListResult<TemplateOutput[]>
             {
-                ResponseToken = { Count = totalCount, PageOffset = offset, PageSize = actualPageSize },
+                ResponseToken = new() { Count = totalCount, PageOffset = offset, PageSize = actualPageSize },
                 Value = output
             };
             

@@ -1,4 +1,5 @@
 using FluentValidation;
+using Grpc.Core;
 
 namespace ixraren.interactions.am.module.handlers.validation;
 
@@ -9,9 +10,18 @@ public static class ValidationExtensions
     /// </summary>
     public static void ValidateAndThrowRpc<T>(this IValidator<T> validator, T instance)
     {
+        var result = validator.Validate(instance);
+        if (!result.IsValid)
+        {
+            throw new RpcException(new Status(StatusCode.InvalidArgument, result.ToString()));
+        }
     }
 
-    public static void ValidateCollection<T>(IEnumerable<T> items, IValidator<T> validator)
+    public static void ValidateCollection<T>(this IEnumerable<T>? items, IValidator<T> validator)
     {
+        foreach (var item in items ?? [])
+        {
+            validator.ValidateAndThrowRpc(item);
+        }
     }
 }

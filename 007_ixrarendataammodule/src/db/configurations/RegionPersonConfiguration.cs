@@ -1,4 +1,5 @@
 using ixraren.data.am.module.models;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace ixraren.data.am.module.db.configurations;
@@ -10,14 +11,14 @@ struct RegionPersonConfiguration : Microsoft.EntityFrameworkCore.IEntityTypeConf
         // The link is keyed on its own Id rather than on the person and region pair.
         builder.HasKey(pp => new { pp.Id });
 
-        // One-to-one relationships: each person and each region can appear in at most one link.
+        // Each person appears in at most one link; a region holds any number of people.
         builder.HasOne(pp => pp.Person)
-               .WithOne()
+               .WithOne(p => p.RegionPersonLink)
                .HasForeignKey<RegionPersonLink>(pp => pp.PersonId);
 
         builder.HasOne(pp => pp.Region)
-               .WithOne()
-               .HasForeignKey<RegionPersonLink>(pp => pp.RegionId);
+               .WithMany()
+               .HasForeignKey(pp => pp.RegionId);
 
         // The database fills this value when the insert leaves it unset.
         builder.Property(pp => pp.PassageTime)

@@ -17,7 +17,7 @@ namespace ixraren.data.am.module.repositories.decorators;
 internal class ExceptionHandlingRepositoryDecorator<T, TFilter>(
     IRepository<T, TFilter> repository,
     ILogger<ExceptionHandlingRepositoryDecorator<T, TFilter>> logger)
-    : RepositoryDecorator<T, TFilter> where T : struct where TFilter : struct
+    : RepositoryDecorator<T, TFilter>(repository)
 {
     public override async ValueTask<Result<T>> Get(T model, CancellationToken token)
     {
@@ -28,7 +28,7 @@ internal class ExceptionHandlingRepositoryDecorator<T, TFilter>(
         catch (Exception e)
         {
             logger.LogError(e, "[{service}] Failed to get entity", nameof(ExceptionHandlingRepositoryDecorator<T, TFilter>));
-            // T is a struct, so Value here is default(T) with all fields zeroed, not null. Only
+            // Value here is default(T): null for a class model, all fields zeroed for a struct. Only
             // Success tells it apart from a real result.
             return new Result<T>
             {

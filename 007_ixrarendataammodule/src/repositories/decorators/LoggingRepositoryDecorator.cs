@@ -15,7 +15,7 @@ namespace ixraren.data.am.module.repositories.decorators;
 internal class LoggingRepositoryDecorator<T, TFilter>(
     IRepository<T, TFilter> repository,
     ILogger<LoggingRepositoryDecorator<T, TFilter>> logger)
-    : RepositoryDecorator<T, TFilter> where T : struct where TFilter : struct
+    : RepositoryDecorator<T, TFilter>(repository)
 {
     public override async ValueTask<Result<T>> Get(T model, CancellationToken token)
     {

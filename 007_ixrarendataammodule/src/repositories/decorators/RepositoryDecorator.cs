@@ -10,8 +10,6 @@ namespace ixraren.data.am.module.repositories.decorators;
 internal abstract class RepositoryDecorator<T, TFilter>(
     IRepository<T, TFilter> repository
 ) : IRepository<T, TFilter>
-    where T : struct
-    where TFilter : struct
 {
     private readonly IRepository<T, TFilter> repository = repository;
 
@@ -37,5 +35,11 @@ internal abstract class RepositoryDecorator<T, TFilter>(
         => repository.Update(token, models);
 
     public virtual IAsyncEnumerable<ListResult<T[]>> StreamData(ListFilter<TFilter> filter, CancellationToken token)
+        => repository.StreamData(filter, token);
+
+    public virtual ValueTask<ListResult<T[]>> List(TFilter filter, CancellationToken token)
+        => repository.List(filter, token);
+
+    public virtual IAsyncEnumerable<ListResult<T[]>> StreamData(TFilter filter, CancellationToken token)
         => repository.StreamData(filter, token);
 }

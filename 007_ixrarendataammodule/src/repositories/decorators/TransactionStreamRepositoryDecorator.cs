@@ -12,11 +12,15 @@ using System.Threading;
 namespace ixraren.data.am.module.repositories.decorators;
 
 internal class TransactionStreamRepositoryDecorator<T, TFilter> : RepositoryDecorator<T,TFilter>
-    where T: struct
-    where TFilter : struct
 {
     private readonly IRepository<T, TFilter> repository;
     private readonly AmContext _context;
+
+    public TransactionStreamRepositoryDecorator(IRepository<T, TFilter> repository, AmContext context) : base(repository)
+    {
+        this.repository = repository;
+        _context = context;
+    }
 
     public override async IAsyncEnumerable<ListResult<T[]>> StreamData(ListFilter<TFilter> filter, [EnumeratorCancellation] CancellationToken token)
     {

@@ -10,10 +10,13 @@ using ResultCode = ixraren.data.am.module.models.ResultCode;
 namespace ixraren.data.am.module.repositories.decorators;
 
 internal class ValidationRepositoryDecorator<T, TFilter>: RepositoryDecorator<T,TFilter>
-    where T: struct
-    where TFilter : struct
 {
     private readonly IRepository<T, TFilter> repository;
+
+    public ValidationRepositoryDecorator(IRepository<T, TFilter> repository) : base(repository)
+    {
+        this.repository = repository;
+    }
 
     public override async ValueTask<Result<T[]>> Get(T[] models, CancellationToken token)
     {

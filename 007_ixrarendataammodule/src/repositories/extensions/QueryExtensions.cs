@@ -98,7 +98,7 @@ internal static class QueryExtensions
 
         // Matches is exact equality. The other operators call string methods, so a non-string
         // column fails while the expression is built.
-        var expression = operatorType switch
+        Expression expression = operatorType switch
         {
             StringComparator.Contains => Expression.Call(property, containsMethod, constant),
             StringComparator.Matches => Expression.Equal(property, constant),

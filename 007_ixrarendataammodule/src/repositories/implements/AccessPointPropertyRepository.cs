@@ -53,11 +53,12 @@ internal class AccessPointPropertyRepository(AmContext context, IMapper mapper)
 
     protected override async ValueTask<IReadOnlyCollection<AccessPointProperty>> Get(IReadOnlyCollection<AccessPointProperty> models, CancellationToken token)
     {
-        // Keys are compared as anonymous pairs of EntryId and PropertySchemaId.
-        var ids = models.Select(x => new { x.EntryId, x.PropertySchemaId });
+        // Keys are compared as the joined text of EntryId and PropertySchemaId, which the database
+        // can match.
+        var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
 
         return await Set.GetQuery()
-            .Where(x => ids.Contains(new { x.EntryId, x.PropertySchemaId }))
+            .Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString()))
             .ToListAsync(token);
     }
 

@@ -12,8 +12,8 @@ namespace ixraren.data.am.module.repositories.implements;
 /// </summary>
 internal class AccessPointPropertySchemasRepository(AmContext context, IMapper mapper)
     : Repository<PropertySchemaOutput, PropertySchemaFilterOptions, AccessPointPropertySchema>(
-        readable: new PropertySchemasReadableRepository<AccessPointPropertySchema>(context, mapper), 
-        writeable: new PropertySchemasWriteableRepository<AccessPointPropertySchema>(context, mapper))
+        readableRepository: new PropertySchemasReadableRepository<AccessPointPropertySchema>(context, mapper), 
+        writeableRepository: new PropertySchemasWriteableRepository<AccessPointPropertySchema>(context, mapper))
         , IAccessPointPropertySchemaRepository
 {
 }

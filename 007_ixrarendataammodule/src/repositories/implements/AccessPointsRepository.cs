@@ -11,8 +11,8 @@ namespace ixraren.data.am.module.repositories.implements;
 /// </summary>
 internal class AccessPointsRepository(AmContext context, IMapper mapper) 
     : Repository<AccessPointOutput, AccessPointFilterOptions, AccessPoint>(
-        readable: new AccessPointsReadableRepository(context, mapper),
-        writeable: new AccessPointsWriteableRepository(context, mapper)),
+        readableRepository: new AccessPointsReadableRepository(context, mapper),
+        writeableRepository: new AccessPointsWriteableRepository(context, mapper)),
         IAccessPointRepository
 {
 }

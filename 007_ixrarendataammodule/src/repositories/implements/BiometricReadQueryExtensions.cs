@@ -2,7 +2,7 @@ using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.extensions;
 using AutoMapper;
-using LinqKit.Microsoft.EntityFrameworkCore;
+using LinqKit;
 using Microsoft.EntityFrameworkCore;
 
 namespace ixraren.data.am.module.repositories.implements;

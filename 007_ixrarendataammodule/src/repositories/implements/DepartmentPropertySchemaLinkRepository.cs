@@ -16,6 +16,11 @@ namespace ixraren.data.am.module.repositories.implements
     {
         private AmContext _context;
 
+        public DepartmentPropertySchemaLinkRepository(AmContext context, IMapper mapper) : base(context, mapper)
+        {
+            _context = context;
+        }
+
         /// <summary>
         /// Both sets are read from the stored context.
         /// </summary>

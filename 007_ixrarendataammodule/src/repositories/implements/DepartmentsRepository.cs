@@ -124,7 +124,7 @@ namespace ixraren.data.am.module.repositories.implements
                 {
                     var schema = _context.DepartmentPropertySchemas.Local.FirstOrDefault(x => x.PropertyId == model.PropertyId)
                                  ?? await _context.DepartmentPropertySchemas.AsNoTracking().FirstOrDefaultAsync(
-                                     x => x.PropertyId == model.PropertyId, token: default);
+                                     x => x.PropertyId == model.PropertyId, cancellationToken: default);
                     
                     // With no matching schema the id stays empty and the row is staged as given.
                     if (schema != null)

@@ -74,10 +74,10 @@ internal class IdentifierPropertyRepository : ReadableRepository<EntryPropertyOu
     protected override async ValueTask<IReadOnlyCollection<IdentifierProperty>> Get(IReadOnlyCollection<IdentifierProperty> models,
         CancellationToken token)
     {
-        // The pairs are matched as anonymous objects, so the Npgsql provider has to translate the
-        // Contains call over composite keys.
-        var ids = models.Select(x => new {x.EntryId, x.PropertySchemaId});
-        return await Set.GetQuery().Where(x => ids.Contains(new {x.EntryId, x.PropertySchemaId}))
+        // The pairs are matched as the joined text of both ids, a Contains call the Npgsql provider
+        // can translate.
+        var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
+        return await Set.GetQuery().Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString()))
             .ToListAsync(token);
     }
 

@@ -2,6 +2,7 @@ using ixraren.data.am.module.repositories.base_implements;
 using ixraren.data.am.module.repositories.interfaces;
 using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
+using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 
 namespace ixraren.data.am.module.repositories.implements;
@@ -14,6 +15,11 @@ internal class IdentifierPropertySchemaLinkRepository :
     IIdentifierPropertySchemaLinkRepository
 {
     private readonly AmContext _context;
+
+    public IdentifierPropertySchemaLinkRepository(AmContext context, IMapper mapper) : base(context, mapper)
+    {
+        _context = context;
+    }
 
     /// <summary>
     /// The base link logic works on these two sets. They are read through _context, which is never

@@ -1,7 +1,6 @@
 using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.base_implements;
-using ixraren.data.am.module.repositories.exceptions;
 using ixraren.data.am.module.repositories.interfaces;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
@@ -44,11 +43,11 @@ internal class LevelPropertyRepository
         CancellationToken token)
     {
         // Pair list matched by value in the query below; an empty input yields an empty list.
-        var ids = models.Select(x => new { x.EntryId, x.PropertySchemaId });
+        var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
 
         return await Set
             .GetQuery()
-            .Where(x => ids.Contains(new { x.EntryId, x.PropertySchemaId }))
+            .Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString()))
             .ToListAsync(token);
     }
 

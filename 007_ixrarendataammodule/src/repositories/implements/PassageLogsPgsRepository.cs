@@ -1,7 +1,6 @@
 using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.base_implements;
-using ixraren.data.am.module.repositories.exceptions;
 using ixraren.data.am.module.repositories.extensions;
 using ixraren.data.am.module.repositories.interfaces;
 using AutoMapper;
@@ -142,6 +141,12 @@ internal class PassageLogsWriteableRepository :
 {
     private new AmContext context;
     private ILogger logger;
+
+    public PassageLogsWriteableRepository(AmContext context, IMapper mapper, ILogger logger) : base(context, mapper)
+    {
+        this.context = context;
+        this.logger = logger;
+    }
 
     /// <summary>
     /// Unknown regions are cleared to null and the passage is still stored; an unknown person drops

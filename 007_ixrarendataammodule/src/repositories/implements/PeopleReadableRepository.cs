@@ -5,7 +5,6 @@ using ixraren.data.am.module.models;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using LinqKit;
-using ixraren.boilerplate.common.ext;
 using ixraren.data.am.module.repositories.extensions;
 
 #endregion

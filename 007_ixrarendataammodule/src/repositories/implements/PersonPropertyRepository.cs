@@ -1,6 +1,5 @@
 #region
 
-using ixraren.boilerplate.common.ext;
 using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.extensions;
@@ -62,8 +61,8 @@ internal class PersonPropertyRepository(AmContext context, IMapper mapper)
 	{
 		// Keys are matched as pairs, so a row matches only when both fields equal one requested
 		// pair.
-		var ids = models.Select(x => new { x.EntryId, x.PropertySchemaId });
-		var result = await Set.GetQuery().Where(x => ids.Contains(new { x.EntryId, x.PropertySchemaId })).ToListAsync(token);
+		var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
+		var result = await Set.GetQuery().Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString())).ToListAsync(token);
 		return result;
 	}
 

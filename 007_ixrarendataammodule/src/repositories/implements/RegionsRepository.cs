@@ -13,7 +13,6 @@ namespace ixraren.data.am.module.repositories.implements
 
     #region
 
-    using ixraren.data.am.module.extensions;
 
     #endregion
 

@@ -70,17 +70,9 @@ internal class TimezoneIntervalPropertyRepository
     {
         // Each model is reduced to its entry and schema pair. Only rows whose pair is in this set
         // are returned, so an empty input yields an empty list.
-        var ids = models.Select(x => new
-        {
-            x.EntryId,
-            x.PropertySchemaId
-        });
+        var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
         var query = Set.GetQuery()
-                       .Where(x => ids.Contains(new
-                        {
-                            x.EntryId,
-                            x.PropertySchemaId
-                        }));
+                       .Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString()));
         return await query.ToListAsync(token);
     }
 

@@ -2,6 +2,7 @@ using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.base_implements;
 using ixraren.data.am.module.repositories.interfaces;
+using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 
 namespace ixraren.data.am.module.repositories.implements;
@@ -14,6 +15,11 @@ internal class TimezoneIntervalPropertySchemaLinkRepository
       ITimezoneIntervalPropertySchemaLinkRepository
 {
     private AmContext _Context;
+
+    public TimezoneIntervalPropertySchemaLinkRepository(AmContext context, IMapper mapper) : base(context, mapper)
+    {
+        _Context = context;
+    }
 
     /// <summary>
     /// Both sets are read from _Context on every access.

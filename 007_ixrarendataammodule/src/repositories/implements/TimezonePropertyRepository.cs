@@ -69,17 +69,9 @@ internal class TimezonePropertyRepository
     {
         // Rows are matched on the entry and schema pairs of the given models. No models means no
         // rows.
-        var ids = models.Select(x => new
-        {
-            x.EntryId,
-            x.PropertySchemaId
-        });
+        var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
         var query = Set.GetQuery()
-                       .Where(x => ids.Contains(new
-                        {
-                            x.EntryId,
-                            x.PropertySchemaId
-                        }));
+                       .Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString()));
         return await query.ToListAsync(token);
     }
 

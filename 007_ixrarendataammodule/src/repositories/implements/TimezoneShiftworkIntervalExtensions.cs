@@ -4,7 +4,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace ixraren.data.am.module.repositories.implements;
 
-static file class TimezoneShiftworkIntervalExtensions
+internal static class TimezoneShiftworkIntervalExtensions
 {
     /// <summary>
     /// Group column conditions apply first. A TimezoneId of Guid.Empty means no restriction by

@@ -64,11 +64,11 @@ internal class TimezoneShiftworkIntervalPropertyRepository(AmContext context, IM
     protected override async ValueTask<IReadOnlyCollection<TimezoneShiftworkIntervalProperty>> Get(IReadOnlyCollection<TimezoneShiftworkIntervalProperty> models,
         CancellationToken token)
     {
-        var ids = models.Select(x => new { x.EntryId, x.PropertySchemaId });
+        var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
 
         return await Set
             .GetQuery()
-            .Where(x => ids.Contains(new { x.EntryId, x.PropertySchemaId }))
+            .Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString()))
             .ToListAsync(token);
     }
 

@@ -2,6 +2,7 @@ using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.base_implements;
 using ixraren.data.am.module.repositories.interfaces;
+using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 
 namespace ixraren.data.am.module.repositories.implements;
@@ -9,8 +10,8 @@ namespace ixraren.data.am.module.repositories.implements;
 /// <summary>
 /// Points the generic link logic at the shift-work interval schema and property tables.
 /// </summary>
-internal class TimezoneShiftworkIntervalPropertySchemaLinkRepository(AmContext context)
-    : PropertySchemaLinkRepository<TimezoneShiftworkIntervalPropertySchema, TimezoneShiftworkIntervalProperty>(context),
+internal class TimezoneShiftworkIntervalPropertySchemaLinkRepository(AmContext context, IMapper mapper)
+    : PropertySchemaLinkRepository<TimezoneShiftworkIntervalPropertySchema, TimezoneShiftworkIntervalProperty>(context, mapper),
         ITimezoneShiftworkIntervalPropertySchemaLinkRepository
 {
     /// <summary>

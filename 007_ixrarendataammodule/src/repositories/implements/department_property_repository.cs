@@ -59,11 +59,11 @@ namespace ixraren.data.am.module.repositories.implements
         protected override async ValueTask<IReadOnlyCollection<DepartmentProperty>> Get(IReadOnlyCollection<DepartmentProperty> models, CancellationToken token)
         {
             // Matches on the pair of entry id and schema id, not on either id alone.
-            var ids = models.Select(x => new { x.EntryId, x.PropertySchemaId });
+            var ids = models.Select(x => x.EntryId.ToString() + x.PropertySchemaId.ToString()).ToArray();
             
             return await Set
                 .GetQuery()
-                .Where(x => ids.Contains(new { x.EntryId, x.PropertySchemaId }))
+                .Where(x => ids.Contains(x.EntryId.ToString() + x.PropertySchemaId.ToString()))
                 .ToListAsync(token);
         }
 

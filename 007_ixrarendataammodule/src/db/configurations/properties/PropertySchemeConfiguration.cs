@@ -1,4 +1,5 @@
 using ixraren.data.am.module.models;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace ixraren.data.am.module.db.configurations.properties;
@@ -27,16 +28,13 @@ struct PropertySchemeConfiguration : Microsoft.EntityFrameworkCore.IEntityTypeCo
 
         // The category is optional because PropertyCategoryId is nullable.
         builder.HasOne(x => x.PropertyCategory)
-               .WithMany(x => x.PropertySchemes)
+               .WithMany()
                .HasForeignKey(x => x.PropertyCategoryId);
 
-        builder.HasMany(x => x.PersonExtendedParams)
-               .WithOne(x => x.PropertyScheme)
-               .HasForeignKey(x => x.PropertySchemeId);
-
-        builder.HasMany(x => x.DepartmentExtendedParams)
-               .WithOne(x => x.PropertyScheme)
-               .HasForeignKey(x => x.PropertySchemeId);
+        // Person and department values point to their own schema tables, not to schemes, so these
+        // collections are not mapped.
+        builder.Ignore(x => x.PersonExtendedParams);
+        builder.Ignore(x => x.DepartmentExtendedParams);
 
         // Database-side timestamps: EF uses them only on insert, and updates do not refresh
         // UpdatedAt.

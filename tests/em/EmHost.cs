@@ -1,0 +1,18 @@
+using Xunit;
+namespace Tests.Em;
+
+/// <summary>EM started as the README does, in development mode, with a fresh Sqlite database.</summary>
+public sealed class EmHost : IAsyncLifetime
+{
+    public ProgramHost Host { get; private set; } = null!;
+
+    public static Task<ProgramHost> Start(Dictionary<string, string?> env, IEnumerable<string>? stdin = null)
+    {
+        env["IXRAREN.APP.EM_NGP_DATABASE_CONNECTION"] = "user=postgres password=postgres host=localhost port=5432 dbname=em_db";
+        return ProgramHost.StartAsync(ProgramHost.ProgramPath("012_part", "Em.dll"), env, stdin);
+    }
+
+    public async Task InitializeAsync() => Host = await Start(new() { ["IXRAREN_ENV"] = "development" });
+
+    public async Task DisposeAsync() => await Host.DisposeAsync();
+}

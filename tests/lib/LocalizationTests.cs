@@ -1,0 +1,30 @@
+using ixraren.boilerplate.common.module;
+using ixraren.boilerplate.common.module.hidden;
+using ixraren.boilerplate.common.module.hidden.types;
+using ixraren.libs.localization.module;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Localization;
+using Xunit;
+
+namespace Tests.Lib;
+
+public class LocalizationTests
+{
+    [Fact]
+    public void Localizer_ReadsTheCulturesResx()
+    {
+        var dir = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "fr"));
+        File.WriteAllText(Path.Combine(dir.FullName, "Tests.resx"),
+            "<root><data name=\"Hello\" xml:space=\"preserve\"><value>Bonjour</value></data></root>");
+        // as the program's InitConfig does: the stdin settings are the IIxrarenConfiguration
+        var settings = new StdInConfiguration { ["culture"] = new ValueObject { Key = "culture", Value = "fr-FR" } };
+        var config = new ConfigurationBuilder().Build();
+        var services = new ServiceCollection().AddSingleton<IIxrarenConfiguration>(settings);
+        services.AddIxrarenBoilerPlate(config).AddIxrarenLocalization(config);
+        var localizer = services.BuildServiceProvider().GetRequiredService<IStringLocalizer<LocalizationTests>>();
+
+        Assert.Equal(("Bonjour", false), (localizer["Hello"].Value, localizer["Hello"].ResourceNotFound));
+        Assert.Equal(("", true), (localizer["Nope"].Value, localizer["Nope"].ResourceNotFound));
+    }
+}

@@ -1,0 +1,49 @@
+using System.IO.Pipelines;
+using System.Text;
+using ixraren.boilerplate.common.module.extensions;
+using ixraren.boilerplate.common.module.hidden;
+using ixraren.boilerplate.common.module.models;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+using Org.BouncyCastle.Crypto.Parameters;
+using Xunit;
+
+namespace Tests.Lib;
+
+public class StdInConfigurationTests
+{
+    [Fact]
+    public async Task ReadStdIn_GivesEofThenSettings_AndDecryptsWithTheKeyRead()
+    {
+        var key = Enumerable.Range(1, 16).Select(x => (byte)x).ToArray();
+        var lines = "postgres-creds {\"database\":\"db1\",\"host\":\"localhost\",\"password\":\"pw\",\"port\":\"5432\",\"user\":\"u\"}\n" +
+                    $"encrypted-data {{\"encryptedMetadataFields\":{{\"originRequestToken\":\"x\"}},\"encryption\":{{\"key\":\"{Convert.ToBase64String(key).TrimEnd('=')}\",\"type\":\"aes\"}}}}\n";
+        var pipe = new Pipe();
+        using var cfg = new StdInConfiguration();
+        var got = new List<object>();
+        await foreach (var item in cfg.ReadStdIn(pipe.Reader.AsStream(), CancellationToken.None))
+        {
+            got.Add(item);
+            if (item is Eof)
+            {
+                // nothing came within the wait: Eof, then later lines are still read
+                await pipe.Writer.WriteAsync(Encoding.UTF8.GetBytes(lines));
+                await pipe.Writer.CompleteAsync();
+            }
+        }
+
+        Assert.Equal([typeof(Eof), typeof(PgCreds), typeof(EncryptionScheme)], got.Select(x => x.GetType()));
+        Assert.Equal(new PgCreds("db1", "localhost", "pw", "5432", "u"), cfg.GetPgCreds());
+
+        // encrypt in the layout Decrypt reads: [16-byte tag][16-byte IV][ciphertext]
+        var iv = Enumerable.Range(100, 16).Select(x => (byte)x).ToArray();
+        var gcm = new GcmBlockCipher(new AesEngine());
+        gcm.Init(true, new AeadParameters(new KeyParameter(key), 128, iv));
+        var plain = Encoding.UTF8.GetBytes("{\"lgn\":\"user\"}");
+        var sealedBytes = new byte[gcm.GetOutputSize(plain.Length)];
+        gcm.DoFinal(sealedBytes, gcm.ProcessBytes(plain, 0, plain.Length, sealedBytes, 0));
+        var payload = sealedBytes[^16..].Concat(iv).Concat(sealedBytes[..^16]).ToArray();
+
+        Assert.Equal("{\"lgn\":\"user\"}", cfg.Decrypt(payload));
+    }
+}
