@@ -1,7 +1,9 @@
 using ixraren.interactions.am.module.handlers.grpc;
 using ixraren.interactions.am.reports.module.services;
 using ixraren.interactions.plugin.module.handlers;
+using ConfigurationManager = ixraren.interactions.plugin.module.handlers.ConfigurationManager;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Configuration;
 
 /// <summary>
 /// Registers every gRPC service this host exposes; a service missing here is never reachable, even

@@ -54,7 +54,7 @@ namespace ixraren.interactions.am.module.interactors
             newResponse.AccessPoints.AddRange(_mapper.Map<AccessPointDescriptor[]>(result.Value));
             // Size carries the repository's Count, not the number of items in this page;
             // PageOffset and PageSize are echoed back as the repository returned them.
-            newResponse.Token = new PageToken()
+            newResponse.Token = new Ixraren.Am.PageToken()
             {
                 PageOffset = result.ResponseToken.PageOffset,
                 PageSize = result.ResponseToken.PageSize,

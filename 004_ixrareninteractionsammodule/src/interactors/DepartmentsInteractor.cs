@@ -184,13 +184,13 @@ public class DepartmentsInteractor
                     EntryPropertyOutput[] rules = _mapper
                         .Map<EntryPropertyOutput[]>(remove.ExtendedParams);
 
-                    // Only EntryId and PropertySchemeId are kept, so the delete keys each property
+                    // Only EntryId and PropertySchemaId are kept, so the delete keys each property
                     // on its department and scheme, not on the mapped values.
                     rules = rules
                         .Select(x => new EntryPropertyOutput
                         {
                             EntryId = Guid.Parse(id),
-                            PropertySchemeId = x.PropertySchemeId
+                            PropertySchemaId = x.PropertySchemaId
                         })
                         .ToArray();
 

@@ -60,7 +60,7 @@ public class IdentifiersInteractor
         response.Identifiers.AddRange(_mapper.Map<IdentifierDescriptor[]>(result.Value));
         // Count from the repository is exposed as Size next to the offset and page size, so a
         // client can work out the next page.
-        response.Token = new PageToken() { PageOffset = result.ResponseToken.PageOffset, PageSize = result.ResponseToken.PageSize, Size = result.ResponseToken.Count };
+        response.Token = new Ixraren.Am.PageToken() { PageOffset = result.ResponseToken.PageOffset, PageSize = result.ResponseToken.PageSize, Size = result.ResponseToken.Count };
         return new Option<ListIdentifiersResponse>() { Success = true, ResultCode = 200, Model = response };
     }
 

@@ -81,7 +81,7 @@ public class LevelsInteractor
         model.Levels.AddRange(_mapper.Map<AccessLevelDescriptor[]>(result.Value));
         // Echoes the repository's paging back so the caller can ask for the next page; Size
         // carries the repository's Count.
-        model.Token = new PageToken
+        model.Token = new Ixraren.Am.PageToken
         {
             PageOffset = result.ResponseToken.PageOffset,
             PageSize = result.ResponseToken.PageSize,

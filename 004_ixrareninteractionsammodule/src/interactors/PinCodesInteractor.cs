@@ -41,7 +41,7 @@ public class PinCodesInteractor(
         // The response starts empty and is filled by AddRange, since the repeated field on the
         // generated message is read-only.
         response.PinCodes.AddRange(mapper.Map<PinCodeDescriptor[]>(int32.Value));
-        response.Token = new PageToken()
+        response.Token = new Ixraren.Am.PageToken()
         {
             PageOffset = int32.ResponseToken.PageOffset,
             PageSize = int32.ResponseToken.PageSize,

@@ -42,7 +42,7 @@ public class PropertyCategoriesInteractor(
         var model = new ListCategoryResponse();
         model.Categories.AddRange(_mapper.Map<PropertyCategoryDescriptor[]>(response.Value));
         // Page offset, size and count come from the repository token, not from the request.
-        model.Token = new PageToken()
+        model.Token = new Ixraren.Am.PageToken()
         {
             PageOffset = response.ResponseToken.PageOffset,
             PageSize = response.ResponseToken.PageSize,

@@ -203,7 +203,7 @@ public class RegionInteractor
 
         // Links without a person are dropped, so People can hold fewer entries than the page size
         // or Size suggests.
-        var people = result.Value.Where(x => x.Person.HasValue)
+        var people = result.Value.Where(x => x.Person != null)
                            .Select(x => _mapper.Map<PersonDescriptor>(x.Person)).ToArray();
         response.People.AddRange(people);
         return new(true, 200, response);

@@ -53,7 +53,7 @@ public class TimezoneInteractor
 
         // The page token echoes the repository's offset and size. Size carries the repository's
         // Count.
-        response.Token = new PageToken
+        response.Token = new Ixraren.Am.PageToken
         {
             PageOffset = filteredUsers.ResponseToken.PageOffset,
             PageSize = filteredUsers.ResponseToken.PageSize,

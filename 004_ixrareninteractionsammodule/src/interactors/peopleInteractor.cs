@@ -65,7 +65,7 @@ public class PeopleInteractor {
 
         // Size carries the total Count from the repository, while PageOffset and PageSize echo the
         // page that was actually returned.
-        response.Token = new PageToken { PageOffset = data.ResponseToken.PageOffset, PageSize = data.ResponseToken.PageSize, Size = data.ResponseToken.Count };
+        response.Token = new Ixraren.Am.PageToken { PageOffset = data.ResponseToken.PageOffset, PageSize = data.ResponseToken.PageSize, Size = data.ResponseToken.Count };
         return new Option<ListPeopleResponse> { Success = true, ResultCode = 200, Model = response };
     }
     /// <summary>
@@ -77,7 +77,7 @@ public class PeopleInteractor {
         await foreach (var data in _repository.StreamData(filterOptions, token)) {
             var response = new StreamPeopleResponse();
             response.People.AddRange(_mapper.Map<PersonDescriptor[]>(data.Value, x => x.State = filterOptions));
-            response.Token = new PageToken { PageOffset = data.ResponseToken.PageOffset, PageSize = data.ResponseToken.PageSize, Size = data.ResponseToken.Count };
+            response.Token = new Ixraren.Am.PageToken { PageOffset = data.ResponseToken.PageOffset, PageSize = data.ResponseToken.PageSize, Size = data.ResponseToken.Count };
             yield return new Option<StreamPeopleResponse> { Model = response, ResultCode = 200 };
         }
 
@@ -106,10 +106,10 @@ public class PeopleInteractor {
                     }
                     if (col.ExtendedParams is not null) {
                         var g = _mapper.Map<EntryPropertyOutput[]>(col.ExtendedParams);
-                        // Only EntryId and PropertySchemeId are carried over, so the delete
+                        // Only EntryId and PropertySchemaId are carried over, so the delete
                         // matches a property by its owner and scheme and ignores the mapped
                         // values.
-                        g = g.Select(x => new EntryPropertyOutput() { EntryId = System.Guid.Parse(id), PropertySchemeId = x.PropertySchemeId }).ToArray();
+                        g = g.Select(x => new EntryPropertyOutput() { EntryId = System.Guid.Parse(id), PropertySchemaId = x.PropertySchemaId }).ToArray();
                         await propertyRepository.Delete(token, g);
                     }
                      

@@ -7,6 +7,9 @@ using System.Linq.Expressions;
 
 namespace ixraren.interactions.am.module.mapper
 {
+    using DateTime = System.DateTime;
+    using Timestamp = Google.Protobuf.WellKnownTypes.Timestamp;
+
     /// <summary>
     /// Wrapper messages carry an explicit null marker, so missing values survive the round trip.
     /// </summary>

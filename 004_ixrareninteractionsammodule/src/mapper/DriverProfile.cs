@@ -21,10 +21,10 @@ namespace ixraren.interactions.am.module.mapper
 			// message never gets both cases of its schedule oneof.
 			CreateMap<TimezoneOutput, TimezoneDescriptor>()
 				.ForMember(x => x.WeeklySchedule,
-					opt => opt.Condition(x => x.WeeklySchedule.HasValue)
+					opt => opt.Condition(x => x.WeeklySchedule != null)
 				)
 				.ForMember(x => x.ShiftSchedule,
-					opt => opt.Condition(x => !x.WeeklySchedule.HasValue && x.ShiftSchedule.HasValue)
+					opt => opt.Condition(x => x.WeeklySchedule == null && x.ShiftSchedule != null)
 				)
 				.ForMember(
 					x => x.WeeklySchedule,
@@ -76,7 +76,7 @@ namespace ixraren.interactions.am.module.mapper
 				.ForMember(x => x.Address, opt => opt.PreCondition(x => x.Address != null))
 				.ForMember(x => x.PhoneNumber, opt => opt.PreCondition(x => x.PhoneNumber != null))
 				.ForMember(x => x.Email, opt => opt.PreCondition(x => x.Email != null))
-				.ForMember(x => x.Photo, opt => opt.PreCondition(x => x.Photo.HasValue))
+				.ForMember(x => x.Photo, opt => opt.PreCondition(x => x.Photo != null))
 				.ForMember(
 					x => x.ExtendedParams,
 					opt => opt.PreCondition((m1, m2, m3) =>
@@ -138,11 +138,11 @@ namespace ixraren.interactions.am.module.mapper
 				)
 				.ForMember(
 					x => x.CreatedAt,
-					opt => opt.PreCondition(x => x.CreatedAt.HasValue)
+					opt => opt.PreCondition(x => x.CreatedAt != default)
 				)
 				.ForMember(
 					x => x.UpdatedAt,
-					opt => opt.PreCondition(x => x.UpdatedAt.HasValue)				
+					opt => opt.PreCondition(x => x.UpdatedAt != default)				
 				)
 				.ForMember(
 					x => x.ExtendedParams,
@@ -427,7 +427,7 @@ namespace ixraren.interactions.am.module.mapper
 					if (x.IdentifierLevel.HasValue) y.IdentifierLevel = z.Mapper.Map<Dynamic.LinkIdentifierLevelUpdate>(x.IdentifierLevel);
 					if (x.Region.HasValue) y.Region = z.Mapper.Map<Dynamic.RegionUpdate>(x.Region);
 					if (x.PropertyCategory.HasValue) y.PropertyCategory = z.Mapper.Map<Dynamic.PropertyCategoryUpdate>(x.PropertyCategory);
-					if (x.PropertyScheme.HasValue) y.PropertyScheme = z.Mapper.Map<Dynamic.PropertySchemeUpdate>(x.PropertyScheme);
+					if (x.PropertySchema.HasValue) y.PropertyScheme = z.Mapper.Map<Dynamic.PropertySchemeUpdate>(x.PropertySchema);
 					if (x.PersonProperty.HasValue) y.PersonProperty = z.Mapper.Map<Dynamic.PersonPropertyUpdate>(x.PersonProperty);
 					if (x.DepartmentProperty.HasValue) y.DepartmentProperty = z.Mapper.Map<Dynamic.DepartmentPropertyUpdate>(x.DepartmentProperty);
 					if (x.RegionPersonLink.HasValue) y.RegionPersonLink = z.Mapper.Map<Dynamic.RegionPersonLinkUpdate>(x.RegionPersonLink);

@@ -15,7 +15,7 @@ public partial class ModelProfile : Profile
             // ConvertUsing builds the whole update by hand, so each change kind needs its own
             // branch below. A new kind added to ChangesWrapper is dropped silently until a branch
             // is added here.
-            _ = CreateMap<ChangesWrapper, Ixraren.Am.Dynamic.ListUpdatesResponse.Types.Update>()
+            CreateMap<ChangesWrapper, Ixraren.Am.Dynamic.ListUpdatesResponse.Types.Update>()
                 .ConvertUsing((x, y, z) =>
                 {
                     // A fresh message is built every time, so any destination object passed in by

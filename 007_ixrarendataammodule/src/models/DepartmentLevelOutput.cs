@@ -5,6 +5,11 @@ namespace ixraren.data.am.module.models;
 /// </summary>
 public record class DepartmentLevelOutput
 {
+    public DepartmentLevelOutput() { }
+
+    public DepartmentLevelOutput(Guid departmentId, Guid accessLevelId) =>
+        (DepartmentId, AccessLevelId) = (departmentId, accessLevelId);
+
     /// <summary>
     /// Идентификатор департамента
     /// </summary>

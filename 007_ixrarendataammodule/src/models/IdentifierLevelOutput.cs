@@ -5,6 +5,12 @@ namespace ixraren.data.am.module.models;
 /// </summary>
 public record IdentifierLevelOutput
     {
+        public IdentifierLevelOutput() { }
+
+        [System.Diagnostics.CodeAnalysis.SetsRequiredMembers]
+        public IdentifierLevelOutput(Guid identifierId, Guid accessLevelId) =>
+            (IdentifierId, AccessLevelId) = (identifierId, accessLevelId);
+
         /// <summary>
         /// Id идентификатора
         /// </summary>

@@ -87,15 +87,15 @@ namespace ixraren.data.am.module.models
         [Column("patronymic")]
         public string Patronymic { get; set; } = "";
         [Column("address")]
-        public string Address { get; set; } = "";
+        public string? Address { get; set; } = "";
         [Column("phone_number")]
-        public string PhoneNumber { get; set; } = "";
+        public string? PhoneNumber { get; set; } = "";
         [Column("email")]
-        public string Email { get; set; } = "";
+        public string? Email { get; set; } = "";
         [Column("document")]
-        public string Document { get; set; } = "";
+        public string? Document { get; set; } = "";
         [Column("comment")]
-        public string Comment { get; set; } = "";
+        public string? Comment { get; set; } = "";
 
         public ICollection<AccessLevel> AccessLevels { get; set; } = [];
         public ICollection<Identifier> Identifiers { get; set; } = [];

@@ -29,6 +29,11 @@ internal class PersonLevel
 
 public record PersonLevelOutput
 {
+    public PersonLevelOutput() { }
+
+    public PersonLevelOutput(Guid personId, Guid accessLevelId) =>
+        (PersonId, AccessLevelId) = (personId, accessLevelId);
+
     public Guid PersonId { get; init; }
     public Guid AccessLevelId { get; init; }
 }

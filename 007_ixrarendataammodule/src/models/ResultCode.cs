@@ -8,5 +8,14 @@ public enum ResultCode
     Success,
     NotFound,
     Duplicate,
-    InternalError
+    InternalError,
+
+    // The names the interactions layer reads for the same outcomes.
+    Ok = Success,
+    OK = Success,
+    Conflict = Duplicate,
+    Conflicted = Duplicate,
+    AlreadyExists = Duplicate,
+    Duplicated = Duplicate,
+    Constraint = Duplicate
 }

@@ -5,13 +5,13 @@ namespace ixraren.data.am.module.models;
 /// </summary>
 public record EntryPropertyOutput
 {
-    public Guid EntryId { get; init; }
+    public Guid EntryId { get; set; }
 
     public Guid PropertySchemaId { get; init; }
 
     public string PropertyId { get; init; } = "";
 
-    public string Value { get; init; } = "{}";
+    public string Value { get; set; } = "{}";
 
     public bool Readonly { get; init; }
 

@@ -1,6 +1,5 @@
 using Ixraren.Am;
 using ixraren.interactions.am.module.interactors;
-using ixraren.interactions.am.module.modules;
 using Grpc.Core;
 using FluentValidation;
 using ixraren.interactions.am.module.handlers.validation;

@@ -5,11 +5,8 @@ using System.Threading.Tasks;
 
 using Ixraren.Am;
 
-using Ixraren.Common;
 
-using ixraren.boilerplate.common.ixraren.Constraints;
 
-using ixraren.interactions.am.module.handlers.cache;
 using ixraren.interactions.am.module.handlers.validation;
 using ixraren.interactions.am.module.interactors;
 using ixraren.lib.bl;

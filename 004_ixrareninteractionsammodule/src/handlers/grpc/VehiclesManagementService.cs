@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Ixraren.Am;
 
-using Ixraren.Common;
 
 using ixraren.interactions.am.module.handlers.validation;
 using ixraren.interactions.am.module.interactors;

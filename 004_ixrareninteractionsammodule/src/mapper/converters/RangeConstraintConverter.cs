@@ -1,6 +1,7 @@
 using Ixraren.Am;
 using AutoMapper;
 using ixraren.data.am.module.models.json_models;
+using RangeConstraint = ixraren.data.am.module.models.json_models.RangeConstraint;
 using System.Text.Json;
 
 namespace ixraren.interactions.am.module.mapper.converters

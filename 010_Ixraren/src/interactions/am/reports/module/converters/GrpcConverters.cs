@@ -1,11 +1,11 @@
 using Ixraren.Am.Reports;
 using ixraren.data.am.module.reports.models;
 using Google.Protobuf.WellKnownTypes;
-using Timestamp = Google.Protobuf.WellKnownTypes.Timestamp;
 
 
 
 namespace ixraren.interactions.am.reports.module.converters;
+using Timestamp = Google.Protobuf.WellKnownTypes.Timestamp;
 
 /// <summary>
 /// Maps domain report models to protobuf messages. Proto3 string fields reject null, so every

@@ -54,8 +54,8 @@ public class AreaReportService : AreaReportsStream.AreaReportsStreamBase
             // token fails here.
             var reportServiceResponse = await _reportInteractor.GetAreaInfo(
                 filter, 
-                startDate: request.StartDate.ToDateTime(),
-                endDate: request.EndDate.ToDateTime(),
+                from: request.StartDate.ToDateTime(),
+                to: request.EndDate.ToDateTime(),
                 request.Token.PageOffset,
                 request.Token.PageSize);
 
@@ -109,7 +109,10 @@ public class AreaReportService : AreaReportsStream.AreaReportsStreamBase
             // Unlike the streaming reports, this call passes the call's cancellation token on to
             // the interactor.
             var reportServiceResponse = 
-                await _reportInteractor.GetAreaStat(filter, context.CancellationToken);
+                await _reportInteractor.GetAreaStat(
+                    filter,
+                    [.. request.DepartmentConstraints?.Select(x => new DepartmentConstraint(Guid.Parse(x.Id), x.UseRecurse)) ?? []],
+                    context.CancellationToken);
 
             return reportServiceResponse.ToGrpc();
         }

@@ -50,10 +50,10 @@ public class DepartmentPassagesReportService : PassageReportsStream.PassageRepor
             // No region filter is taken here, only departments and people.
             var resp = await _reportInteractor.GetPassages(
                 new BaseFilter(departmentIds, peopleIds),
-                startDate: request.StartDate.ToDateTime(),
-                endDate: request.EndDate.ToDateTime(),
-                pageOffset: request.Token.PageOffset,
-                pageSize: request.Token.PageSize);
+                from: request.StartDate.ToDateTime(),
+                to: request.EndDate.ToDateTime(),
+                offset: request.Token.PageOffset,
+                size: request.Token.PageSize);
 
             foreach (var peopleChunk in resp.Records.Chunk(chunkSize))
             {

@@ -54,10 +54,10 @@ public class PresenceReportService : PresenceReportsStream.PresenceReportsStream
             var resp = await _reportInteractor.GetPresenceInRegion(
                 new BaseFilter(departmentsIds, peopleIds),
                 regionId,
-                startDate: request.StartDate.ToDateTime(),
-                endDate: request.EndDate.ToDateTime(),
-                pageOffset: request.Token.PageOffset,
-                pageSize: request.Token.PageSize);
+                from: request.StartDate.ToDateTime(),
+                to: request.EndDate.ToDateTime(),
+                offset: request.Token.PageOffset,
+                size: request.Token.PageSize);
 
             foreach (var peopleChunk in resp.Records.Chunk(chunkSize))
             {
@@ -101,12 +101,12 @@ public class PresenceReportService : PresenceReportsStream.PresenceReportsStream
             var regionId = Guid.Parse(request.RegionId);
 
             var resp = await _reportInteractor.GetSimplePresenceInRegion(
-                filter: new BaseFilter(componentIds: departmentsIds, personIds: peopleIds),
+                baseFilter: new BaseFilter(Departments: departmentsIds, People: peopleIds),
                 regionId: regionId,
-                startDate: request.StartDate.ToDateTime(),
-                endDate: request.EndDate.ToDateTime(),
-                pageOffset: request.Token.PageOffset,
-                pageSize: request.Token.PageSize);
+                from: request.StartDate.ToDateTime(),
+                to: request.EndDate.ToDateTime(),
+                offset: request.Token.PageOffset,
+                size: request.Token.PageSize);
 
             foreach (Presence[] peopleChunk in resp.Records.Chunk(chunkSize))
             {

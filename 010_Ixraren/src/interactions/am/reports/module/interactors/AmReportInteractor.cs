@@ -122,9 +122,10 @@ public class AmReportInteractor
     /// </summary>
     public async ValueTask<Stat<DepartmentStat>> GetAreaStat(
         AreaFilter filter,
+        DepartmentConstraint[] constraints,
         CancellationToken token)
     {
-        var result = await _repository.StatArea(filter, token);
+        var result = await _repository.StatArea(filter, constraints, token);
 
         return result;
     }
