@@ -16,6 +16,10 @@ internal static class InitExtensions
     /// </summary>
     internal static WebApplication MapIxrarenServices(this WebApplication app)
     {
+        // Mapped before the stand-in plug-in handlers, which bind no method: the first service mapped
+        // while no method is known adds the one catch-all for unknown services.
+        app.MapGrpcService<ServerInfoManagementService>();
+        app.MapGrpcService<HealthManagementService>();
         app.MapGrpcService<LicenseService>();
         app.MapGrpcService<PluginService>();
         app.MapGrpcService<DiscoveryService>();
@@ -32,7 +36,9 @@ internal static class InitExtensions
         app.MapGrpcService<TimezoneShiftIntervalsManagementService>();
         app.MapGrpcService<RegionManagmentService>();
         app.MapGrpcService<CategoriesManagementService>();
-        app.MapGrpcService<PropertiesSchemeManagementService>();
+        app.MapGrpcService<PropertiesSchemaManagementService>();
+        app.MapGrpcService<PropertiesManagementService>();
+        app.MapGrpcService<BiometricsManagementService>();
         app.MapGrpcService<DynamicService>();
         app.MapGrpcService<PassageManagementService>();
         app.MapGrpcService<ServiceManagement>();

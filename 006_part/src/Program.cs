@@ -58,6 +58,7 @@ internal class Program
             x.EnableDetailedErrors = IxrarenEnvironment.IsDevEnvironment;
             // Detailed errors go to clients only in dev.
             x.Interceptors.Add<ScopedInterceptor>();
+            x.Interceptors.Add<GrpcTracingInterceptor>();
         }).AddJsonTranscoding();
 
         builder.Services
@@ -78,6 +79,8 @@ internal class Program
         });
 
         builder.Services.AddCors();
+
+        builder.Services.AddControllers();
 
         builder.Services.AddGrpcHealthChecks().AddCheck("Sample", () => HealthCheckResult.Healthy());
 
@@ -100,6 +103,7 @@ internal class Program
         });
 
         app.AddAmReports();
+        app.UseSwagger();
 
         app.MapControllers();
 

@@ -12,7 +12,7 @@ namespace ixraren.interactions.am.reports.module.services;
 public static class ReportInteractionsServices
 {
     /// <summary>
-    /// Maps the presence, passage and region HTTP groups plus three gRPC services. This requires
+    /// Maps the presence, passage, region and audit HTTP groups plus three gRPC services. This requires
     /// AddAmReportServices, and gRPC services to be registered, before the app is built.
     /// </summary>
     public static WebApplication AddAmReports(
@@ -21,6 +21,7 @@ public static class ReportInteractionsServices
         application.AddPresenceReports();
         application.AddPassageReports();
         application.AddRegionReports();
+        application.AddAuditReports();
 
         application.MapGrpcService<grpc_handlers.PresenceReportService>();
         application.MapGrpcService<grpc_handlers.DepartmentPassagesReportService>();

@@ -1,0 +1,31 @@
+using Npgsql;
+using Xunit;
+namespace Tests.Am;
+
+/// <summary>
+/// AM started as the README does, in development mode, on a fresh PostgreSQL database (created by its
+/// am_migro at start, dropped at the end).
+/// </summary>
+public sealed class AmHost : IAsyncLifetime
+{
+    public string Database { get; } = $"am_{Guid.NewGuid():N}";
+    public ProgramHost Host { get; private set; } = null!;
+
+    public Task<ProgramHost> Start(Dictionary<string, string?> env, IEnumerable<string>? stdin = null)
+    {
+        env["IXRAREN.APP.AM_NGP_DATABASE_CONNECTION"] = $"user=postgres password=postgres host=localhost port=5432 dbname={Database}";
+        return ProgramHost.StartAsync(ProgramHost.ProgramPath("006_part", "Am.dll"), env, stdin);
+    }
+
+    public async Task InitializeAsync() => Host = await Start(new() { ["IXRAREN_ENV"] = "development" });
+
+    public async Task DisposeAsync()
+    {
+        await Host.DisposeAsync();
+        NpgsqlConnection.ClearAllPools();
+        await using var connection = new NpgsqlConnection("Host=localhost;Username=postgres;Password=postgres;Database=postgres");
+        await connection.OpenAsync();
+        await using var drop = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{Database}\" WITH (FORCE)", connection);
+        await drop.ExecuteNonQueryAsync();
+    }
+}
