@@ -94,6 +94,8 @@ internal class ThumbnailWorker : IJob
                     continue;
                 }
 
+                // The thumbnail takes the photo's UpdatedAt, so the filter above no longer selects
+                // this photo until the photo changes again.
                 if (thumbnailPhoto == null)
                 {
                     // Guid.Empty as the key makes Update treat the entity as new and insert it.
@@ -102,12 +104,14 @@ internal class ThumbnailWorker : IJob
                         Id = Guid.Empty,
                         Thumbnail = result,
                         PersonId = photo.PersonId,
-                        PhotoId = photo.Id
+                        PhotoId = photo.Id,
+                        UpdatedAt = photo.UpdatedAt
                     });
                 }
                 else
                 {
                     thumbnailPhoto.Thumbnail = result;
+                    thumbnailPhoto.UpdatedAt = photo.UpdatedAt;
                 }
             }
 
