@@ -8,8 +8,9 @@ public class PropertyProfile : Profile
 {
     public PropertyProfile()
     {
+        // PropertyId is null when the value's scheme was not loaded; protobuf takes no null.
         CreateMap<EntryPropertyOutput, Ixraren.Am.PropertyValueDescriptor>()
-            .ForMember(x => x.Id, opt => opt.MapFrom(x => x.PropertyId))
+            .ForMember(x => x.Id, opt => { opt.PreCondition(x => x.PropertyId != null); opt.MapFrom(x => x.PropertyId); })
             .AfterMap<ValueProcessor>();
 
         CreateMap<Ixraren.Am.PropertyValueDescriptor, EntryPropertyOutput>()

@@ -58,7 +58,7 @@ namespace ixraren.data.am.module.repositories.implements
             if (filter.Includes.IncludeLevels)
                 query = query.Include(x => x.AccessLevels);
             if (filter.Includes.IncludeExtendedParams)
-                query = query.Include(x => x.ExtendedParams);
+                query = query.Include(x => x.ExtendedParams).ThenInclude(x => x.PropertySchema);
 
             return query;
         }
