@@ -1,6 +1,5 @@
 using Grpc.Core;
 using Ixraren.Am;
-using Npgsql;
 using Xunit;
 namespace Tests.Am;
 
@@ -17,16 +16,7 @@ public class DepartmentsTests(AmHost am) : IClassFixture<AmHost>
 
         var level = (await new LevelsManagement.LevelsManagementClient(am.Host.Channel)
             .CreateLevelsAsync(new() { AccessLevel = new() { Name = "Level" } })).AccessLevel;
-        // The property scheme is written straight into the database (schemes are another job's).
-        var schemeId = Guid.NewGuid();
-        await using (var db = new NpgsqlConnection($"Host=localhost;Username=postgres;Password=postgres;Database={am.Database}"))
-        {
-            await db.OpenAsync();
-            await using var insert = new NpgsqlCommand("INSERT INTO department_property_schemas (id, property_id, friendly_name, value_type, readonly, internal) VALUES (@id, 'code', 'Code', 'string', false, false)", db);
-            insert.Parameters.AddWithValue("id", schemeId);
-            await insert.ExecuteNonQueryAsync();
-        }
-
+        var schemeId = await am.Insert("INSERT INTO department_property_schemas (id, property_id, friendly_name, value_type, readonly, internal) VALUES (@id, 'code', 'Code', 'string', false, false)");
         var packet = new UpdateDepartmentsRequest.Types.DepartmentUpdatePacket
         {
             Department = new() { Id = root.Id, Name = "Root 2" },
