@@ -29,6 +29,8 @@ namespace ixraren.interactions.am.module.mapper
 
             // Between string and Guid
             CreateMap<string, Guid>().ConvertUsing((x, y) => Guid.TryParse(x, out Guid guid) ? guid : Guid.Empty);
+            // An empty or all-zero Guid text reads back as null (top-level department, no parent).
+            CreateMap<string, Guid?>().ConvertUsing((x, y) => Guid.TryParse(x, out Guid guid) && guid != Guid.Empty ? guid : null);
             CreateMap<Guid, string>().ConvertUsing(x => x.ToString());
             // A null Guid is sent as the all-zero Guid text, never as null.
             CreateMap<Guid?, string>().ConvertUsing(x => (x ?? Guid.Empty).ToString());

@@ -1,0 +1,44 @@
+using Google.Protobuf.WellKnownTypes;
+using Grpc.Core;
+using Ixraren.Am;
+using Ixraren.Am.Dynamic;
+using Xunit;
+
+namespace Tests.Am;
+
+/// <summary>Dynamic change feed: after a subscription uuid and within a date range, include/exclude by model.</summary>
+public class FeedTests(AmHost am) : IClassFixture<AmHost>
+{
+    [Fact]
+    public async Task ListUpdates_AfterUuid_InDateRange_IncludeExclude()
+    {
+        var feed = new DataUpdates.DataUpdatesClient(am.Host.Channel);
+        var subscription = Guid.NewGuid().ToString();
+        var first = await feed.ListUpdatesAsync(new() { Uuid = subscription });
+        Assert.Empty(first.Updates);
+        var from = DateTime.UtcNow.AddSeconds(-1);
+
+        var departments = new DepartmentManagement.DepartmentManagementClient(am.Host.Channel);
+        await departments.CreateDepartmentsAsync(new() { Department = new() { Name = "D1" } });
+        await departments.CreateDepartmentsAsync(new() { Department = new() { Name = "D2" } });
+        var regions = new RegionManagement.RegionManagementClient(am.Host.Channel);
+        await regions.CreateRegionsAsync(new() { Region = new() { Name = "R1", CreatedAt = DateTime.UtcNow.ToTimestamp(), UpdatedAt = DateTime.UtcNow.ToTimestamp() } });
+
+        var after = await feed.ListUpdatesAsync(new() { Uuid = subscription, Token = new() { PageSize = 10 } });
+        Assert.Equal(new[] { "D1", "D2" }, after.Updates.Where(u => u.Department != null).Select(u => u.Department.NewOne.Name));
+        Assert.Contains(after.Updates, u => u.Region?.NewOne.Name == "R1");
+        // The cursor moved: nothing new after the last delivered change.
+        Assert.Empty((await feed.ListUpdatesAsync(new() { Uuid = subscription })).Updates);
+
+        var range = new ListUpdatesRequest.Types.DateRange { StartedAt = from.ToTimestamp(), EndedAt = DateTime.UtcNow.AddSeconds(1).ToTimestamp() };
+        var included = await feed.ListUpdatesAsync(new() { DateRange = range, Include = new() { Models = { "Region" } } });
+        Assert.Equal("R1", Assert.Single(included.Updates).Region.NewOne.Name);
+        var excluded = await feed.ListUpdatesAsync(new() { DateRange = range, Exclude = new() { Models = { "Region" } } });
+        Assert.Equal(2, excluded.Updates.Count);
+        Assert.All(excluded.Updates, u => Assert.NotNull(u.Department));
+
+        // Harmless mistake: a malformed uuid is refused (Guid.Parse throws in the handler).
+        var e = await Assert.ThrowsAsync<RpcException>(async () => await feed.ListUpdatesAsync(new() { Uuid = "not-a-uuid" }));
+        Assert.Equal(StatusCode.Unknown, e.StatusCode);
+    }
+}
