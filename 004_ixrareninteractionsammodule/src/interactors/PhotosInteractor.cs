@@ -75,7 +75,7 @@ public class PhotosInteractor
 
     internal async ValueTask<Option<Ixraren.Am.PhotoDescriptor[]>> UpdatePhotos(Ixraren.Am.UpdatePhotosRequest photos, CancellationToken token)
     {
-        var image = _mapper.Map<PhotoOutput[]>(photos);
+        var image = _mapper.Map<PhotoOutput[]>(photos.Photos);
         var get = await _repository.Update(token, image);
 
         var result = get.Success switch
