@@ -39,9 +39,11 @@ public class PhotosTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal(new[] { a.Id, b.Id }.Order(), (await client.ListPhotosAsync(new())).Photos.Select(p => p.Id).Order());
         Assert.Equal(b.Id, Assert.Single((await client.ListPhotosAsync(new() { PersonId = bob.Id })).Photos).Id);
 
-        var updated = await client.UpdatePhotosAsync(new() { Photos = { new PhotoDescriptor { Id = b.Id, Name = "bob-2.png", PersonId = bob.Id, Blob = Image(500, 500) } } });
+        var updated = await client.UpdatePhotosAsync(new() { Photos = { new PhotoDescriptor { Id = b.Id, Name = "bob-2.png", PersonId = bob.Id, Blob = Image(1000, 500) } } });
         Assert.Equal("bob-2.png", Assert.Single(updated.Photos).Name);
-        Assert.Equal("bob-2.png", (await client.GetPhotoAsync(new() { Id = b.Id })).Photo.Name);
+        got = (await client.GetPhotoAsync(new() { Id = b.Id })).Photo;
+        info = new MagickImageInfo(got.Blob.ToByteArray());
+        Assert.Equal(("bob-2.png", 1600u), (got.Name, info.Width));
 
         Assert.Equal(2, (await client.DeletePhotosAsync(new() { Ids = { a.Id, b.Id } })).Photos.Count);
         var e = await Assert.ThrowsAsync<RpcException>(async () => await client.GetPhotoAsync(new() { Id = a.Id }));
