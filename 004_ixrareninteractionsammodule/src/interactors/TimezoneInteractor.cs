@@ -141,7 +141,7 @@ public class TimezoneInteractor
                 }
                 else if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.ShiftSchedule)
                 {
-                    foreach (var intervalDescriptor in schedule.WeeklySchedule.Intervals)
+                    foreach (var intervalDescriptor in schedule.ShiftSchedule.Intervals)
                     {
                         intervalDescriptor.TimezoneId = id;
                     }

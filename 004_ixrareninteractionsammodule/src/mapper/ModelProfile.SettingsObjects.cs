@@ -52,9 +52,18 @@ public partial class ModelProfile : Profile
         CreateMap<IntervalDescriptor, TimezoneIntervalOutput>()
             .ForMember(x => x.StartedAt, opt => opt.PreCondition(x => x.StartedAt != default))
             .ForMember(x => x.EndedAt, opt => opt.PreCondition(x => x.EndedAt != default))
+            .ForMember(x => x.CreatedAt, opt => opt.PreCondition(x => x.CreatedAt != default))
+            .ForMember(x => x.UpdatedAt, opt => opt.PreCondition(x => x.UpdatedAt != default))
             .ConstructUsing(x => (new TimezoneIntervalOutput()));
 
-        CreateMap<TimezoneShiftworkIntervalOutput, ShiftIntervalDescriptor>().ReverseMap();
+        // The start day of a shift is the date part of the stored start and end.
+        CreateMap<TimezoneShiftworkIntervalOutput, ShiftIntervalDescriptor>()
+            .ForMember(x => x.StartedDay, opt => opt.MapFrom(x => Google.Type.Date.FromDateTimeOffset(x.StartedAt)))
+            .ReverseMap()
+            .ForMember(x => x.StartedAt, opt => opt.MapFrom((s, d, m, c) => OnDay(s.StartedDay, s.StartedAt, c)))
+            .ForMember(x => x.EndedAt, opt => opt.MapFrom((s, d, m, c) => OnDay(s.StartedDay, s.EndedAt, c)))
+            .ForMember(x => x.CreatedAt, opt => opt.PreCondition(x => x.CreatedAt != default))
+            .ForMember(x => x.UpdatedAt, opt => opt.PreCondition(x => x.UpdatedAt != default));
 
         #endregion
 
@@ -478,4 +487,7 @@ public partial class ModelProfile : Profile
             .ForMember(x => x.ExpiredTime, c => c.PreCondition(p => p.ExpiredTime != null));
         #endregion
     }
+
+    private static DateTimeOffset OnDay(Google.Type.Date? day, Google.Type.TimeOfDay time, ResolutionContext context) =>
+        day == null ? context.Mapper.Map<DateTimeOffset>(time) : day.ToDateTimeOffset() + context.Mapper.Map<TimeSpan>(time);
 }
