@@ -29,6 +29,8 @@ namespace ixraren.interactions.am.module.mapper
 
             // Between string and Guid
             CreateMap<string, Guid>().ConvertUsing((x, y) => Guid.TryParse(x, out Guid guid) ? guid : Guid.Empty);
+            // An empty text leaves an optional Guid (a parent, an owner) unset.
+            CreateMap<string, Guid?>().ConvertUsing((x, y) => Guid.TryParse(x, out Guid guid) ? guid : null);
             CreateMap<Guid, string>().ConvertUsing(x => x.ToString());
             // A null Guid is sent as the all-zero Guid text, never as null.
             CreateMap<Guid?, string>().ConvertUsing(x => (x ?? Guid.Empty).ToString());
@@ -37,8 +39,8 @@ namespace ixraren.interactions.am.module.mapper
             CreateMap<DateTime, Timestamp>().ConvertUsing(x => Timestamp.FromDateTime(x.ToUniversalTime()));
             CreateMap<Timestamp, DateTime?>().ConvertUsing(x => x.Seconds > 0 ? x.ToDateTime() : null);
             // Zero or negative seconds fall back to the local current time rather than null;
-            // ToDateTime itself yields a UTC value.
-            CreateMap<Timestamp, DateTime>().ConvertUsing(x => x.Seconds > 0 ? x.ToDateTime() : DateTime.Now);
+            // ToDateTime itself yields a UTC value. A missing Timestamp leaves the value as it is.
+            CreateMap<Timestamp, DateTime>().ConvertUsing((x, y) => x == null ? y : x.Seconds > 0 ? x.ToDateTime() : DateTime.Now);
 
             // Between Timestamp and DateTimeOffset
             CreateMap<DateTimeOffset, Timestamp>().ConvertUsing(x => Timestamp.FromDateTimeOffset(x.ToUniversalTime()));

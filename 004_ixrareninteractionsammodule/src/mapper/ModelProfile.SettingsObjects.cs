@@ -52,8 +52,6 @@ public partial class ModelProfile : Profile
         CreateMap<IntervalDescriptor, TimezoneIntervalOutput>()
             .ForMember(x => x.StartedAt, opt => opt.PreCondition(x => x.StartedAt != default))
             .ForMember(x => x.EndedAt, opt => opt.PreCondition(x => x.EndedAt != default))
-            .ForMember(x => x.CreatedAt, opt => opt.PreCondition(x => x.CreatedAt != default))
-            .ForMember(x => x.UpdatedAt, opt => opt.PreCondition(x => x.UpdatedAt != default))
             .ConstructUsing(x => (new TimezoneIntervalOutput()));
 
         // The start day of a shift is the date part of the stored start and end.
@@ -61,9 +59,7 @@ public partial class ModelProfile : Profile
             .ForMember(x => x.StartedDay, opt => opt.MapFrom(x => Google.Type.Date.FromDateTimeOffset(x.StartedAt)))
             .ReverseMap()
             .ForMember(x => x.StartedAt, opt => opt.MapFrom((s, d, m, c) => OnDay(s.StartedDay, s.StartedAt, c)))
-            .ForMember(x => x.EndedAt, opt => opt.MapFrom((s, d, m, c) => OnDay(s.StartedDay, s.EndedAt, c)))
-            .ForMember(x => x.CreatedAt, opt => opt.PreCondition(x => x.CreatedAt != default))
-            .ForMember(x => x.UpdatedAt, opt => opt.PreCondition(x => x.UpdatedAt != default));
+            .ForMember(x => x.EndedAt, opt => opt.MapFrom((s, d, m, c) => OnDay(s.StartedDay, s.EndedAt, c)));
 
         #endregion
 
@@ -473,8 +469,10 @@ public partial class ModelProfile : Profile
             .ForMember(x => x.BeginTime, c => c.PreCondition(p => p.BeginTime != null))
             .ForMember(x => x.ExpiredTime, c => c.PreCondition(p => p.ExpiredTime != null));
 
-        // ReverseMap registers IdentifierCard to Identifier as well.
-        CreateMap<Identifier, IdentifierCard>().ReverseMap();
+        // ReverseMap registers IdentifierCard to Identifier as well; an unset card type (an id-only
+        // row, as deletes return) reads as 0.
+        CreateMap<Identifier, IdentifierCard>().ReverseMap()
+            .ForMember(x => x.Type, opt => opt.MapFrom((s, d) => int.TryParse(s.Type, out var type) ? type : 0));
 
         // No links options
         CreateMap<IdentifierDescriptorNoLinks, IdentifierOutput>()
