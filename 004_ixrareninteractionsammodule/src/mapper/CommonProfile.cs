@@ -37,7 +37,7 @@ namespace ixraren.interactions.am.module.mapper
 
             // Between Timestamp and DateTime
             CreateMap<DateTime, Timestamp>().ConvertUsing(x => Timestamp.FromDateTime(x.ToUniversalTime()));
-            CreateMap<Timestamp, DateTime?>().ConvertUsing(x => x.Seconds > 0 ? x.ToDateTime() : null);
+            CreateMap<Timestamp, DateTime?>().ConvertUsing(x => x != null && x.Seconds > 0 ? x.ToDateTime() : null);
             // Zero or negative seconds fall back to the local current time rather than null;
             // ToDateTime itself yields a UTC value. A missing Timestamp leaves the value as it is.
             CreateMap<Timestamp, DateTime>().ConvertUsing((x, y) => x == null ? y : x.Seconds > 0 ? x.ToDateTime() : DateTime.Now);
