@@ -37,5 +37,21 @@ public class PropertyProfile : Profile
             .ForAllMembers(opt => opt.PreCondition((src, dst, srcMember) => srcMember != null));
 
         CreateMap<Ixraren.Am.PropertyCategoryDescriptor, PropertyCategoryOutput>().ReverseMap();
+
+        // The schemes of each entity kind (PropertySchemaOutput) and the values of entries map
+        // through PropertySchemeOutput, which holds the value and constraint conversions; members
+        // left unset keep the schema's defaults.
+        CreateMap<PropertySchemeOutput, PropertySchemaOutput>()
+            .ForAllMembers(opt => opt.PreCondition((src, dst, srcMember) => srcMember != null));
+        CreateMap<PropertySchemaOutput, PropertySchemeOutput>();
+        CreateMap<EntryPropertyOutput, PropertySchemeOutput>()
+            .ForMember(x => x.Id, opt => opt.MapFrom(x => x.PropertySchemaId))
+            .ForMember(x => x.DefaultValue, opt => opt.MapFrom(x => x.Value));
+        CreateMap<Ixraren.Am.PropertyDescriptor, PropertySchemaOutput>()
+            .ConvertUsing((s, d, c) => c.Mapper.Map<PropertySchemaOutput>(c.Mapper.Map<PropertySchemeOutput>(s)));
+        CreateMap<PropertySchemaOutput, Ixraren.Am.PropertyDescriptor>()
+            .ConvertUsing((s, d, c) => c.Mapper.Map<Ixraren.Am.PropertyDescriptor>(c.Mapper.Map<PropertySchemeOutput>(s)));
+        CreateMap<EntryPropertyOutput, Ixraren.Am.PropertyDescriptor>()
+            .ConvertUsing((s, d, c) => c.Mapper.Map<Ixraren.Am.PropertyDescriptor>(c.Mapper.Map<PropertySchemeOutput>(s)));
   }
 }

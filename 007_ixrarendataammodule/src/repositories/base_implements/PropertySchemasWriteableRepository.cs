@@ -30,6 +30,9 @@ internal class PropertySchemasWriteableRepository<TPropertySchema> :WriteableRep
         if (local is not null)
         {
             var entry = Set.Entry(local);
+            // The stored schema takes the model's values; its key, serial number and times stay.
+            (model.Id, model.SerialId, model.CreatedAt, model.UpdatedAt) = (local.Id, local.SerialId, local.CreatedAt, local.UpdatedAt);
+            entry.CurrentValues.SetValues(model);
             entry.State = EntityState.Modified;
             
             // Only non-null current values are written, so null fields leave the stored columns
