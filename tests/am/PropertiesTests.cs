@@ -1,5 +1,7 @@
+using Google.Type;
 using Grpc.Core;
 using Ixraren.Am;
+using Npgsql;
 using Xunit;
 namespace Tests.Am;
 
@@ -65,5 +67,68 @@ public class PropertiesTests(AmHost am) : IClassFixture<AmHost>
             read = (await list(new() { Token = new() { PageSize = 10 } })).Properties.OrderBy(x => x.Id).ToArray();
             Assert.Equal((2, kind + " level", 2), (read.Length, read[1].Name, read[1].ValueInt32));
         }
+    }
+
+    [Fact]
+    public async Task Values_OfEachEntityKind()
+    {
+        var channel = am.Host.Channel;
+        var department = (await new DepartmentManagement.DepartmentManagementClient(channel)
+            .CreateDepartmentsAsync(new() { Department = new() { Name = "Values" } })).Department.Id;
+        var person = (await new PeopleManagement.PeopleManagementClient(channel)
+            .CreatePeopleAsync(new() { Person = new() { Name = "Anna", Surname = "S", DepartmentId = department } })).Person.Id;
+        var identifier = (await new IdentifiersManagement.IdentifiersManagementClient(channel).CreateIdentifiersAsync(new()
+            { Identifier = new() { Name = "Card", Identifier = new() { Code = "ABCDEF", Type = 1, Size = 3 } } })).Identifier.Id;
+        var level = (await new LevelsManagement.LevelsManagementClient(channel)
+            .CreateLevelsAsync(new() { AccessLevel = new() { Name = "Level" } })).AccessLevel.Id;
+        var interval = new IntervalDescriptor { Name = "Day", StartedAt = new() { Hours = 8 }, EndedAt = new() { Hours = 18 }, DailyMask = 31 };
+        var timezone = (await new TimezonesManagement.TimezonesManagementClient(channel).CreateTimezoneAsync(new()
+            { Timezone = new() { Name = "Values", WeeklySchedule = new() { Intervals = { interval } } } })).Timezone;
+        var accessPoint = (await new AccessPointsManagement.AccessPointsManagementClient(channel).CreateAccessPointAsync(new()
+            { AccessPoint = new() { Name = "Gate", UnitUid = "g1", AccessLevelId = level, TimezoneId = timezone.Id } })).AccessPoint.Id;
+        var shift = (await new TimezoneShiftIntervalsManagement.TimezoneShiftIntervalsManagementClient(channel).CreateTimezoneShiftIntervalAsync(new()
+        {
+            Interval = new() { Name = "Shift", TimezoneId = timezone.Id, StartedAt = new() { Hours = 8 }, EndedAt = new() { Hours = 20 },
+                StartedDay = new Date { Year = 2024, Month = 1, Day = 1 }, Period = 2 },
+        })).Interval.Id;
+
+        var schemes = new PropertiesSchemeManagement.PropertiesSchemeManagementClient(channel);
+        var values = new PropertiesManagement.PropertiesManagementClient(channel);
+        var kinds = new (string Table, string Column, string Entry, Func<UpdatePropertySchemeRequest, AsyncUnaryCall<UpdatePropertySchemeResponse>> Scheme,
+            Func<ListPropertiesRequest, AsyncUnaryCall<ListPropertiesResponse>> List)[]
+        {
+            ("department", "department_id", department, r => schemes.UpdateDepartmentPropertySchemesAsync(r), r => values.ListDepartmentPropertiesAsync(r)),
+            ("person", "person_id", person, r => schemes.UpdatePersonPropertySchemesAsync(r), r => values.ListPersonPropertiesAsync(r)),
+            ("identifier", "identifier_id", identifier, r => schemes.UpdateIdentifierPropertySchemesAsync(r), r => values.ListIdentifierPropertiesAsync(r)),
+            ("level", "access_level_id", level, r => schemes.UpdateLevelPropertySchemesAsync(r), r => values.ListLevelPropertiesAsync(r)),
+            ("access_point", "access_point_id", accessPoint, r => schemes.UpdateAccessPointPropertySchemesAsync(r), r => values.ListAccessPointPropertiesAsync(r)),
+            ("timezone", "timezone_id", timezone.Id, r => schemes.UpdateTimezonePropertySchemesAsync(r), r => values.ListTimezonePropertiesAsync(r)),
+            ("timezone_interval", "timezone_interval_id", timezone.WeeklySchedule.Intervals[0].Id,
+                r => schemes.UpdateTimezoneIntervalPropertySchemesAsync(r), r => values.ListTimezoneIntervalPropertiesAsync(r)),
+            ("timezone_shiftwork_interval", "timezone_shiftwork_interval_id", shift,
+                r => schemes.UpdateTimezoneShiftworkIntervalPropertySchemesAsync(r), r => values.ListTimezoneShiftworkIntervalPropertiesAsync(r)),
+        };
+        foreach (var (table, column, entry, scheme, list) in kinds)
+        {
+            var written = await scheme(new() { Properties = { new PropertyDescriptor { Id = "color", Name = "Color", Type = "string", ValueString = "none" } } });
+            var schemeId = Assert.Single(written.Properties).PropertySchemeId;
+            // No rpc writes these values (department and person values come with their updates): the row is written as those do.
+            await Sql($"INSERT INTO {table}_properties ({column}, property_schema_id, value, who_is, readonly, internal) " +
+                "VALUES (@entry, @scheme, '\"blue\"', 'test', false, false)", ("entry", Guid.Parse(entry)), ("scheme", Guid.Parse(schemeId)));
+
+            var read = await list(new() { EntryId = entry, Token = new() { PageSize = 10 } });
+            var value = Assert.Single(read.Properties);
+            Assert.Equal(("color", schemeId, "blue"), (value.Id, value.PropertySchemeId, value.ValueString));
+            Assert.Equal(("color", "blue"), (Assert.Single(read.OldProperties).Id, read.OldProperties[0].ValueString));
+        }
+    }
+
+    private async Task Sql(string sql, params (string Name, object Value)[] parameters)
+    {
+        await using var db = new NpgsqlConnection($"Host=localhost;Username=postgres;Password=postgres;Database={am.Database}");
+        await db.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, db);
+        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value);
+        await command.ExecuteNonQueryAsync();
     }
 }

@@ -23,7 +23,8 @@ public class PropertyProfile : Profile
             .ForMember(x => x.PropertySchemeId, opt => opt.MapFrom(x => x.Id))
             .ForMember(x => x.Name, opt => opt.MapFrom(x => x.FriendlyName))
             .AfterMap<ValueProcessor>()
-            .AfterMap<ConstraintsProcessor>();
+            .AfterMap<ConstraintsProcessor>()
+            .ForAllMembers(opt => opt.Condition((src, dst, srcMember) => srcMember != null));
 
         // The precondition skips null source members, so unset default values and constraints
         // leave existing destination fields intact on update mapping.
@@ -39,10 +40,8 @@ public class PropertyProfile : Profile
         CreateMap<Ixraren.Am.PropertyCategoryDescriptor, PropertyCategoryOutput>().ReverseMap();
 
         // The schemes of each entity kind (PropertySchemaOutput) and the values of entries map
-        // through PropertySchemeOutput, which holds the value and constraint conversions; members
-        // left unset keep the schema's defaults.
-        CreateMap<PropertySchemeOutput, PropertySchemaOutput>()
-            .ForAllMembers(opt => opt.PreCondition((src, dst, srcMember) => srcMember != null));
+        // through PropertySchemeOutput, which holds the value and constraint conversions.
+        CreateMap<PropertySchemeOutput, PropertySchemaOutput>();
         CreateMap<PropertySchemaOutput, PropertySchemeOutput>();
         CreateMap<EntryPropertyOutput, PropertySchemeOutput>()
             .ForMember(x => x.Id, opt => opt.MapFrom(x => x.PropertySchemaId))
