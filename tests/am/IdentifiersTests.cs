@@ -30,6 +30,7 @@ public class IdentifiersTests(AmHost am) : IClassFixture<AmHost>
         var got = (await client.GetIdentifierAsync(new() { Id = first.Id })).Identifier;
         Assert.Equal(("First renamed", "A1B2C3", 1, 3), (got.Name, got.Identifier.Code, got.Identifier.Type, got.Identifier.Size));
         Assert.Equal(level.Id, Assert.Single(got.AccessLevels).Id);
+        Assert.True(got.CreatedAt.Seconds > 0, "creation time kept by the update");
 
         var list = await client.ListIdentifiersAsync(new() { Includes = new() { IncludeLevels = true }, Token = new() { PageSize = 10 } });
         Assert.Equal(new[] { "First renamed", "Second" }, list.Identifiers.Select(x => x.Name).Order());

@@ -65,6 +65,10 @@ internal abstract class WriteableRepository<T, TIn>: IWriteableRepository<T> whe
                     // reference does not overwrite the stored relation.
                     if (prop.Metadata.IsForeignKey() && prop.CurrentValue != null) 
                         prop.IsModified = ! prop.CurrentValue.Equals(prop.Metadata.GetDefaultValue());
+                    // A column the database fills (created_at, updated_at) keeps its stored value
+                    // when the model leaves it unset.
+                    if (prop.Metadata.GetDefaultValueSql() != null && Equals(prop.CurrentValue, prop.Metadata.Sentinel))
+                        prop.IsModified = false;
                 }
             }
         });
