@@ -54,7 +54,12 @@ public partial class ModelProfile : Profile
             .ForMember(x => x.EndedAt, opt => opt.PreCondition(x => x.EndedAt != default))
             .ConstructUsing(x => (new TimezoneIntervalOutput()));
 
-        CreateMap<TimezoneShiftworkIntervalOutput, ShiftIntervalDescriptor>().ReverseMap();
+        // The start day of a shift is the date part of the stored start and end.
+        CreateMap<TimezoneShiftworkIntervalOutput, ShiftIntervalDescriptor>()
+            .ForMember(x => x.StartedDay, opt => opt.MapFrom(x => Google.Type.Date.FromDateTimeOffset(x.StartedAt)))
+            .ReverseMap()
+            .ForMember(x => x.StartedAt, opt => opt.MapFrom((s, d, m, c) => OnDay(s.StartedDay, s.StartedAt, c)))
+            .ForMember(x => x.EndedAt, opt => opt.MapFrom((s, d, m, c) => OnDay(s.StartedDay, s.EndedAt, c)));
 
         #endregion
 
@@ -464,8 +469,10 @@ public partial class ModelProfile : Profile
             .ForMember(x => x.BeginTime, c => c.PreCondition(p => p.BeginTime != null))
             .ForMember(x => x.ExpiredTime, c => c.PreCondition(p => p.ExpiredTime != null));
 
-        // ReverseMap registers IdentifierCard to Identifier as well.
-        CreateMap<Identifier, IdentifierCard>().ReverseMap();
+        // ReverseMap registers IdentifierCard to Identifier as well; an unset card type (an id-only
+        // row, as deletes return) reads as 0.
+        CreateMap<Identifier, IdentifierCard>().ReverseMap()
+            .ForMember(x => x.Type, opt => opt.MapFrom((s, d) => int.TryParse(s.Type, out var type) ? type : 0));
 
         // No links options
         CreateMap<IdentifierDescriptorNoLinks, IdentifierOutput>()
@@ -478,4 +485,7 @@ public partial class ModelProfile : Profile
             .ForMember(x => x.ExpiredTime, c => c.PreCondition(p => p.ExpiredTime != null));
         #endregion
     }
+
+    private static DateTimeOffset OnDay(Google.Type.Date? day, Google.Type.TimeOfDay time, ResolutionContext context) =>
+        day == null ? context.Mapper.Map<DateTimeOffset>(time) : day.ToDateTimeOffset() + context.Mapper.Map<TimeSpan>(time);
 }

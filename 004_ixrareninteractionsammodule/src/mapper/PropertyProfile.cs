@@ -24,7 +24,8 @@ public class PropertyProfile : Profile
             .ForMember(x => x.PropertySchemeId, opt => opt.MapFrom(x => x.Id))
             .ForMember(x => x.Name, opt => opt.MapFrom(x => x.FriendlyName))
             .AfterMap<ValueProcessor>()
-            .AfterMap<ConstraintsProcessor>();
+            .AfterMap<ConstraintsProcessor>()
+            .ForAllMembers(opt => opt.Condition((src, dst, srcMember) => srcMember != null));
 
         // The precondition skips null source members, so unset default values and constraints
         // leave existing destination fields intact on update mapping.
@@ -38,5 +39,19 @@ public class PropertyProfile : Profile
             .ForAllMembers(opt => opt.PreCondition((src, dst, srcMember) => srcMember != null));
 
         CreateMap<Ixraren.Am.PropertyCategoryDescriptor, PropertyCategoryOutput>().ReverseMap();
+
+        // The schemes of each entity kind (PropertySchemaOutput) and the values of entries map
+        // through PropertySchemeOutput, which holds the value and constraint conversions.
+        CreateMap<PropertySchemeOutput, PropertySchemaOutput>();
+        CreateMap<PropertySchemaOutput, PropertySchemeOutput>();
+        CreateMap<EntryPropertyOutput, PropertySchemeOutput>()
+            .ForMember(x => x.Id, opt => opt.MapFrom(x => x.PropertySchemaId))
+            .ForMember(x => x.DefaultValue, opt => opt.MapFrom(x => x.Value));
+        CreateMap<Ixraren.Am.PropertyDescriptor, PropertySchemaOutput>()
+            .ConvertUsing((s, d, c) => c.Mapper.Map<PropertySchemaOutput>(c.Mapper.Map<PropertySchemeOutput>(s)));
+        CreateMap<PropertySchemaOutput, Ixraren.Am.PropertyDescriptor>()
+            .ConvertUsing((s, d, c) => c.Mapper.Map<Ixraren.Am.PropertyDescriptor>(c.Mapper.Map<PropertySchemeOutput>(s)));
+        CreateMap<EntryPropertyOutput, Ixraren.Am.PropertyDescriptor>()
+            .ConvertUsing((s, d, c) => c.Mapper.Map<Ixraren.Am.PropertyDescriptor>(c.Mapper.Map<PropertySchemeOutput>(s)));
   }
 }
