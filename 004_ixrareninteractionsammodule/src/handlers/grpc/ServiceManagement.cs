@@ -101,6 +101,10 @@ public class ServiceManagement : Service.ServiceBase
             }
             await channel.Writer.WriteAsync(req.Content.ToByteArray());
         }
+        // Completing the channel ends the interactor's read, and awaiting it returns only once the
+        // file is whole (its errors surface here).
+        channel.Writer.Complete();
+        if (uploadTask != null) await uploadTask;
         return new Empty();
     }
 }

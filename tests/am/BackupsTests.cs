@@ -1,0 +1,68 @@
+using Google.Protobuf;
+using Google.Protobuf.WellKnownTypes;
+using Grpc.Core;
+using Ixraren.Am;
+using Ixraren.Am.Internal;
+using Xunit;
+
+namespace Tests.Am;
+
+/// <summary>Backups through am_migro: create, list, download, upload, apply, remove.</summary>
+public class BackupsTests(AmHost am) : IClassFixture<AmHost>
+{
+    [Fact]
+    public async Task Backup_CreateDownloadUploadApplyRemove()
+    {
+        var service = new Service.ServiceClient(am.Host.Channel);
+        var departments = new DepartmentManagement.DepartmentManagementClient(am.Host.Channel);
+        var before = await AmSeed.Department(am.Host.Channel, "Before");
+
+        // CreateBackup returns before am_migro is done: wait for a whole dump.
+        await service.CreateBackupAsync(new Empty());
+        string created = "";
+        byte[] dump = [];
+        for (var i = 0; i < 60 && !System.Text.Encoding.UTF8.GetString(dump).Contains("dump complete"); i++)
+        {
+            await Task.Delay(500);
+            created = (await service.ListBackupsAsync(new())).BackupInfos.SingleOrDefault()?.Name ?? "";
+            if (created != "") dump = await Download(service, created);
+        }
+        Assert.Contains("dump complete", System.Text.Encoding.UTF8.GetString(dump));
+
+        var after = await AmSeed.Department(am.Host.Channel, "After");
+
+        // Uploaded in chunks (the last one small, so it stays buffered until the upload ends), the file is stored whole.
+        using (var upload = service.UploadBackup())
+        {
+            foreach (var chunk in new[] { dump[..^20], dump[^20..] })
+                await upload.RequestStream.WriteAsync(new() { Content = ByteString.CopyFrom(chunk) });
+            await upload.RequestStream.CompleteAsync();
+            await upload;
+        }
+        var names = (await service.ListBackupsAsync(new())).BackupInfos.Select(b => b.Name).ToList();
+        Assert.Equal(2, names.Count);
+        var uploaded = names.Single(n => n != created);
+        Assert.Equal(dump, await Download(service, uploaded));
+
+        await service.ApplyBackupAsync(new() { Name = uploaded });
+        Assert.Equal("Before", (await departments.GetDepartmentsAsync(new() { Id = before })).Department.Name);
+        var gone = await Assert.ThrowsAsync<RpcException>(async () => await departments.GetDepartmentsAsync(new() { Id = after }));
+        Assert.Equal(StatusCode.NotFound, gone.StatusCode);
+
+        // Harmless mistake: a name outside the backup folder is refused.
+        await Assert.ThrowsAsync<RpcException>(() => Download(service, "../" + created));
+
+        await service.RemoveBackupAsync(new() { Name = created });
+        await service.RemoveBackupAsync(new() { Name = uploaded });
+        Assert.Empty((await service.ListBackupsAsync(new())).BackupInfos);
+    }
+
+    private static async Task<byte[]> Download(Service.ServiceClient service, string name)
+    {
+        using var call = service.DownloadBackup(new() { Name = name });
+        var bytes = new List<byte>();
+        await foreach (var part in call.ResponseStream.ReadAllAsync())
+            bytes.AddRange(part.Content);
+        return [.. bytes];
+    }
+}
