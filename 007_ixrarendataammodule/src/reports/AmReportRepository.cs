@@ -297,9 +297,9 @@ internal class AmReportRepository(
                         if (regEvent.RegionPassInId == regionId)
                         {
                             regFirstEntryTime ??= regEvent.PassageTime;
-                            // The expression is true only when the previous event was also an
-                            // entry. Null and false both leave the time unchanged.
-                            if (!isEntr?.Equals(false) == true) regLastExitTime = regEvent.PassageTime;
+                            // An entry starts a stay unless the person is already inside, so the
+                            // stay counts from its first entry.
+                            if (isEntr != true) regLastExitTime = regEvent.PassageTime;
                             isEntr = true;
                             continue;
                         }
@@ -341,7 +341,7 @@ internal class AmReportRepository(
                     var lastEvent = regEvents.LastOrDefault();
                     if (lastEvent != null && lastEvent.RegionPassOutId == regionId)
                     {
-                        exit = regLastExitTime;
+                        exit = lastEvent.PassageTime;
                     }
 
                     var dayInfo = new DayInfo
