@@ -11,10 +11,11 @@ public sealed class AmHost : IAsyncLifetime
     public string Database { get; } = $"am_{Guid.NewGuid():N}";
     public ProgramHost Host { get; private set; } = null!;
 
-    public Task<ProgramHost> Start(Dictionary<string, string?> env, IEnumerable<string>? stdin = null)
+    /// <summary>Starts AM with the given environment and stdin lines; DisposeAsync stops it and drops the database.</summary>
+    public async Task<ProgramHost> Start(Dictionary<string, string?> env, IEnumerable<string>? stdin = null)
     {
         env["IXRAREN.APP.AM_NGP_DATABASE_CONNECTION"] = $"user=postgres password=postgres host=localhost port=5432 dbname={Database}";
-        return ProgramHost.StartAsync(ProgramHost.ProgramPath("006_part", "Am.dll"), env, stdin);
+        return Host = await ProgramHost.StartAsync(ProgramHost.ProgramPath("006_part", "Am.dll"), env, stdin);
     }
 
     public async Task InitializeAsync() => Host = await Start(new() { ["IXRAREN_ENV"] = "development" });
