@@ -44,14 +44,14 @@ public class WorkersTests(AmHost am) : IClassFixture<AmHost>
     [Fact]
     public async Task Cleaning_RemovesChangesAndPassagesOlderThanArchiveDepth()
     {
-        // One more "Jobs" entry per cleaning job, given through the environment: every second, with a 4 s archive depth.
+        // One more "Jobs" entry per cleaning job, given through the environment: every second, with a 10 s archive depth.
         var cleaning = new AmHost();
         var env = new Dictionary<string, string?> { ["IXRAREN_ENV"] = "development" };
         foreach (var (job, i) in new[] { ("DynamicChangesCleaning", 2), ("PassagesCleaning", 3) })
         {
             env[$"Jobs__{i}__name"] = job;
             env[$"Jobs__{i}__cron"] = "* * * * * ?";
-            env[$"Jobs__{i}__archive_depth"] = "00:00:04";
+            env[$"Jobs__{i}__archive_depth"] = "00:00:10";
         }
         await cleaning.Start(env);
         try { await RunCleaning(cleaning.Host.Channel); } finally { await cleaning.DisposeAsync(); }
@@ -77,7 +77,7 @@ public class WorkersTests(AmHost am) : IClassFixture<AmHost>
         }
         var feed = new DataUpdates.DataUpdatesClient(channel);
         var range = new ListUpdatesRequest.Types.DateRange { StartedAt = time.ToTimestamp(), EndedAt = DateTime.UtcNow.AddHours(1).ToTimestamp() };
-        Task<int> Changes() => feed.ListUpdatesAsync(new() { DateRange = range }).ResponseAsync.ContinueWith(t => t.Result.Updates.Count);
+        async Task<int> Changes() => (await feed.ListUpdatesAsync(new() { DateRange = range })).Updates.Count;
 
         // Younger than the archive depth: kept.
         Assert.Equal(2, await Passages());
