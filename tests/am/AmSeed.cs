@@ -15,6 +15,7 @@ public static class AmSeed
         (await new PeopleManagement.PeopleManagementClient(channel)
             .CreatePeopleAsync(new() { Person = new() { Name = name, Surname = name + "son", DepartmentId = departmentId } })).Person.Id;
 
+    // The timestamps are given: a region without them fails in the mapper (null Timestamp to DateTime).
     public static async Task<string> Region(GrpcChannel channel, string name) =>
         (await new RegionManagement.RegionManagementClient(channel).CreateRegionsAsync(new()
         {

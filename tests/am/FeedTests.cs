@@ -1,6 +1,5 @@
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
-using Ixraren.Am;
 using Ixraren.Am.Dynamic;
 using Xunit;
 
@@ -18,11 +17,9 @@ public class FeedTests(AmHost am) : IClassFixture<AmHost>
         Assert.Empty(first.Updates);
         var from = DateTime.UtcNow.AddSeconds(-1);
 
-        var departments = new DepartmentManagement.DepartmentManagementClient(am.Host.Channel);
-        await departments.CreateDepartmentsAsync(new() { Department = new() { Name = "D1" } });
-        await departments.CreateDepartmentsAsync(new() { Department = new() { Name = "D2" } });
-        var regions = new RegionManagement.RegionManagementClient(am.Host.Channel);
-        await regions.CreateRegionsAsync(new() { Region = new() { Name = "R1", CreatedAt = DateTime.UtcNow.ToTimestamp(), UpdatedAt = DateTime.UtcNow.ToTimestamp() } });
+        await AmSeed.Department(am.Host.Channel, "D1");
+        await AmSeed.Department(am.Host.Channel, "D2");
+        await AmSeed.Region(am.Host.Channel, "R1");
 
         var after = await feed.ListUpdatesAsync(new() { Uuid = subscription, Token = new() { PageSize = 10 } });
         Assert.Equal(new[] { "D1", "D2" }, after.Updates.Where(u => u.Department != null).Select(u => u.Department.NewOne.Name));
