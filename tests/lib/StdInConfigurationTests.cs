@@ -3,9 +3,6 @@ using System.Text;
 using ixraren.boilerplate.common.module.extensions;
 using ixraren.boilerplate.common.module.hidden;
 using ixraren.boilerplate.common.module.models;
-using Org.BouncyCastle.Crypto.Engines;
-using Org.BouncyCastle.Crypto.Modes;
-using Org.BouncyCastle.Crypto.Parameters;
 using Xunit;
 
 namespace Tests.Lib;
@@ -35,15 +32,7 @@ public class StdInConfigurationTests
         Assert.Equal([typeof(Eof), typeof(PgCreds), typeof(EncryptionScheme)], got.Select(x => x.GetType()));
         Assert.Equal(new PgCreds("db1", "localhost", "pw", "5432", "u"), cfg.GetPgCreds());
 
-        // encrypt in the layout Decrypt reads: [16-byte tag][16-byte IV][ciphertext]
-        var iv = Enumerable.Range(100, 16).Select(x => (byte)x).ToArray();
-        var gcm = new GcmBlockCipher(new AesEngine());
-        gcm.Init(true, new AeadParameters(new KeyParameter(key), 128, iv));
-        var plain = Encoding.UTF8.GetBytes("{\"lgn\":\"user\"}");
-        var sealedBytes = new byte[gcm.GetOutputSize(plain.Length)];
-        gcm.DoFinal(sealedBytes, gcm.ProcessBytes(plain, 0, plain.Length, sealedBytes, 0));
-        var payload = sealedBytes[^16..].Concat(iv).Concat(sealedBytes[..^16]).ToArray();
-
+        var payload = AuthToken.Encrypt(key, Encoding.UTF8.GetBytes("{\"lgn\":\"user\"}"));
         Assert.Equal("{\"lgn\":\"user\"}", cfg.Decrypt(payload));
     }
 }

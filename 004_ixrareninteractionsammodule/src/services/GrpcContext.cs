@@ -24,30 +24,9 @@ internal class GrpcSession: IGrpcSession
         {
             var httpContext = grpcContextProvider.ServerCallContext?.Value?.GetHttpContext();
             SessionId = Guid.NewGuid();
-            UserClaims = new GrpcUserClaims(httpContext);
+            // The claims reader of EM (003's GrpcUserClaims.cs, built into AM as well).
+            UserClaims = new em.module.services.GrpcUserClaims(httpContext);
         }
         public Guid SessionId { get; }
         public IGrpcUserClaims UserClaims { get; }
-}
-
-internal class GrpcUserClaims: IGrpcUserClaims
-{
-        public GrpcUserClaims(HttpContext? httpContext)
-        {
-            _httpContext = httpContext;
-        }
-
-        public string Login =>
-            _httpContext?
-                .User
-                .FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name")?
-                .Value ?? "";
-        public IReadOnlyCollection<string> Roles => _httpContext?
-            .User
-            .Claims
-            .Where(x=> x.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role")
-            .Select(x=>x.Value)
-            .ToList() ?? new List<string>();
-
-        private HttpContext? _httpContext;
 }
