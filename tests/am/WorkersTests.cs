@@ -44,14 +44,14 @@ public class WorkersTests(AmHost am) : IClassFixture<AmHost>
     [Fact]
     public async Task Cleaning_RemovesChangesAndPassagesOlderThanArchiveDepth()
     {
-        // One more "Jobs" entry per cleaning job, given through the environment: every second, with a 10 s archive depth.
+        // One more "Jobs" entry per cleaning job, given through the environment: every second, with a 20 s archive depth.
         var cleaning = new AmHost();
         var env = new Dictionary<string, string?> { ["IXRAREN_ENV"] = "development" };
         foreach (var (job, i) in new[] { ("DynamicChangesCleaning", 2), ("PassagesCleaning", 3) })
         {
             env[$"Jobs__{i}__name"] = job;
             env[$"Jobs__{i}__cron"] = "* * * * * ?";
-            env[$"Jobs__{i}__archive_depth"] = "00:00:10";
+            env[$"Jobs__{i}__archive_depth"] = "00:00:20";
         }
         await cleaning.Start(env);
         try { await RunCleaning(cleaning.Host.Channel); } finally { await cleaning.DisposeAsync(); }
