@@ -79,16 +79,10 @@ public static class DataServices
                 sp => ActivatorUtilities.CreateInstance(sp, decorator, factory(sp)));
         }
 
-        services.AddKeyedScoped<IRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>>("DepartmentPropertyRepository", (sp, _) =>
-            new SaveChangesRepositoryDecorator<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
-                new LinkRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
-                    sp.GetRequiredService<DepartmentPropertyLinkRepository>(), sp.GetRequiredService<DepartmentPropertyRepository>()),
-                sp.GetRequiredService<IUnitOfWork>()));
-        services.AddKeyedScoped<IRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>>("PersonPropertyRepository", (sp, _) =>
-            new SaveChangesRepositoryDecorator<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
-                new LinkRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
-                    sp.GetRequiredService<PersonPropertyLinkRepository>(), sp.GetRequiredService<PersonPropertyRepository>()),
-                sp.GetRequiredService<IUnitOfWork>()));
+        // Property values by key: upserted through the link repository, read through the readable
+        // one, and saved like the repositories above.
+        services.AddKeyedScoped("DepartmentPropertyRepository", (sp, _) => PropertyValues<DepartmentPropertyLinkRepository, DepartmentPropertyRepository>(sp));
+        services.AddKeyedScoped("PersonPropertyRepository", (sp, _) => PropertyValues<PersonPropertyLinkRepository, PersonPropertyRepository>(sp));
 
         services.AddScoped<IUnitOfWork, UnitOfWork>();
         services.AddScoped<IRepositoriesCollection, RepositoriesCollection>();
@@ -101,6 +95,14 @@ public static class DataServices
 
         return services;
     }
+
+    private static IRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput> PropertyValues<TLink, TReadable>(IServiceProvider sp)
+        where TLink : ILinkRepository<models.EntryPropertyOutput>
+        where TReadable : IReadableRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>
+        => new SaveChangesRepositoryDecorator<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
+            new LinkRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
+                sp.GetRequiredService<TLink>(), sp.GetRequiredService<TReadable>()),
+            sp.GetRequiredService<IUnitOfWork>());
 
     /// <summary>
     /// Same pattern as the domain methods below: one scoped instance behind its own interface and

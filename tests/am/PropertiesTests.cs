@@ -1,7 +1,6 @@
 using Google.Type;
 using Grpc.Core;
 using Ixraren.Am;
-using Npgsql;
 using Xunit;
 namespace Tests.Am;
 
@@ -113,7 +112,7 @@ public class PropertiesTests(AmHost am) : IClassFixture<AmHost>
             var written = await scheme(new() { Properties = { new PropertyDescriptor { Id = "color", Name = "Color", Type = "string", ValueString = "none" } } });
             var schemeId = Assert.Single(written.Properties).PropertySchemeId;
             // No rpc writes these values (department and person values come with their updates): the row is written as those do.
-            await Sql($"INSERT INTO {table}_properties ({column}, property_schema_id, value, who_is, readonly, internal) " +
+            await am.Sql($"INSERT INTO {table}_properties ({column}, property_schema_id, value, who_is, readonly, internal) " +
                 "VALUES (@entry, @scheme, '\"blue\"', 'test', false, false)", ("entry", Guid.Parse(entry)), ("scheme", Guid.Parse(schemeId)));
 
             var read = await list(new() { EntryId = entry, Token = new() { PageSize = 10 } });
@@ -121,14 +120,5 @@ public class PropertiesTests(AmHost am) : IClassFixture<AmHost>
             Assert.Equal(("color", schemeId, "blue"), (value.Id, value.PropertySchemeId, value.ValueString));
             Assert.Equal(("color", "blue"), (Assert.Single(read.OldProperties).Id, read.OldProperties[0].ValueString));
         }
-    }
-
-    private async Task Sql(string sql, params (string Name, object Value)[] parameters)
-    {
-        await using var db = new NpgsqlConnection($"Host=localhost;Username=postgres;Password=postgres;Database={am.Database}");
-        await db.OpenAsync();
-        await using var command = new NpgsqlCommand(sql, db);
-        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value);
-        await command.ExecuteNonQueryAsync();
     }
 }

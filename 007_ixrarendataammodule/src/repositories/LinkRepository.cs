@@ -24,13 +24,13 @@ internal class LinkRepository<T, TFilter>(
     public IAsyncEnumerable<ListResult<T[]>> StreamData(ListFilter<TFilter> filter, CancellationToken token) => Readable.StreamData(filter, token);
 
     /// <summary>
-    /// The filter's Token is read at run time to build the ListFilter, as in Repository.
+    /// The page comes from the filter's own Token (ListFilter.Of), as in Repository.
     /// </summary>
     public ValueTask<ListResult<T[]>> List(TFilter filter, CancellationToken token)
-        => List(new ListFilter<TFilter>((PageToken)((dynamic)filter!).Token, filter), token);
+        => List(ListFilter.Of(filter), token);
 
     public IAsyncEnumerable<ListResult<T[]>> StreamData(TFilter filter, CancellationToken token)
-        => StreamData(new ListFilter<TFilter>((PageToken)((dynamic)filter!).Token, filter), token);
+        => StreamData(ListFilter.Of(filter), token);
 
     public async ValueTask<Result<T[]>> Create(CancellationToken token, params T[] models)
     {

@@ -40,17 +40,16 @@ internal abstract class Repository<T, TFilter, TIn>: IRepository<T, TFilter>
     }
 
     /// <summary>
-    /// Every filter options type carries its page in Token, which is read at run time to build the
-    /// ListFilter.
+    /// The page comes from the filter's own Token (ListFilter.Of).
     /// </summary>
     public ValueTask<ListResult<T[]>> List(TFilter filter, CancellationToken token)
     {
-        return readableRepository.List(new ListFilter<TFilter>((PageToken)((dynamic)filter!).Token, filter), token);
+        return readableRepository.List(ListFilter.Of(filter), token);
     }
 
     public IAsyncEnumerable<ListResult<T[]>> StreamData(TFilter filter, CancellationToken token)
     {
-        return readableRepository.StreamData(new ListFilter<TFilter>((PageToken)((dynamic)filter!).Token, filter), token);
+        return readableRepository.StreamData(ListFilter.Of(filter), token);
     }
 
     /// <summary>
