@@ -1,4 +1,3 @@
-using Google.Protobuf.WellKnownTypes;
 using Grpc.Net.Client;
 using Ixraren.Am;
 
@@ -15,10 +14,6 @@ public static class AmSeed
         (await new PeopleManagement.PeopleManagementClient(channel)
             .CreatePeopleAsync(new() { Person = new() { Name = name, Surname = name + "son", DepartmentId = departmentId } })).Person.Id;
 
-    // The timestamps are given: a region without them fails in the mapper (null Timestamp to DateTime).
     public static async Task<string> Region(GrpcChannel channel, string name) =>
-        (await new RegionManagement.RegionManagementClient(channel).CreateRegionsAsync(new()
-        {
-            Region = new() { Name = name, CreatedAt = DateTime.UtcNow.ToTimestamp(), UpdatedAt = DateTime.UtcNow.ToTimestamp() }
-        })).Region.Id;
+        (await new RegionManagement.RegionManagementClient(channel).CreateRegionsAsync(new() { Region = new() { Name = name } })).Region.Id;
 }

@@ -22,8 +22,7 @@ internal class IdentifierPropertySchemaLinkRepository :
     }
 
     /// <summary>
-    /// The base link logic works on these two sets. They are read through _context, which is never
-    /// assigned in the code shown, so they depend on it being set.
+    /// The base link logic works on these two sets.
     /// </summary>
     public override DbSet<IdentifierPropertySchema> SchemaProperties => _context.IdentifierPropertySchemas;
     public override DbSet<IdentifierProperty> Properties => _context.IdentifierProperties;
