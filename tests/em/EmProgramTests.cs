@@ -19,12 +19,20 @@ public class EmProgramTests(EmHost em) : IClassFixture<EmHost>
         var got = await client.GetConfigurationAsync(new() { Name = "cfg-a" });
         Assert.Equal("{\"a\":1}", Assert.Single(got.Configurations).Data);
 
+        for (int i = 0; i < 25; i++)
+            await client.SaveConfigurationAsync(new() { Configuration = new() { Name = $"cfg-{i}", Type = "t", Data = "{}" } });
         var names = new List<string>();
         using (var stream = client.StreamConfigurations(new ConfigurationRequest()))
             await foreach (var r in stream.ResponseStream.ReadAllAsync())
-                names = r.Configurations.Select(c => c.Name).ToList();
-        Assert.Contains("cfg-a", names);
-        Assert.Contains("cfg-b", names);
+                names.AddRange(r.Configurations.Select(c => c.Name)); // each message its own page of 20
+        Assert.Equal(27, names.Count);
+        Assert.Equal(27, names.Distinct().Count());
+
+        // an id that is not a Guid matches no row
+        var bad = await Assert.ThrowsAsync<RpcException>(async () => await client.GetConfigurationAsync(new() { Id = "not-a-guid" }));
+        Assert.Equal(StatusCode.NotFound, bad.StatusCode);
+        await client.DeleteConfigurationAsync(new() { Id = "not-a-guid" });
+        Assert.Single((await client.GetConfigurationAsync(new() { Name = "cfg-b" })).Configurations);
 
         await client.DeleteConfigurationAsync(new() { Id = a.Id });
         var e = await Assert.ThrowsAsync<RpcException>(async () => await client.GetConfigurationAsync(new() { Id = a.Id }));
@@ -49,9 +57,16 @@ public class EmProgramTests(EmHost em) : IClassFixture<EmHost>
             Assert.Equal("tpl-stream", (await save).Template.Name);
         }
 
+        await client.PutTemplateAsync(new() { Template = new() { Name = "tpl-put2", Data = "{}" } });
         var list = await client.ListTemplatesAsync(new());
-        Assert.Contains("tpl-put", list.Templates.Select(t => t.Name));
-        Assert.Contains("tpl-stream", list.Templates.Select(t => t.Name));
+        Assert.Equal(["tpl-put", "tpl-stream", "tpl-put2"], list.Templates.Select(t => t.Name));
+
+        // following the answered tokens, a page of one at a time, lists every template once
+        var paged = new List<string>();
+        var token = new PageToken { PageSize = 1 };
+        for (ListTemplatesResponse page; (page = await client.ListTemplatesAsync(new() { Token = token })).Templates.Count > 0; token = page.Token)
+            paged.AddRange(page.Templates.Select(t => t.Name));
+        Assert.Equal(list.Templates.Select(t => t.Name), paged);
 
         var received = new MemoryStream();
         TemplateMeta? meta = null;
@@ -60,6 +75,16 @@ public class EmProgramTests(EmHost em) : IClassFixture<EmHost>
                 if (r.Meta != null) meta = r.Meta; else r.Data.Chunk.WriteTo(received);
         Assert.Equal(bytes.Length, meta!.TotalSize);
         Assert.Equal(data, System.Text.Encoding.UTF8.GetString(received.ToArray()));
+
+        // an id that is not a Guid matches no template
+        await client.DeleteTemplateAsync(new() { Id = "not-a-guid" });
+        Assert.Equal(3, (await client.ListTemplatesAsync(new())).Templates.Count);
+        var bad = await Assert.ThrowsAsync<RpcException>(async () =>
+        {
+            using var get = client.GetTemplate(new() { Id = "not-a-guid" });
+            await get.ResponseStream.MoveNext();
+        });
+        Assert.Equal(StatusCode.NotFound, bad.StatusCode);
 
         await client.DeleteTemplateAsync(new() { Name = "tpl-stream" });
         var e = await Assert.ThrowsAsync<RpcException>(async () =>

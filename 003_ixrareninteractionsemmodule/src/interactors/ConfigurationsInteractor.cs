@@ -162,16 +162,13 @@ public class ConfigurationsInteractor
 
         var dataStream = _repository.StreamData(filterOptions, token);
 
-        var resultData = Array.Empty<Ixraren.Em.ConfigurationDescriptor>().AsEnumerable();
-
         await foreach (var listResult in dataStream)
         {
             var success = listResult.Success;
 
-            resultData = resultData.Concat(_mapper.Map<Ixraren.Em.ConfigurationDescriptor[]>(listResult.Value));
+            // Each yield carries only the rows of its own page.
+            var resultData = _mapper.Map<Ixraren.Em.ConfigurationDescriptor[]>(listResult.Value);
 
-            // Each yield carries every row gathered so far, not just the new page. With pages of
-            // 100, the second message holds 200 rows and the third holds 300.
             yield return success switch
             {
                 ResultCode.Success => !resultData.Any()

@@ -96,7 +96,9 @@ public class StdInConfiguration: IIxrarenConfiguration, IDisposable
     {
         using var stringReader = new StreamReader(stdIn);
 
-        int i = 0;
+        var waited = new System.Diagnostics.Stopwatch();
+
+        var eof = false;
 
         Task<string?>? readLineTask = null;
 
@@ -105,14 +107,19 @@ public class StdInConfiguration: IIxrarenConfiguration, IDisposable
             // The pending read is kept across loop passes, so a slow line is not read twice.
             readLineTask ??= Task.Run(async () => await stringReader.ReadLineAsync(token));
 
-            // The counter is never reset: after four one-second waits in total, Eof is yielded
-            // once and later reads wait with no timeout.
-            while (i < 4 && !readLineTask.IsCompleted)
+            // Only time spent waiting for a line counts: once four seconds of it have passed in
+            // total, Eof is yielded once and later reads wait with no timeout.
+            if (!eof && !readLineTask.IsCompleted)
             {
-                await Task.Delay(TimeSpan.FromSeconds(1), token);
+                var budget = Task.Delay(Math.Max(0, 4000 - (int)waited.ElapsedMilliseconds), token);
 
-                if (++i == 4)
+                waited.Start();
+                eof = await Task.WhenAny(readLineTask, budget) == budget;
+                waited.Stop();
+
+                if (eof)
                 {
+                    await budget; // throws when cancelled
                     yield return new Eof();
                 }
             }

@@ -33,7 +33,7 @@ internal class ConfigRepository : BaseRepository<ConfigurationOutput, Configurat
         data = data.Where(x => x.Login == Login);
 
         //optional queries
-        if (!string.IsNullOrEmpty(filter.Filter.Id) && Guid.TryParse(filter.Filter.Id, out var id)) data = data.Where(x => x.Id == id);
+        if (!string.IsNullOrEmpty(filter.Filter.Id)) data = Guid.TryParse(filter.Filter.Id, out var id) ? data.Where(x => x.Id == id) : data.Where(x => false);
         if(!string.IsNullOrEmpty(filter.Filter.Name)) data = data.Where(x => x.Name == filter.Filter.Name);
         if(filter.Filter.SerialId != 0) data = data.Where(x => x.SerialId == filter.Filter.SerialId);
         if(!string.IsNullOrEmpty(filter.Filter.Type)) data = data.Where(x => x.Type == filter.Filter.Type);

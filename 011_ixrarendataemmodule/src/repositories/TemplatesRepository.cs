@@ -21,11 +21,11 @@ internal class TemplatesRepository : BaseRepository<TemplateOutput, TemplateFilt
     public async ValueTask<Result<TemplateOutput>> GetSingle(TemplateFilter filter, CancellationToken token)
     {
         // Every filter adds an AND condition to the per-login scope. An Id that does not parse as
-        // a Guid is ignored rather than rejected.
+        // a Guid matches no row.
         IQueryable<Template> query = Context.Templates.AsNoTracking().Where(x => x.Login == Login);
-        if (!string.IsNullOrEmpty(filter.Id) && Guid.TryParse(filter.Id, out Guid id))
+        if (!string.IsNullOrEmpty(filter.Id))
         {
-            query = query.Where(x => x.Id == id);
+            query = Guid.TryParse(filter.Id, out Guid id) ? query.Where(x => x.Id == id) : query.Where(x => false);
         }
 
         if (!string.IsNullOrEmpty(filter.Name))
@@ -82,7 +82,7 @@ internal class TemplatesRepository : BaseRepository<TemplateOutput, TemplateFilt
 
             yield return new ListResult<TemplateListItemOutput[]>
             {
-                ResponseToken = new() { Count = totalCount, PageOffset = offset, PageSize = actualPageSize },
+                ResponseToken = new() { Count = items.Length, PageOffset = offset, PageSize = actualPageSize },
                 Value = items
             };
             
