@@ -17,7 +17,7 @@ public class FeedTests(AmHost am) : IClassFixture<AmHost>
         Assert.Empty(first.Updates);
         var from = DateTime.UtcNow.AddSeconds(-1);
 
-        await AmSeed.Department(am.Host.Channel, "D1");
+        var d1 = await AmSeed.Department(am.Host.Channel, "D1");
         await AmSeed.Department(am.Host.Channel, "D2");
         await AmSeed.Region(am.Host.Channel, "R1");
 
@@ -33,6 +33,11 @@ public class FeedTests(AmHost am) : IClassFixture<AmHost>
         var excluded = await feed.ListUpdatesAsync(new() { DateRange = range, Exclude = new() { Models = { "Region" } } });
         Assert.Equal(2, excluded.Updates.Count);
         Assert.All(excluded.Updates, u => Assert.NotNull(u.Department));
+
+        // An update carries the stored row before it as old_one.
+        await new Ixraren.Am.DepartmentManagement.DepartmentManagementClient(am.Host.Channel).UpdateDepartmentsAsync(new() { DepartmentPackets = { new Ixraren.Am.UpdateDepartmentsRequest.Types.DepartmentUpdatePacket { Department = new() { Id = d1, Name = "D1b" } } } });
+        var renamed = Assert.Single((await feed.ListUpdatesAsync(new() { Uuid = subscription })).Updates).Department;
+        Assert.Equal(("D1", "D1b"), (renamed.OldOne.Name, renamed.NewOne.Name));
 
         // Harmless mistake: a malformed uuid is refused (Guid.Parse throws in the handler).
         var e = await Assert.ThrowsAsync<RpcException>(async () => await feed.ListUpdatesAsync(new() { Uuid = "not-a-uuid" }));

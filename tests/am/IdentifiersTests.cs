@@ -22,7 +22,8 @@ public class IdentifiersTests(AmHost am) : IClassFixture<AmHost>
         var update = new UpdateIdentifiersRequest();
         update.IdentifierPackets.Add(new UpdateIdentifiersRequest.Types.IdentifierUpdatePacket
         {
-            Identifier = new() { Id = first.Id, Name = "First renamed", Identifier = first.Identifier },
+            // Times as Create answered them (0001-01-01): written back as UTC.
+            Identifier = new() { Id = first.Id, Name = "First renamed", Identifier = first.Identifier, CreatedAt = first.CreatedAt, UpdatedAt = first.UpdatedAt },
             Added = new() { AccessLevels = { level } },
         });
         await client.UpdateIdentifiersAsync(update);
@@ -35,6 +36,12 @@ public class IdentifiersTests(AmHost am) : IClassFixture<AmHost>
         var list = await client.ListIdentifiersAsync(new() { Includes = new() { IncludeLevels = true }, Token = new() { PageSize = 10 } });
         Assert.Equal(new[] { "First renamed", "Second" }, list.Identifiers.Select(x => x.Name).Order());
         Assert.Single(list.Identifiers.Single(x => x.Id == first.Id).AccessLevels);
+        using (var stream = client.StreamIdentifiers(new() { Token = new() { PageSize = 1 } }))
+        {
+            var pages = await stream.ResponseStream.ReadAllAsync().ToListAsync();
+            Assert.Equal(new[] { "First renamed", "Second" }, pages.SelectMany(p => p.Identifiers).Select(x => x.Name).Order());
+            Assert.Equal(2, pages.Count);
+        }
 
         var removal = new UpdateIdentifiersRequest();
         removal.IdentifierPackets.Add(new UpdateIdentifiersRequest.Types.IdentifierUpdatePacket

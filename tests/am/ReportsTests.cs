@@ -30,8 +30,8 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
             Id = Guid.NewGuid().ToString(), PersonId = person, RegionPassInId = into, RegionPassOutId = from,
             AccessPointId = "door", PassageTime = Day.AddHours(hour).AddMinutes(minute).ToTimestamp(),
         };
-        // Anna: into the hall at 10:00, on to the lab at 10:30; Boris: into the hall at 10:10.
-        await new Passage.PassageClient(channel).PassAsync(new() { Passages = { P(anna, hall, "", 10, 0), P(anna, lab, hall, 10, 30), P(boris, hall, "", 10, 10) } });
+        // Anna: into the hall at 10:00, on to the lab at 10:30; Boris: into the hall at 10:10, out at 11:10, in again at 12:10.
+        await new Passage.PassageClient(channel).PassAsync(new() { Passages = { P(anna, hall, "", 10, 0), P(anna, lab, hall, 10, 30), P(boris, hall, "", 10, 10), P(boris, "", hall, 11, 10), P(boris, hall, "", 12, 10) } });
         var start = Day.ToTimestamp();
         var end = Day.AddDays(1).ToTimestamp();
         var page = new PageToken { PageSize = 100 };
@@ -42,12 +42,14 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
         Assert.All(full, p => Assert.Equal(("Hall", "Lab team", 1), (p.RegionName, p.DepartmentName, p.Days.Count)));
         var annaDay = Assert.Single(full.Single(p => p.PersonId == anna).Days);
         Assert.Equal((1800d, Day.AddHours(10), Day.AddHours(10.5)), (annaDay.PresenceHours, annaDay.FirstEnter.ToDateTime(), annaDay.LastExit.ToDateTime()));
+        // Boris's open stay is closed at the day's end: 1 h, then 11 h 50 min.
+        Assert.Equal(46200d, Assert.Single(full.Single(p => p.PersonId == boris).Days).PresenceHours);
         var simple = await Read(presence.StreamSimplePresenceReport(new() { PeopleIds = { anna }, RegionId = hall, StartDate = start, EndDate = end, Token = page }).ResponseStream, r => r.People, r => r.IsComplete);
         Assert.Equal(1800, Assert.Single(Assert.Single(simple).Days).PresenceHours);
 
         var passages = await Read(new PassageReportsStream.PassageReportsStreamClient(channel)
             .StreamPassagesReport(new() { DepartmentIds = { department }, StartDate = start, EndDate = end, Token = page }).ResponseStream, r => r.Passages, r => r.IsComplete);
-        Assert.Equal(new[] { ("Anna", "Hall", ""), ("Boris", "Hall", ""), ("Anna", "Lab", "Hall") }, passages.Select(p => (p.Name, p.EnterRegionName, p.ExitRegionName)));
+        Assert.Equal(new[] { ("Anna", "Hall", ""), ("Boris", "Hall", ""), ("Anna", "Lab", "Hall"), ("Boris", "", "Hall"), ("Boris", "Hall", "") }, passages.Select(p => (p.Name, p.EnterRegionName, p.ExitRegionName)));
 
         var area = new AreaReportsStream.AreaReportsStreamClient(channel);
         var inHall = await Read(area.StreamAreaInfoReport(new() { Area = new() { RegionIds = { hall } }, StartDate = start, EndDate = end, Token = page }).ResponseStream, r => r.People, r => r.IsComplete);
@@ -62,11 +64,11 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
         // HTTP routes and the Swagger document, over h2c.
         using var http = new HttpClient { BaseAddress = new($"http://localhost:{am.Host.Port}"), DefaultRequestVersion = HttpVersion.Version20, DefaultVersionPolicy = HttpVersionPolicy.RequestVersionExact };
         var range = "from=2024-05-10T00:00:00Z&to=2024-05-11T00:00:00Z&size=100";
-        Assert.Equal(3, (await Records(http, $"/am/reports/passages/?{range}")).Length);
+        Assert.Equal(5, (await Records(http, $"/am/reports/passages/?{range}")).Length);
         Assert.Equal(2, (await Records(http, $"/am/reports/presence/departments/{department}?regionId={hall}&{range}")).Length);
         Assert.Equal("Boris", (await Records(http, $"/am/reports/regions/{hall}?{range}")).Single().GetProperty("name").GetString());
-        var today = $"from={DateTime.UtcNow.AddHours(-1):O}&to={DateTime.UtcNow.AddHours(1):O}&size=100";
-        Assert.Contains((await Records(http, $"/am/reports/audit/?{today}")), r => r.GetProperty("changesType").GetString() == "Person");
+        // Dates without a zone, as the README gives them.
+        Assert.Contains((await Records(http, "/am/reports/audit/?from=2020-01-01&to=2030-01-01&size=100")), r => r.GetProperty("changesType").GetString() == "Person");
         Assert.Contains("Report subsystem", await http.GetStringAsync("/swagger/v1/swagger.json"));
         // Harmless mistake: the presence route without regionId is a bad request.
         Assert.Equal(HttpStatusCode.BadRequest, (await http.GetAsync($"/am/reports/presence/departments/{department}?{range}")).StatusCode);

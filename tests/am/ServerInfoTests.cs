@@ -17,9 +17,13 @@ public class ServerInfoTests(AmHost am) : IClassFixture<AmHost>
 
         var health = new Health.HealthClient(am.Host.Channel);
         Assert.Equal(HealthCheckResponse.Types.ServingStatus.Serving, (await health.CheckAsync(new() { Service = "am" })).Status);
-        // Watch is left to the generated base.
-        using var watch = health.Watch(new());
+        // Watch sends the status and holds the call until the caller ends it.
+        using var cancel = new CancellationTokenSource();
+        using var watch = health.Watch(new(), cancellationToken: cancel.Token);
+        Assert.True(await watch.ResponseStream.MoveNext());
+        Assert.Equal(HealthCheckResponse.Types.ServingStatus.Serving, watch.ResponseStream.Current.Status);
+        cancel.CancelAfter(500);
         var e = await Assert.ThrowsAsync<RpcException>(() => watch.ResponseStream.MoveNext());
-        Assert.Equal(StatusCode.Unimplemented, e.StatusCode);
+        Assert.Equal(StatusCode.Cancelled, e.StatusCode);
     }
 }

@@ -65,6 +65,20 @@ public class IdentifiersInteractor
     }
 
     /// <summary>
+    /// Each repository page becomes one stream message with its own PageToken.
+    /// </summary>
+    internal async IAsyncEnumerable<Option<StreamIdentifiersResponse>> StreamIdentifiers(StreamIdentifiersRequest filter, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken token)
+    {
+        await foreach (ListResult<IdentifierOutput[]> page in _repository.StreamData(_mapper.Map<ListFilter<IdentifierFilterOptions>>(filter), token))
+        {
+            StreamIdentifiersResponse response = new StreamIdentifiersResponse();
+            response.Identifiers.AddRange(_mapper.Map<IdentifierDescriptor[]>(page.Value));
+            response.Token = new Ixraren.Am.PageToken() { PageOffset = page.ResponseToken.PageOffset, PageSize = page.ResponseToken.PageSize, Size = page.ResponseToken.Count };
+            yield return new Option<StreamIdentifiersResponse>() { Success = true, ResultCode = 200, Model = response };
+        }
+    }
+
+    /// <summary>
     /// Adds level links first, then removes level links, then updates identifier fields, all inside
     /// one transaction. For the same identifier, a level listed in both Added and Removed is
     /// created and then deleted.

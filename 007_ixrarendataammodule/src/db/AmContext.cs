@@ -1,6 +1,7 @@
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.flags;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace ixraren.data.am.module.db;
 
@@ -168,6 +169,15 @@ internal class AmContext : DbContext
 
 
 
+
+    /// <summary>
+    /// PostgreSQL takes only UTC times into timestamp with time zone, so a Local or Unspecified
+    /// DateTime (a date without a zone) is converted to UTC on the way in.
+    /// </summary>
+    protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
+        => configurationBuilder.Properties<DateTime>().HaveConversion<UtcConverter>();
+
+    internal class UtcConverter() : ValueConverter<DateTime, DateTime>(x => x.ToUniversalTime(), x => x);
 
     /// <summary>
     /// Mappings are applied explicitly one by one, so a new entity set has no table mapping until

@@ -29,6 +29,10 @@ internal class DynamicContext : DbContext
     }
 
 
+    // Times go to PostgreSQL as UTC, as in AmContext.
+    protected override void ConfigureConventions(ModelConfigurationBuilder configurationBuilder)
+        => configurationBuilder.Properties<DateTime>().HaveConversion<AmContext.UtcConverter>();
+
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
         // The default timestamp is filled by PostgreSQL on insert, not by the application.

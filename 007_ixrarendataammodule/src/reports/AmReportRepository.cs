@@ -323,10 +323,10 @@ internal class AmReportRepository(
                         }
                     }
                     // The day ends while the person is still inside. The open span is closed at
-                    // exit, which is either the day end or the last exit time.
-                    if (isEntr == true && regLastExitTime != null && exit != null)
+                    // the day end.
+                    if (isEntr == true && regLastExitTime != null)
                     {
-                        presence += (exit.Value - regLastExitTime.Value).TotalSeconds;
+                        presence += (getCurrentEndDay(regLastExitTime.Value) - regLastExitTime.Value).TotalSeconds;
                     }
 
                     // regEvents is deferred, so this filters and orders the day's passages again.

@@ -20,10 +20,11 @@ public class HealthManagementService: Health.HealthBase
     }
 
     /// <summary>
-    /// Watch defers to the generated base, which answers Unimplemented.
+    /// Sends the status that Check gives, then holds the call until the caller ends it.
     /// </summary>
-    public override Task Watch(HealthCheckRequest request, IServerStreamWriter<HealthCheckResponse> responseStream, ServerCallContext context)
+    public override async Task Watch(HealthCheckRequest request, IServerStreamWriter<HealthCheckResponse> responseStream, ServerCallContext context)
     {
-        return base.Watch(request, responseStream, context);
+        await responseStream.WriteAsync(await Check(request, context));
+        await Task.Delay(Timeout.Infinite, context.CancellationToken).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
     }
 }

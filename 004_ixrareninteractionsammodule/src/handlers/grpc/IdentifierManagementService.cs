@@ -97,10 +97,13 @@ public class IdentifierManagementService: IdentifiersManagement.IdentifiersManag
     }
 
     [Authorize(Policy = "Read")]
-    public override Task StreamIdentifiers(StreamIdentifiersRequest request, IServerStreamWriter<StreamIdentifiersResponse> responseStream, ServerCallContext context)
+    public override async Task StreamIdentifiers(StreamIdentifiersRequest request, IServerStreamWriter<StreamIdentifiersResponse> responseStream, ServerCallContext context)
     {
-        // This defers to the generated base, which answers Unimplemented.
-        return base.StreamIdentifiers(request, responseStream, context);
+        await foreach (var page in _interactor.StreamIdentifiers(request, context.CancellationToken))
+        {
+            if (page.Model != null)
+                await responseStream.WriteAsync(page.Model);
+        }
     }
 
     [Authorize(Policy = "Write")]

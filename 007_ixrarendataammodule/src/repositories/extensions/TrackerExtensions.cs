@@ -12,7 +12,7 @@ internal static class TrackerExtensions
     /// <summary>
     /// Entries are copied to a list first, so later tracker changes don't affect this lazy
     /// iteration. Added yields (null, current), Deleted yields (original, null) and Modified yields
-    /// (original, current).
+    /// (stored row, current): a Modified entry may be attached with the new values as its originals.
     /// </summary>
     internal static IEnumerable<Changes<object>> DetectChanges(this DbContext context)
     {
@@ -42,7 +42,7 @@ internal static class TrackerExtensions
                     break;
                 case EntityState.Modified:
                     yield return new Changes<object>(
-                        entry.OriginalValues.ToObject(),
+                        entry.GetDatabaseValues()?.ToObject(),
                         entry.CurrentValues.ToObject()
                     );
                     break;
