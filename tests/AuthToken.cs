@@ -8,7 +8,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 namespace Tests;
 
 /// <summary>What the host hands a program outside development mode: the encrypted-data stdin line, and
-/// a JWT with a role id and role names, AES-GCM-encrypted with its key in the header that line names.</summary>
+/// a JWT with a login, a role id and a role name (none if null), AES-GCM-encrypted with its key in the header that line names.</summary>
 public static class AuthToken
 {
     public static byte[] NewKey() => Random.Shared.GetItems(Enumerable.Range(0, 256).Select(x => (byte)x).ToArray(), 32);
@@ -16,9 +16,10 @@ public static class AuthToken
     public static string Setting(byte[] key) =>
         $"encrypted-data {{\"encryptedMetadataFields\":{{\"originRequestToken\":\"x-origin-token\"}},\"encryption\":{{\"key\":\"{Convert.ToBase64String(key)}\",\"type\":\"aes-gcm\"}}}}";
 
-    public static Metadata Headers(byte[] key, string role)
+    public static Metadata Headers(byte[] key, string? role, string login = "user1")
     {
-        var payload = new JwtPayload { ["lgn"] = "user1", ["rls"] = new[] { "role-1" }, ["roles_names"] = new[] { role } };
+        var payload = new JwtPayload { ["lgn"] = login, ["rls"] = new[] { "role-1" } };
+        if (role != null) payload["roles_names"] = new[] { role };
         var jwt = new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(new JwtHeader(), payload));
         return new Metadata { { "x-origin-token", Convert.ToBase64String(Encrypt(key, Encoding.UTF8.GetBytes(jwt))) } };
     }

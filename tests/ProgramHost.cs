@@ -7,7 +7,8 @@ using Grpc.Net.Client;
 namespace Tests;
 
 /// <summary>
-/// Starts a built program as the README does: <c>dotnet &lt;dll&gt; ip=localhost port=&lt;free&gt;</c> with stdin kept
+/// Starts a built program as the README does: <c>dotnet &lt;dll&gt; ip=localhost port=&lt;free&gt;</c> (and the given
+/// arguments) with stdin kept
 /// open, a fresh data folder (NGP_IXRAREN_DATA_PATH) and the given environment; optional stdin lines are
 /// written first. Waits until the port answers; kills the program and removes the folder at dispose.
 /// </summary>
@@ -35,9 +36,9 @@ public sealed class ProgramHost : IAsyncDisposable
     /// <param name="env">Added to the environment; a null value removes the variable. IXRAREN_ENV and
     /// ASPNETCORE_ENVIRONMENT are removed unless given here.</param>
     public static async Task<ProgramHost> StartAsync(string programDll, IDictionary<string, string?> env,
-        IEnumerable<string>? stdinLines = null, int timeoutSeconds = 90)
+        IEnumerable<string>? stdinLines = null, int timeoutSeconds = 90, IEnumerable<string>? args = null)
     {
-        var host = new ProgramHost(programDll, env);
+        var host = new ProgramHost(programDll, env, args ?? []);
         foreach (var line in stdinLines ?? [])
             await host._process.StandardInput.WriteLineAsync(line);
         await host._process.StandardInput.FlushAsync();
@@ -45,7 +46,7 @@ public sealed class ProgramHost : IAsyncDisposable
         return host;
     }
 
-    private ProgramHost(string programDll, IDictionary<string, string?> env)
+    private ProgramHost(string programDll, IDictionary<string, string?> env, IEnumerable<string> args)
     {
         Port = FreePort();
         DataPath = Directory.CreateTempSubdirectory("ixraren-test-").FullName;
@@ -60,6 +61,7 @@ public sealed class ProgramHost : IAsyncDisposable
         psi.ArgumentList.Add(programDll);
         psi.ArgumentList.Add("ip=localhost");
         psi.ArgumentList.Add($"port={Port}");
+        foreach (var arg in args) psi.ArgumentList.Add(arg);
         psi.Environment.Remove("IXRAREN_ENV");
         psi.Environment.Remove("ASPNETCORE_ENVIRONMENT");
         psi.Environment["NGP_IXRAREN_DATA_PATH"] = DataPath;

@@ -28,7 +28,7 @@ namespace ixraren.lib.environmental.module
     public static class IxrarenEnvironment
     {
         private static ArgumentRegex _argumentRegex;
-        public static string AccessPoint = "";
+        public static string AccessPoint = _argumentRegex["access_point"];
 
         public static string Ip => _argumentRegex["ip"];
         public static string Port => _argumentRegex["port"];

@@ -8,7 +8,7 @@ namespace Tests.Am;
 public class AmAuthTests
 {
     [Fact]
-    public async Task ReaderReads_WriterWrites_NoHeaderRefused()
+    public async Task ReaderReads_WriterWrites_NoHeaderRefused_ConcurrentCallersKeepTheirLogin()
     {
         var key = AuthToken.NewKey();
         var am = new AmHost();
@@ -28,6 +28,12 @@ public class AmAuthTests
             Assert.Equal(StatusCode.PermissionDenied, e.StatusCode);
             // Server info is anonymous.
             Assert.NotEmpty((await new ServerInfoManagement.ServerInfoManagementClient(am.Host.Channel).GetServerInfoAsync(new())).NodeName);
+
+            // Concurrent calls of two logins: each department is created by its own caller.
+            var logins = Enumerable.Range(0, 40).Select(i => $"user{i % 2 + 1}").ToArray();
+            var creators = await Task.WhenAll(logins.Select(async (login, i) => (await departments.CreateDepartmentsAsync(
+                new() { Department = new() { Name = $"D{i}" } }, AuthToken.Headers(key, "Writer", login))).Department.WhoCreated));
+            Assert.Equal(logins, creators);
         }
         finally { await am.DisposeAsync(); }
     }

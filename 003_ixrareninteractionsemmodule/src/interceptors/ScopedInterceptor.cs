@@ -55,10 +55,7 @@ public class ScopedInterceptor : Interceptor
     
     private void setupContext(ServerCallContext context)
     {
-        _serviceProvider.GetRequiredService<IGrpcContextAccessor>().ServerCallContext = new System.Threading.AsyncLocal<Grpc.Core.ServerCallContext?>
-        {
-            Value = context
-        };
+        _serviceProvider.GetRequiredService<IGrpcContextAccessor>().ServerCallContext.Value = context;
     }
 
 

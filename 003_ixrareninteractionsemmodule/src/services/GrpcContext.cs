@@ -8,7 +8,7 @@ namespace ixraren.interactions.em.module.services;
 
 internal class GrpcContext: IGrpcContext, IServiceProvider, IGrpcContextAccessor, IGrpcContextProvider
 {
-    public AsyncLocal<ServerCallContext?> ServerCallContext { get; set; }
+    public AsyncLocal<ServerCallContext?> ServerCallContext { get; } = new();
 
     public bool Available => ServerCallContext?.Value != null;
 

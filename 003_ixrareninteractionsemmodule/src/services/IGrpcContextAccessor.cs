@@ -9,9 +9,9 @@ namespace ixraren.interactions.em.module.services
     internal interface IGrpcContextAccessor
     {
         /// <summary>
-        /// An AsyncLocal value flows down the async call chain of the setter and is not seen by
-        /// unrelated calls.
+        /// One AsyncLocal for all calls: the Value a call sets flows down that call's async chain and
+        /// is not seen by unrelated calls.
         /// </summary>
-        AsyncLocal<ServerCallContext> ServerCallContext { set; }
+        AsyncLocal<ServerCallContext> ServerCallContext { get; }
     }
 }

@@ -46,13 +46,13 @@ namespace ixraren.interactions.am.module.interceptors
 
 		/// <summary>
 		/// The accessor comes from the root provider given to the constructor, not from the call's
-		/// own scope. A new AsyncLocal is made for each call, holding that call's context, so the
+		/// own scope. Each call sets the Value of its one AsyncLocal, seen in that call's own flow, so the
 		/// accessor must be registered as something this root provider can resolve.
 		/// </summary>
 		void setupContext(ServerCallContext context)
 		{
 			var n = _serviceProvider.GetRequiredService<IGrpcContextAccessor>();
-			n.ServerCallContext = new AsyncLocal<ServerCallContext>() { Value = context };
+			n.ServerCallContext.Value = context;
 		}
 	}
 }

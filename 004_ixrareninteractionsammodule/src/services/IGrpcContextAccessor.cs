@@ -5,10 +5,9 @@ using Grpc.Core;
 namespace ixraren.interactions.am.module.services;
 
 /// <summary>
-/// Write side of the per-call context; the AsyncLocal holder can be set but not read through this
-/// interface.
+/// Write side of the per-call context; each call sets the Value of the one AsyncLocal holder.
 /// </summary>
 internal interface IGrpcContextAccessor
 {
-    AsyncLocal<ServerCallContext> ServerCallContext { set; }
+    AsyncLocal<ServerCallContext> ServerCallContext { get; }
 }
