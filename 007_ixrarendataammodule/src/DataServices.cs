@@ -60,27 +60,29 @@ public static class DataServices
         services.AddScoped<IRepository<models.PropertySchemeOutput, models.PropertySchemeFilterOptions>>(sp =>
             sp.GetRequiredService<PropertySchemesRepository>());
 
-        // Level links and property values are written through their link repositories.
+        services.AddScoped<DepartmentLevelRepository>();
         services.AddScoped<IRepository<models.DepartmentLevelOutput, models.BindingFilterOutput>>(sp =>
-            new LinkRepository<models.DepartmentLevelOutput, models.BindingFilterOutput>(sp.GetRequiredService<DepartmentLevelLinkRepository>()));
+            sp.GetRequiredService<DepartmentLevelRepository>());
+        services.AddScoped<PersonLevelRepository>();
         services.AddScoped<IRepository<models.PersonLevelOutput, models.BindingFilterOutput>>(sp =>
-            new LinkRepository<models.PersonLevelOutput, models.BindingFilterOutput>(sp.GetRequiredService<PersonLevelLinkRepository>()));
+            sp.GetRequiredService<PersonLevelRepository>());
+
+        // Identifier level links and property values are written through their link repositories.
         services.AddScoped<IRepository<models.IdentifierLevelOutput, models.BindingFilterOutput>>(sp =>
             new LinkRepository<models.IdentifierLevelOutput, models.BindingFilterOutput>(sp.GetRequiredService<IdentifierLevelRepository>()));
 
-        // Every IRepository registered so far only stages its changes; each is wrapped so that
-        // its writes are saved.
+        // Every IRepository registered so far only stages its changes; each is wrapped in the
+        // repository decorators, the innermost of which saves its writes.
         foreach (var descriptor in services.Where(x => !x.IsKeyedService && x.ServiceType.IsGenericType
                      && x.ServiceType.GetGenericTypeDefinition() == typeof(IRepository<,>)).ToArray())
         {
-            var decorator = typeof(SaveChangesRepositoryDecorator<,>).MakeGenericType(descriptor.ServiceType.GenericTypeArguments);
             var factory = descriptor.ImplementationFactory!;
             services[services.IndexOf(descriptor)] = ServiceDescriptor.Scoped(descriptor.ServiceType,
-                sp => ActivatorUtilities.CreateInstance(sp, decorator, factory(sp)));
+                sp => Decorate(sp, descriptor.ServiceType.GenericTypeArguments, factory(sp)));
         }
 
         // Property values by key: upserted through the link repository, read through the readable
-        // one, and saved like the repositories above.
+        // one, and decorated like the repositories above.
         services.AddKeyedScoped("DepartmentPropertyRepository", (sp, _) => PropertyValues<DepartmentPropertyLinkRepository, DepartmentPropertyRepository>(sp));
         services.AddKeyedScoped("PersonPropertyRepository", (sp, _) => PropertyValues<PersonPropertyLinkRepository, PersonPropertyRepository>(sp));
 
@@ -99,10 +101,20 @@ public static class DataServices
     private static IRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput> PropertyValues<TLink, TReadable>(IServiceProvider sp)
         where TLink : ILinkRepository<models.EntryPropertyOutput>
         where TReadable : IReadableRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>
-        => new SaveChangesRepositoryDecorator<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
+        => (IRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>)Decorate(sp,
+            [typeof(models.EntryPropertyOutput), typeof(models.PropertyBindingFilterOutput)],
             new LinkRepository<models.EntryPropertyOutput, models.PropertyBindingFilterOutput>(
-                sp.GetRequiredService<TLink>(), sp.GetRequiredService<TReadable>()),
-            sp.GetRequiredService<IUnitOfWork>());
+                sp.GetRequiredService<TLink>(), sp.GetRequiredService<TReadable>()));
+
+    /// <summary>
+    /// Wraps a repository, innermost first: its writes saved, its streams read in one transaction,
+    /// empty requests answered without it, its errors answered as a result, its calls logged.
+    /// </summary>
+    private static object Decorate(IServiceProvider sp, Type[] types, object repository) =>
+        new[] { typeof(SaveChangesRepositoryDecorator<,>), typeof(TransactionStreamRepositoryDecorator<,>),
+                typeof(ValidationRepositoryDecorator<,>), typeof(ExceptionHandlingRepositoryDecorator<,>),
+                typeof(LoggingRepositoryDecorator<,>) }
+            .Aggregate(repository, (inner, decorator) => ActivatorUtilities.CreateInstance(sp, decorator.MakeGenericType(types), inner));
 
     /// <summary>
     /// Same pattern as the domain methods below: one scoped instance behind its own interface and

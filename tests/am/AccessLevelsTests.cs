@@ -30,6 +30,12 @@ public class AccessLevelsTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal("B", list.Levels.Single(x => x.Id == b.Id).Name);
         Assert.Equal(2, list.Levels.Single(x => x.Id == a.Id).AccessPoints.Count);
 
+        // group_sort orders by its constraints in turn: by name, then the newest first.
+        var c = (await client.CreateLevelsAsync(new() { AccessLevel = new() { Name = "B" } })).AccessLevel;
+        var sort = new GroupSort { SortingConstraint = { new SortingConstraint { Id = "Name" }, new SortingConstraint { Id = "SerialId", SortingDirection = SortingDirection.Desc } } };
+        var sorted = (await client.ListLevelsAsync(new() { GroupSort = sort })).Levels.Select(x => x.Id);
+        Assert.Equal([a.Id, c.Id, b.Id], sorted.Where(new[] { a.Id, b.Id, c.Id }.Contains));
+
         // A removed access point is deleted.
         packet = new() { Guid = a.Id, Removed = new() { AccessPoints = { new AccessPointDescriptor { Id = got.AccessPoints[0].Id, Name = "Door" } } } };
         await client.UpdateLevelsAsync(new() { AccessLevelsPackets = { packet } });

@@ -62,5 +62,8 @@ public class DepartmentsTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal(StatusCode.InvalidArgument, e.StatusCode);
         e = await Assert.ThrowsAsync<RpcException>(async () => await client.GetDepartmentsAsync(new() { Id = Guid.NewGuid().ToString() }));
         Assert.Equal(StatusCode.NotFound, e.StatusCode);
+        // A failed delete gets the handler's own answer.
+        e = await Assert.ThrowsAsync<RpcException>(async () => await client.DeleteDepartmentsAsync(new() { Ids = { Guid.NewGuid().ToString() } }));
+        Assert.Equal((StatusCode.Internal, "Update department failed"), (e.StatusCode, e.Status.Detail));
     }
 }

@@ -119,6 +119,9 @@ public class PropertiesTests(AmHost am) : IClassFixture<AmHost>
             var value = Assert.Single(read.Properties);
             Assert.Equal(("color", schemeId, "blue"), (value.Id, value.PropertySchemeId, value.ValueString));
             Assert.Equal(("color", "blue"), (Assert.Single(read.OldProperties).Id, read.OldProperties[0].ValueString));
+            // The page token counts the entry's values only.
+            Assert.Equal(1, read.Token.Size);
+            Assert.Equal(0, (await list(new() { EntryId = Guid.NewGuid().ToString() })).Token.Size);
         }
     }
 }

@@ -81,6 +81,24 @@ public class AmDataTests(AmDataFixture fixture) : IClassFixture<AmDataFixture>
     }
 
     [Fact]
+    public async Task Level_links_are_read_back_by_their_two_part_key()
+    {
+        var (department, people) = await CreateDepartment(null, Person("Dora"));
+        using var scope = fixture.Services.CreateScope();
+        var repositories = scope.ServiceProvider.GetRequiredService<IRepositoriesCollection>();
+        var level = (await repositories.GetRepository<LevelOutput, LevelFilterOptions>().Create(_ct, new LevelOutput { Name = "links" })).Value![0].Id;
+        var departmentLevels = repositories.GetRepository<DepartmentLevelOutput, BindingFilterOutput>();
+        var personLevels = repositories.GetRepository<PersonLevelOutput, BindingFilterOutput>();
+        await departmentLevels.Create(_ct, new DepartmentLevelOutput(department.Id, level));
+        await personLevels.Create(_ct, new PersonLevelOutput(people[0].Id, level));
+
+        var got = await departmentLevels.Get([new(department.Id, level), new(department.Id, Guid.NewGuid())], _ct);
+        Assert.Equal(new DepartmentLevelOutput(department.Id, level), Assert.Single(got.Value!));
+        var gotPerson = await personLevels.Get([new(people[0].Id, level), new(Guid.NewGuid(), level)], _ct);
+        Assert.Equal(new PersonLevelOutput(people[0].Id, level), Assert.Single(gotPerson.Value!));
+    }
+
+    [Fact]
     public async Task Tracking_returns_the_changes_since_the_subscription()
     {
         var tracking = fixture.Services.GetRequiredService<ITrackingRepository>();

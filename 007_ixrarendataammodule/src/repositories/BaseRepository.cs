@@ -120,10 +120,14 @@ internal abstract class BaseRepository<T, TFilter, TIn>(ILogger logger, AmContex
         {
             await reference.LoadAsync(token);
         }
+        var created = this.AutoMapper.Map<T[]>(internalModels);
+        // The loaded rows are let go, so that a repository sharing this context can attach its own
+        // instances of them (a department updated after its level links are created).
+        Context.ChangeTracker.Clear();
         return new Result<T[]>()
         {
             Success = ResultCode.Success,
-            Value = this.AutoMapper.Map<T[]>(internalModels),
+            Value = created,
         };
     }
 

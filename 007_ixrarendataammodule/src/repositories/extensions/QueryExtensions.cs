@@ -38,7 +38,8 @@ internal static class QueryExtensions
     }
 
     /// <summary>
-    /// A null or empty constraint list returns the query unsorted. An unknown direction throws.
+    /// The constraints order the rows in the order given; SerialId, where the model has one, orders
+    /// last (alone when nothing is requested). An unknown direction throws.
     /// </summary>
     internal static IQueryable<TIn> SortByColumn<TIn>(
         this IQueryable<TIn> query,
@@ -54,18 +55,32 @@ internal static class QueryExtensions
             {
                 // An unknown property name makes Expression.Property throw ArgumentException.
                 var property = Expression.Lambda<Func<TIn, object>>(
-                    Expression.Property(parameter, field.Id),
+                    Expression.Convert(Expression.Property(parameter, field.Id), typeof(object)),
                     parameter
                 );
 
-                orderedQueryable = field.SortingDirection switch
+                orderedQueryable = (field.SortingDirection, orderedQueryable) switch
                 {
-                    SortingDirection.ASC => System.Linq.Queryable.OrderBy(query, property),
-                    SortingDirection.DESC =>
+                    (SortingDirection.ASC, null) => System.Linq.Queryable.OrderBy(query, property),
+                    (SortingDirection.DESC, null) =>
                         System.Linq.Queryable.OrderByDescending(query, property),
+                    (SortingDirection.ASC, _) => System.Linq.Queryable.ThenBy(orderedQueryable, property),
+                    (SortingDirection.DESC, _) =>
+                        System.Linq.Queryable.ThenByDescending(orderedQueryable, property),
                     _ => throw new InvalidOperationException("Wrong for this request"),
                 };
             }
+        }
+
+        if (typeof(TIn).GetProperty("SerialId") is not null)
+        {
+            var serialId = Expression.Lambda<Func<TIn, object>>(
+                Expression.Convert(Expression.Property(parameter, "SerialId"), typeof(object)),
+                parameter
+            );
+            orderedQueryable = orderedQueryable is null
+                ? System.Linq.Queryable.OrderBy(query, serialId)
+                : System.Linq.Queryable.ThenBy(orderedQueryable, serialId);
         }
 
         return orderedQueryable ?? query;

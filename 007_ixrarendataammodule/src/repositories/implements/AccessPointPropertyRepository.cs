@@ -13,11 +13,11 @@ namespace ixraren.data.am.module.repositories.implements;
 internal static class AccessPointPropertyQueryExtensions
 {
     /// <summary>
-    /// Returns the query unchanged, so any narrowing by entry comes only from GetQuery.
+    /// Narrows to the entry's values, so Count counts what the list holds.
     /// </summary>
     public static IQueryable<AccessPointProperty> ApplyFilter(this IQueryable<AccessPointProperty> query, PropertyBindingFilterOutput filter)
     {
-        return query;
+        return query.Where(x => x.EntryId == filter.EntryId);
     }
     
     /// <summary>
@@ -69,8 +69,6 @@ internal class AccessPointPropertyRepository(AmContext context, IMapper mapper)
 
     protected override async ValueTask<int> Count(PropertyBindingFilterOutput filter, CancellationToken token)
     {
-        // Unlike ListQueryable, this count has no EntryId condition, so it counts properties
-        // across all entries.
         return await Set.AsNoTracking().ApplyFilter(filter).CountAsync(token);
     }
 }

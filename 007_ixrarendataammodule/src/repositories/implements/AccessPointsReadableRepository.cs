@@ -60,11 +60,8 @@ internal class AccessPointsReadableRepository(AmContext context, IMapper mapper)
 
     protected override IQueryable<AccessPoint> ListQueryable(ListFilter<AccessPointFilterOptions> filter, CancellationToken token)
     {
-        // The SerialId ordering is applied after the group sort, so it replaces that ordering
-        // rather than acting as a tie-breaker.
         return Set.GetQuery(filter.Filter)
-            .ApplyFilter(filter.Filter)
-            .OrderBy(x => x.SerialId);
+            .ApplyFilter(filter.Filter);
     }
     
     /// <summary>

@@ -31,14 +31,9 @@ namespace ixraren.data.am.module.repositories.implements
             return await Set.GetQuery().Where(x => ids.Contains(x.Id)).ToListAsync(token);
         }
 
-        /// <summary>
-        /// SerialId ordering is applied after any column sort from the query builder, so it
-        /// replaces that ordering.
-        /// </summary>
         protected override IQueryable<Biometric> ListQueryable(ListFilter<BiometricFilterOptions> filter,
             CancellationToken token) =>
-            Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter)
-                .OrderBy(x => x.SerialId);
+            Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
 
         /// <summary>
         /// Counts use the filter alone without includes or sorting, which do not change the row

@@ -17,6 +17,21 @@ internal class DepartmentLevelRepository(
 	IMapper mapper) : BaseRepository<DepartmentLevelOutput, BindingFilterOutput, DepartmentLevel>(logger, context, trackingRepository, mapper)
 {
 
+	public override async ValueTask<Result<DepartmentLevelOutput[]>> Get(DepartmentLevelOutput[] ids, CancellationToken token)
+	{
+		// Links are matched on both parts of their key.
+		var keys = ids.Select(x => x.DepartmentId.ToString() + x.AccessLevelId.ToString()).ToArray();
+		var links = await Context.DepartmentLevel.AsNoTracking()
+			.Where(x => keys.Contains(x.DepartmentId.ToString() + x.AccessLevelId.ToString()))
+			.ToListAsync(token);
+
+		return new Result<DepartmentLevelOutput[]>()
+		{
+			Success = ResultCode.Success,
+			Value = AutoMapper.Map<DepartmentLevelOutput[]>(links)
+		};
+	}
+
 	public override async ValueTask<ListResult<DepartmentLevelOutput[]>> List(BindingFilterOutput filter, CancellationToken token)
 	{
 		// The query reads People even though the entity type is DepartmentLevel; the mapping to

@@ -26,8 +26,7 @@ namespace ixraren.data.am.module.repositories.implements
 
         protected override IQueryable<Department> ListQueryable(ListFilter<DepartmentFilterOptions> filter,
             CancellationToken token) =>
-            DepartmentQueryExtensions.ApplyFilter(DepartmentQueryExtensions.GetQuery(Set, filter.Filter), filter.Filter)
-                .OrderBy(x => x.SerialId);
+            DepartmentQueryExtensions.ApplyFilter(DepartmentQueryExtensions.GetQuery(Set, filter.Filter), filter.Filter);
 
         protected override async ValueTask<int> Count(DepartmentFilterOptions filter, CancellationToken token)
             => await DepartmentQueryExtensions.ApplyFilter(Set.AsNoTracking(), filter).CountAsync(token);

@@ -20,13 +20,12 @@ namespace ixraren.data.am.module.repositories.implements;
 internal static class IdentifierPropertyQueryExtensions
 {
     /// <summary>
-    /// No conditions are added here, so a count built on this alone covers all identifier
-    /// properties, not just those of one entry.
+    /// Narrows to the entry's values, so a count built on this covers one entry.
     /// </summary>
     public static IQueryable<IdentifierProperty> ApplyFilter(this IQueryable<IdentifierProperty> query,
         PropertyBindingFilterOutput filter)
     {
-        return query;
+        return query.Where(x => x.EntryId == filter.EntryId);
     }
 
     /// <summary>
@@ -87,10 +86,6 @@ internal class IdentifierPropertyRepository : ReadableRepository<EntryPropertyOu
         return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
     }
 
-    /// <summary>
-    /// This count skips the entry-id condition that ListQueryable adds, so it can differ from the
-    /// number of listed rows.
-    /// </summary>
     protected override async ValueTask<int> Count(PropertyBindingFilterOutput filter, CancellationToken token)
     {
         return await Set.AsNoTracking().ApplyFilter(filter).CountAsync(token);

@@ -14,8 +14,8 @@ internal static class LevelPropertyQueryExtensions
     public static IQueryable<LevelProperty> ApplyFilter(this IQueryable<LevelProperty> query,
         PropertyBindingFilterOutput filter)
     {
-        // This is left without conditions on purpose, so Count filters nothing.
-        return query;
+        // Only the entry's values, so Count counts what the list holds.
+        return query.Where(x => x.EntryId == filter.EntryId);
     }
 
     public static IQueryable<LevelProperty> GetQuery(this IQueryable<LevelProperty> query)

@@ -34,8 +34,6 @@ internal static class LevelQueryExtensions
     {
         query = query.AsNoTracking();
         
-        // The group sort is applied first. A later OrderBy, such as the one in ListQueryable,
-        // replaces this ordering rather than refining it.
         query = query.SortByColumn(filter.GroupSort);
 
         // The chain loads each access point with its time zone and that zone's weekly schedule.

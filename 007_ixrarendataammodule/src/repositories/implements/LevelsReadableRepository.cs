@@ -35,9 +35,7 @@ internal class LevelsReadableRepository : ReadableRepository<LevelOutput, LevelF
     protected override IQueryable<AccessLevel> ListQueryable(ListFilter<LevelFilterOptions> filter,
         CancellationToken token)
     {
-        // The last OrderBy wins, so the list is always ordered by SerialId, which overrides the
-        // group sort applied in GetQuery.
-        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter).OrderBy(x => x.SerialId);
+        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
     }
 
     protected override async ValueTask<int> Count(LevelFilterOptions filter, CancellationToken token)

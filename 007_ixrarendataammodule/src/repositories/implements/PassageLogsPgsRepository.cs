@@ -114,12 +114,9 @@ internal class PassageLogsReadableRepository
         ListFilter<PassageLogFilterOptions> filter,
         CancellationToken token)
     {
-        // SerialId is the final OrderBy, so it replaces the group sort applied in GetQuery; list
-        // pages are in SerialId order.
         return Set
             .GetQuery(filter.Filter)
-            .ApplyFilter(filter.Filter)
-            .OrderBy(x => x.SerialId);
+            .ApplyFilter(filter.Filter);
     }
 
     /// <summary>

@@ -32,8 +32,7 @@ internal class PeopleReadableRepository(AmContext context, IMapper mapper)
 	protected override IQueryable<Person> ListQueryable(ListFilter<PersonFilterOptions> filter, CancellationToken token)
 	{
 		var query = Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
-		// Ordering by SerialId gives paging a stable order across calls.
-		return query.OrderBy(x => x.SerialId);
+		return query;
 	}
 
 	protected override async ValueTask<int> Count(PersonFilterOptions filter, CancellationToken token)

@@ -17,6 +17,21 @@ internal class PersonLevelRepository(
 	IMapper mapper) : BaseRepository<PersonLevelOutput, BindingFilterOutput, PersonLevel>(logger, context, trackingRepository, mapper)
 {
 
+	public override async ValueTask<Result<PersonLevelOutput[]>> Get(PersonLevelOutput[] ids, CancellationToken token)
+	{
+		// Links are matched on both parts of their key.
+		var keys = ids.Select(x => x.PersonId.ToString() + x.AccessLevelId.ToString()).ToArray();
+		var links = await Context.PersonLevel.AsNoTracking()
+			.Where(x => keys.Contains(x.PersonId.ToString() + x.AccessLevelId.ToString()))
+			.ToListAsync(token);
+
+		return new Result<PersonLevelOutput[]>()
+		{
+			Success = ResultCode.Success,
+			Value = AutoMapper.Map<PersonLevelOutput[]>(links)
+		};
+	}
+
 	public override async ValueTask<ListResult<PersonLevelOutput[]>> List(BindingFilterOutput filter, CancellationToken token)
 	{
 		// The query reads People and maps them to PersonLevelOutput.

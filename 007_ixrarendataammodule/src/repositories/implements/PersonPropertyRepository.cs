@@ -21,8 +21,8 @@ internal static class PersonPropertyRepositoryQueryExtensions
 	public static IQueryable<PersonProperty> ApplyFilter(this IQueryable<PersonProperty> query,
 		PropertyBindingFilterOutput filter)
 	{
-		// No filtering is applied here, so Count returns every row of the set.
-		return query;
+		// Only the entry's values, so Count counts what the list holds.
+		return query.Where(x => x.EntryId == filter.EntryId);
 	}
 
 	public static IQueryable<PersonProperty> GetQuery(this IQueryable<PersonProperty> query)
@@ -69,15 +69,13 @@ internal class PersonPropertyRepository(AmContext context, IMapper mapper)
 	protected override IQueryable<PersonProperty> ListQueryable(ListFilter<PropertyBindingFilterOutput> filter,
 		CancellationToken token)
 	{
-		// The EntryId restriction comes from GetQuery; ApplyFilter adds nothing.
+		// The EntryId restriction comes from GetQuery and again from ApplyFilter.
 		var query = Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
 		return query;
 	}
 
 	protected override async ValueTask<int> Count(PropertyBindingFilterOutput filter, CancellationToken token)
 	{
-		// Unlike ListQueryable this skips the EntryId restriction, so the count can exceed the
-		// listed rows.
 		var query = Set.AsNoTracking().ApplyFilter(filter);
 		return await query.CountAsync(token);
 	}

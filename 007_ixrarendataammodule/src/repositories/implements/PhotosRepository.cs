@@ -50,11 +50,8 @@ namespace ixraren.data.am.module.repositories.implements
             ListFilter<PhotoFilterOptions> filter,
             CancellationToken token)
         {
-            // SerialId ordering is applied last, after any column sort from GetQuery, so it
-            // becomes the primary order and gives paging a stable sequence.
             return Set.GetQuery(filter.Filter)
-                      .ApplyFilter(filter.Filter)
-                      .OrderBy(x => x.SerialId);
+                      .ApplyFilter(filter.Filter);
         }
 
         /// <inheritdoc />

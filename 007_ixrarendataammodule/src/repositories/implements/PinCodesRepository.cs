@@ -45,11 +45,9 @@ namespace ixraren.data.am.module.repositories.implements
             ListFilter<PinCodeFilterOptions> filter,
             CancellationToken token)
         {
-            // Filter and sort come from the same options object; the trailing SerialId order keeps
-            // page boundaries stable across calls.
+            // Filter and sort (SerialId last, for stable pages) come from the same options object.
             return Set.GetQuery(filter.Filter)
-                      .ApplyFilter(filter.Filter)
-                      .OrderBy(x => x.SerialId);
+                      .ApplyFilter(filter.Filter);
         }
 
         /// <inheritdoc />

@@ -48,10 +48,8 @@ namespace ixraren.data.am.module.repositories.implements
         /// <inheritdoc />
         protected override IQueryable<Region> ListQueryable(ListFilter<RegionFilterOptions> filter, CancellationToken token)
         {
-            // SerialId order follows the column sort, making it the primary key for paging.
             return Set.GetQuery(filter.Filter)
-                      .ApplyFilter(filter.Filter)
-                      .OrderBy(x => x.SerialId);
+                      .ApplyFilter(filter.Filter);
         }
 
         /// <inheritdoc />

@@ -32,9 +32,7 @@ internal class ThumbnailReadableRepository(AmContext context, IMapper mapper)
     protected override IQueryable<ThumbnailPhoto> ListQueryable(ListFilter<ThumbnailFilterOptions> filter,
         CancellationToken token)
     {
-        // The final OrderBy on SerialId replaces the earlier column sort as the primary order,
-        // giving pages a stable sequence.
-        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter).OrderBy(x => x.SerialId);
+        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ static file class TimezoneIntervalPropertyExtensions
 {
     public static IQueryable<TimezoneIntervalProperty> ApplyFilter(this IQueryable<TimezoneIntervalProperty> query, PropertyBindingFilterOutput filter)
     {
-        return query;
+        return query.Where(x => x.EntryId == filter.EntryId);
     }
 
     public static IQueryable<TimezoneIntervalProperty> GetQuery(this IQueryable<TimezoneIntervalProperty> query)
@@ -81,8 +81,8 @@ internal class TimezoneIntervalPropertyRepository
         CancellationToken token
     )
     {
-        // Entry condition and schema include come from GetQuery. ApplyFilter then returns the
-        // query as it is.
+        // Entry condition and schema include come from GetQuery; ApplyFilter repeats the entry
+        // condition, which Count needs.
         return Set.GetQuery(filter.Filter)
                   .ApplyFilter(filter.Filter);
     }

@@ -32,8 +32,7 @@ internal class TimezoneIntervalsReadableRepository(AmContext context, IMapper ma
     protected override IQueryable<TimezoneInterval> ListQueryable(ListFilter<TimezoneIntervalFilterOptions> filter,
         CancellationToken token)
     {
-        // SerialId ordering is applied last, so it becomes the primary order of the page.
-        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter).OrderBy(x => x.SerialId);
+        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ static file class TimezonePropertyExtensions
 {
     public static IQueryable<TimezoneProperty> ApplyFilter(this IQueryable<TimezoneProperty> query, PropertyBindingFilterOutput filter)
     {
-        return query;
+        return query.Where(x => x.EntryId == filter.EntryId);
     }
 
     public static IQueryable<TimezoneProperty> GetQuery(this IQueryable<TimezoneProperty> query)
@@ -80,8 +80,8 @@ internal class TimezonePropertyRepository
         CancellationToken token
     )
     {
-        // GetQuery supplies the entry condition and include. ApplyFilter leaves the query
-        // unchanged.
+        // GetQuery supplies the entry condition and include; ApplyFilter repeats the entry
+        // condition, which Count needs.
         return Set.GetQuery(filter.Filter)
                   .ApplyFilter(filter.Filter);
     }
@@ -91,7 +91,7 @@ internal class TimezonePropertyRepository
         CancellationToken token
     )
     {
-        // Built from the bare set with ApplyFilter only, so no include and no GetQuery conditions.
+        // Built from the bare set with ApplyFilter only, so no include.
         return await Set.AsNoTracking().ApplyFilter(filter).CountAsync(token);
     }
 }

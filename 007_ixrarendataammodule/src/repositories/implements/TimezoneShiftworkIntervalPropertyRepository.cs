@@ -12,12 +12,12 @@ namespace ixraren.data.am.module.repositories.implements;
 internal static class TimezoneShiftworkIntervalPropertyQueryExtensions
 {
     /// <summary>
-    /// Currently passes every row through; the entry restriction lives in GetQuery instead.
+    /// Passes the entry's rows only, as GetQuery does.
     /// </summary>
     public static IQueryable<TimezoneShiftworkIntervalProperty> ApplyFilter(
         this IQueryable<TimezoneShiftworkIntervalProperty> query, PropertyBindingFilterOutput filter)
     {
-        return query;
+        return query.Where(x => x.EntryId == filter.EntryId);
     }
 
     /// <summary>
@@ -82,10 +82,6 @@ internal class TimezoneShiftworkIntervalPropertyRepository(AmContext context, IM
             .ApplyFilter(filter.Filter);
     }
 
-    /// <summary>
-    /// Count does not apply the EntryId restriction from GetQuery, so it can differ from the number
-    /// of listed rows.
-    /// </summary>
     protected override async ValueTask<int> Count(PropertyBindingFilterOutput filter, CancellationToken token)
     {
         return await Set

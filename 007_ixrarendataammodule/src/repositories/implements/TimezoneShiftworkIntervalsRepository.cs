@@ -35,15 +35,11 @@ internal class TimezoneShiftworkIntervalsReadableRepository(AmContext context, I
             .ToListAsync(token);
     }
 
-    /// <summary>
-    /// Ordering by SerialId last gives paging a stable order whatever filter is applied.
-    /// </summary>
     protected override IQueryable<TimezoneShiftworkInterval> ListQueryable(ListFilter<TimezoneShiftworkIntervalFilterOptions> filter, CancellationToken token)
     {
         return Set
             .GetQuery(filter.Filter)
-            .ApplyFilter(filter.Filter)
-            .OrderBy(x => x.SerialId);
+            .ApplyFilter(filter.Filter);
     }
 
     /// <summary>

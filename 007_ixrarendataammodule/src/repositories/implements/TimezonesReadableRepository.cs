@@ -32,8 +32,7 @@ internal class TimezonesReadableRepository(AmContext context, IMapper mapper)
     protected override IQueryable<Timezone> ListQueryable(ListFilter<TimezoneFilterOptions> filter,
         CancellationToken token)
     {
-        // The trailing OrderBy on SerialId overrides the column sort as the primary order.
-        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter).OrderBy(x => x.SerialId);
+        return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
     }
 
     /// <summary>

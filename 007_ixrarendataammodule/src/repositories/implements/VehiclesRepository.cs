@@ -38,9 +38,6 @@ internal static class VehicleQueryExtensions
     public static IQueryable<Vehicle> GetQuery(this IQueryable<Vehicle> query, VehicleFilterOptions filter)
     {
         query = query.AsNoTracking();
-        // Column sorting is applied first and the SerialId OrderBy in ListQueryable comes after
-        // it; a later OrderBy replaces earlier ordering in LINQ, so the group sort may not
-        // survive.
         query = query.SortByColumn(filter.GroupSort);
 
         return query;
@@ -72,8 +69,7 @@ internal class VehiclesReadableRepository(AmContext context, IMapper mapper)
     {
         return Set
             .GetQuery(filter.Filter)
-            .ApplyFilter(filter.Filter)
-            .OrderBy(x => x.SerialId);
+            .ApplyFilter(filter.Filter);
     }
 
     /// <summary>

@@ -10,11 +10,11 @@ namespace ixraren.data.am.module.repositories.implements
     internal static class DepartmentPropertyEx
     {
         /// <summary>
-        /// Returns the query as it is, so Count applies no filtering.
+        /// Narrows to the entry's values, so Count counts what the list holds.
         /// </summary>
         public static IQueryable<DepartmentProperty> ApplyFilter(this IQueryable<DepartmentProperty> query, PropertyBindingFilterOutput filter)
         {
-            return query;
+            return query.Where(x => x.EntryId == filter.EntryId);
         }
 
         /// <summary>
@@ -69,8 +69,7 @@ namespace ixraren.data.am.module.repositories.implements
 
         protected override IQueryable<DepartmentProperty> ListQueryable(ListFilter<PropertyBindingFilterOutput> filter, CancellationToken token)
         {
-            // The list is filtered by the filter's EntryId. Count uses only ApplyFilter, so it can
-            // differ from the number of listed rows.
+            // The list is filtered by the filter's EntryId.
             return Set.GetQuery(filter.Filter).ApplyFilter(filter.Filter);
         }
 

@@ -107,11 +107,9 @@ namespace ixraren.data.am.module.repositories.implements
 
         protected override IQueryable<Identifier> ListQueryable(ListFilter<IdentifierFilterOptions> filter, CancellationToken token)
         {
-            // The final OrderBy makes SerialId the list order, which keeps paging stable.
             return 
                 Set.GetQuery(filter.Filter)
-                .ApplyFilter(filter.Filter)
-                .OrderBy(x => x.SerialId);
+                .ApplyFilter(filter.Filter);
         }
 
         protected override async ValueTask<int> Count(IdentifierFilterOptions filter, CancellationToken token)
