@@ -1,4 +1,6 @@
 using ixraren.data.am.module;
+using ixraren.data.am.module.models;
+using ixraren.data.am.module.repositories.interfaces;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.Extensions.DependencyInjection;
@@ -30,5 +32,25 @@ public class AmDataTests(AmDataFixture fixture) : IClassFixture<AmDataFixture>
             .SelectMany(e => e.GetProperties().Select(p => (Table: StoreObjectIdentifier.Table(e.GetTableName()!), Property: p)))
             .Select(x => $"{x.Table.Name}.{x.Property.GetColumnName(x.Table)} {(x.Property.IsColumnNullable(x.Table) ? "YES" : "NO")}");
         Assert.Empty(expected.Where(x => !columns.Contains(x)));
+    }
+
+    [Fact]
+    public async Task Level_links_are_read_back_by_their_two_part_key()
+    {
+        using var scope = fixture.Services.CreateScope();
+        var repositories = scope.ServiceProvider.GetRequiredService<IRepositoriesCollection>();
+        var ct = CancellationToken.None;
+        var department = (await repositories.GetRepository<DepartmentOutput, DepartmentFilterOptions>().Create(ct, new DepartmentOutput { Name = "links" })).Value![0].Id;
+        var person = (await repositories.GetRepository<PersonOutput, PersonFilterOptions>().Create(ct, new PersonOutput { Name = "Dora", Surname = "Tester", DepartmentId = department })).Value![0].Id;
+        var level = (await repositories.GetRepository<LevelOutput, LevelFilterOptions>().Create(ct, new LevelOutput { Name = "links" })).Value![0].Id;
+        var departmentLevels = repositories.GetRepository<DepartmentLevelOutput, BindingFilterOutput>();
+        var personLevels = repositories.GetRepository<PersonLevelOutput, BindingFilterOutput>();
+        await departmentLevels.Create(ct, new DepartmentLevelOutput(department, level));
+        await personLevels.Create(ct, new PersonLevelOutput(person, level));
+
+        var got = await departmentLevels.Get([new(department, level), new(department, Guid.NewGuid())], ct);
+        Assert.Equal(new DepartmentLevelOutput(department, level), Assert.Single(got.Value!));
+        var gotPerson = await personLevels.Get([new(person, level), new(Guid.NewGuid(), level)], ct);
+        Assert.Equal(new PersonLevelOutput(person, level), Assert.Single(gotPerson.Value!));
     }
 }
