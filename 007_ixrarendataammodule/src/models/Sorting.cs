@@ -1,7 +1,7 @@
 namespace ixraren.data.am.module.models;
 
 /// <summary>
-/// Columns to order by; a null list leaves the query unsorted.
+/// Columns to order by; with a null list only SerialId orders, where the model has one.
 /// </summary>
 public record struct Sorting
 {

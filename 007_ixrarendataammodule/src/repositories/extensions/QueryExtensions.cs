@@ -49,6 +49,12 @@ internal static class QueryExtensions
         IOrderedQueryable<TIn>? orderedQueryable = null;
         var parameter = Expression.Parameter(typeof(TIn), "x");
 
+        // sort is a copy: SerialId is added to its list as the last constraint.
+        if (typeof(TIn).GetProperty("SerialId") is not null)
+        {
+            sort.SortingConstraint = [.. sort.SortingConstraint ?? [], new SortingConstraint { Id = "SerialId", SortingDirection = SortingDirection.ASC }];
+        }
+
         if (sort.SortingConstraint != null)
         {
             foreach (var field in sort.SortingConstraint)
@@ -70,17 +76,6 @@ internal static class QueryExtensions
                     _ => throw new InvalidOperationException("Wrong for this request"),
                 };
             }
-        }
-
-        if (typeof(TIn).GetProperty("SerialId") is not null)
-        {
-            var serialId = Expression.Lambda<Func<TIn, object>>(
-                Expression.Convert(Expression.Property(parameter, "SerialId"), typeof(object)),
-                parameter
-            );
-            orderedQueryable = orderedQueryable is null
-                ? System.Linq.Queryable.OrderBy(query, serialId)
-                : System.Linq.Queryable.ThenBy(orderedQueryable, serialId);
         }
 
         return orderedQueryable ?? query;
