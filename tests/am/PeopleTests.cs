@@ -33,6 +33,11 @@ public class PeopleTests(AmHost am) : IClassFixture<AmHost>
 
         var list = await client.ListPeopleAsync(new() { Includes = new() { IncludeDepartment = true }, DepartmentFilter = new() { DepartmentId = department.Id } });
         Assert.Equal(["P0", "P1", "P2", "P3"], list.People.Select(p => p.Name).Order());
+        // A string group and a numeric group each narrow the list.
+        var byName = new FilterConstraint { StringGroup = new() { And = { new StringConstraint { Id = "Name", Value = "P2", Comparator = FieldStringComparator.StartsWith } } } };
+        var bySerial = new FilterConstraint { NumericGroup = new() { And = { new NumericConstraint { Id = "SerialId", Value = list.People.Max(p => p.SerialId), Comparator = FieldNumericComparator.More } } } };
+        Assert.Equal(["P2"], (await client.ListPeopleAsync(new() { GroupFilter = new() { FilterConstraint = { byName } } })).People.Select(p => p.Name));
+        Assert.Equal(["P4", "P5"], (await client.ListPeopleAsync(new() { GroupFilter = new() { FilterConstraint = { bySerial } } })).People.Select(p => p.Name).Order());
         var streamed = new List<PersonDescriptor>();
         using (var call = client.StreamPeople(new() { Token = new() { PageSize = 4 } }))
             await foreach (var r in call.ResponseStream.ReadAllAsync()) streamed.AddRange(r.People);
@@ -65,5 +70,7 @@ public class PeopleTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal(StatusCode.NotFound, e.StatusCode);
         e = await Assert.ThrowsAsync<RpcException>(async () => await client.CreatePeopleAsync(new() { Person = new() { Name = "No surname" } }));
         Assert.Equal(StatusCode.InvalidArgument, e.StatusCode);
+        e = await Assert.ThrowsAsync<RpcException>(async () => await client.CreatePeopleAsync(new() { Person = new() { Name = "Lost", Surname = "Doe", DepartmentId = Guid.NewGuid().ToString() } }));
+        Assert.Equal(StatusCode.Internal, e.StatusCode);
     }
 }

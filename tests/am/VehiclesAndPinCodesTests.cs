@@ -53,7 +53,8 @@ public class VehiclesAndPinCodesTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal(2, (await client.ListPinCodesAsync(new())).PinCodes.Count);
 
         var change = new PinCodeDescriptor { Id = a.Id, Name = "Gate", Code = "4321", PersonId = ann };
-        var updated = await client.UpdatePinCodesAsync(new() { PinCodePackets = { new UpdatePinCodesRequest.Types.PinCodeUpdatePacket { PinCode = change } } });
+        // A guid packet beside the model packet is passed over.
+        var updated = await client.UpdatePinCodesAsync(new() { PinCodePackets = { new UpdatePinCodesRequest.Types.PinCodeUpdatePacket { Guid = b.Id }, new UpdatePinCodesRequest.Types.PinCodeUpdatePacket { PinCode = change } } });
         Assert.Equal("4321", Assert.Single(updated.PinCodes).Code);
         Assert.Equal("Gate", (await client.GetPinCodeAsync(new() { Id = a.Id })).PinCode.Name);
 

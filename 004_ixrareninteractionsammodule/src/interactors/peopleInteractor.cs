@@ -180,12 +180,9 @@ public class PeopleInteractor {
         try {
             var toCreate = _mapper.Map<PersonOutput>(person);
             var result = await _repository.Create(token, [toCreate]);
-            // Indexing comes before the Success check, so a failed create with an empty Value
-            // array throws here instead of mapping to a 404 or 409.
-            var pResult = result.Value[0];
             await _repositoriesCollection.CommitTransaction(token);
             return result.Success switch {
-                ResultCode.Success => new Option<PersonDescriptor>(true, 200, _mapper.Map<PersonDescriptor>(pResult), "", ""),
+                ResultCode.Success => new Option<PersonDescriptor>(true, 200, _mapper.Map<PersonDescriptor>(result.Value[0]), "", ""),
                 ResultCode.NotFound => new Option<PersonDescriptor>(false, 404, null, "", ""),
                 ResultCode.Conflict => new Option<PersonDescriptor>(false, 409, null, "", ""),
                 _ => new Option<PersonDescriptor>(false, 500, null, "", "")

@@ -10,6 +10,7 @@ public static class ValidationExtensions
     /// </summary>
     public static void ValidateAndThrowRpc<T>(this IValidator<T> validator, T instance)
     {
+        if (instance is null) return;
         var result = validator.Validate(instance);
         if (!result.IsValid)
         {
