@@ -40,13 +40,13 @@ internal class Localizer : ResourceStringLocalizer, IStringLocalizer {
         }
 
         protected override LocalizedString Get(string name) {
-            var key = Path.Combine(Asm, "resource", name);
+            var key = Path.Combine(Asm, "resource", Culture.Name, name);
             // A miss on the requested key loads and caches every entry of the file, so later names
             // come from the cache. A name absent from the file misses each time and reparses the
             // file.
             if (_cache.Get<LocalizedString>(key) == null) {
                 foreach (var i in GetAllStrings(false)) {
-                    _cache.Set(Path.Combine(Asm, "resource", i.Name), i);
+                    _cache.Set(Path.Combine(Asm, "resource", Culture.Name, i.Name), i);
                 }
             }
 
@@ -54,7 +54,7 @@ internal class Localizer : ResourceStringLocalizer, IStringLocalizer {
             _logger.LogTrace("Assembly {Asm} ask resource: {name}", Asm, name);
 
             // The key is built with Path.Combine, so its separator follows the platform, e.g.
-            // "App/resource/Title" on Linux.
+            // "App/resource/en-US/Title" on Linux.
             return _cache.Get(key, () => LoadString(name));
         }
 
