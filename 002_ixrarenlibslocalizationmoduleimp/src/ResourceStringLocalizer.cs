@@ -21,9 +21,9 @@ internal class ResourceStringLocalizer<T> : IStringLocalizer<T> {
     public LocalizedString this[string name] => new(name, get(name));
 
     /// <summary>
-    /// The arguments are not applied; the raw resource text is returned unformatted.
+    /// The arguments are applied to the resource text using the localizer's culture.
     /// </summary>
-    public LocalizedString this[string name, params object[] arguments] => new(name, get(name));
+    public LocalizedString this[string name, params object[] arguments] => new(name, string.Format(Culture, get(name), arguments));
 
     public ResourceStringLocalizer(string asmName, CultureInfo culture) {
         Culture = culture;
