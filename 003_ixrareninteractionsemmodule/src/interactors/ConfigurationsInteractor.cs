@@ -50,9 +50,10 @@ public class ConfigurationsInteractor
 
         await foreach (var listResult in dataStream)
         {
-            // Only the last page's result code is kept, so an earlier failure is hidden if a later
-            // page succeeds. Pages that fail still add their mapped values.
-            success = listResult.Success;
+            // The first failing page's result code is kept, so a later successful page does not
+            // hide it. Pages that fail still add their mapped values.
+            if (success == ResultCode.Success)
+                success = listResult.Success;
 
             resultData = resultData.Concat(_mapper.Map<Ixraren.Em.ConfigurationDescriptor[]>(listResult.Value));
         }
@@ -95,6 +96,9 @@ public class ConfigurationsInteractor
             await foreach (var listResult in dataStream)
             {
                 var success = listResult.Success;
+
+                if (success is not ResultCode.Success and not ResultCode.NotFound)
+                    return new Option<Ixraren.Em.ConfigurationDescriptor>(false, success == ResultCode.Duplicate ? 409 : 500);
 
                 resultData = resultData.Concat(_mapper.Map<Ixraren.Em.ConfigurationDescriptor[]>(listResult.Value));
             }
