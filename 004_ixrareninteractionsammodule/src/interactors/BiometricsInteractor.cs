@@ -158,6 +158,7 @@ namespace ixraren.interactions.am.module.interactors
 				// in the stream.
 				yield return new()
 				{
+					Success = true,
 					Model = responseModel,
 					ResultCode = 200
 				};
