@@ -33,6 +33,11 @@ public class DepartmentsInteractor
         _mapper = mapper;
     }
 
+    private static ResultCode FirstFailure(ResultCode current, ResultCode next)
+    {
+        return current == ResultCode.Success ? next : current;
+    }
+
     internal async ValueTask<Option<Ixraren.Am.DepartmentDescriptor>> GetDepartment(
         Guid id,
         CancellationToken token
@@ -151,6 +156,8 @@ public class DepartmentsInteractor
                 )
             );
 
+        ResultCode collectionsCode = ResultCode.Success;
+
         // Ids are parsed with Guid.Parse, so a malformed id throws here and the transaction is
         // disposed without a commit.
         foreach ((var id, Ixraren.Am.UpdateDepartmentsRequest.Types.DepartmentsCollections? remove)
@@ -159,16 +166,17 @@ public class DepartmentsInteractor
         {
             if (remove is not null)
             {
-                if (remove.AccessLevels is not null)
+                if (remove.AccessLevels is { Count: > 0 })
                 {
                     DepartmentLevelOutput[] output = remove.AccessLevels
                         .Select(x => new DepartmentLevelOutput(Guid.Parse(id), Guid.Parse(x.Id)))
                         .ToArray();
 
-                    await departmentLevelRepository.Delete(token, output);
+                    collectionsCode = FirstFailure(collectionsCode,
+                        (await departmentLevelRepository.Delete(token, output)).Success);
                 }
 
-                if (remove.People is not null)
+                if (remove.People is { Count: > 0 })
                 {
                     // People are deleted by person id alone; the department id plays no part in
                     // the key.
@@ -176,10 +184,11 @@ public class DepartmentsInteractor
                         .Select(x => new PersonOutput { Id = Guid.Parse(x.Id) })
                         .ToArray();
 
-                    await departmentPersonRepository.Delete(token, output);
+                    collectionsCode = FirstFailure(collectionsCode,
+                        (await departmentPersonRepository.Delete(token, output)).Success);
                 }
 
-                if (remove.ExtendedParams is not null)
+                if (remove.ExtendedParams is { Count: > 0 })
                 {
                     EntryPropertyOutput[] rules = _mapper
                         .Map<EntryPropertyOutput[]>(remove.ExtendedParams);
@@ -194,7 +203,8 @@ public class DepartmentsInteractor
                         })
                         .ToArray();
 
-                    await propertyRepository.Delete(token, rules);
+                    collectionsCode = FirstFailure(collectionsCode,
+                        (await propertyRepository.Delete(token, rules)).Success);
                 }
             }
         }
@@ -216,16 +226,17 @@ public class DepartmentsInteractor
         {
             if (add is not null)
             {
-                if (add.AccessLevels is not null)
+                if (add.AccessLevels is { Count: > 0 })
                 {
                     DepartmentLevelOutput[] output = add.AccessLevels
                         .Select(x => new DepartmentLevelOutput(Guid.Parse(id), Guid.Parse(x.Id)))
                         .ToArray();
 
-                    await departmentLevelRepository.Create(token, output);
+                    collectionsCode = FirstFailure(collectionsCode,
+                        (await departmentLevelRepository.Create(token, output)).Success);
                 }
 
-                if (add.People is not null)
+                if (add.People is { Count: > 0 })
                 {
                     // Mutates the request's own descriptors so the mapped PersonOutput carries
                     // this department's id.
@@ -234,12 +245,13 @@ public class DepartmentsInteractor
                         x.DepartmentId = id;
                     }
 
-                    await departmentPersonRepository.Create(
-                        token, _mapper.Map<PersonOutput[]>(add.People)
-                    );
+                    collectionsCode = FirstFailure(collectionsCode,
+                        (await departmentPersonRepository.Create(
+                            token, _mapper.Map<PersonOutput[]>(add.People)
+                        )).Success);
                 }
 
-                if (add.ExtendedParams is not null)
+                if (add.ExtendedParams is { Count: > 0 })
                 {
                     EntryPropertyOutput[] rules = _mapper
                         .Map<EntryPropertyOutput[]>(add.ExtendedParams);
@@ -254,7 +266,8 @@ public class DepartmentsInteractor
                         })
                         .ToArray();
 
-                    await propertyRepository.Update(token, rules);
+                    collectionsCode = FirstFailure(collectionsCode,
+                        (await propertyRepository.Update(token, rules)).Success);
                 }
             }
         }
@@ -269,9 +282,14 @@ public class DepartmentsInteractor
             updateResult = await _repository.Update(token, changes);
         }
 
-        // Commit happens before the success code of the update is checked, so collection changes
-        // are kept even when the method then returns 404, 409 or 500.
-        await _repositoriesCollection.CommitTransaction(token);
+        ResultCode outcome = FirstFailure(collectionsCode, updateResult.Success);
+
+        // Commit happens only when every collection change and the update succeeded; otherwise
+        // the transaction is disposed without a commit.
+        if (outcome == ResultCode.Success)
+        {
+            await _repositoriesCollection.CommitTransaction(token);
+        }
 
         // Only id-only packets are re-read here; packets carrying a Department come back through
         // updateResult, and the two are concatenated in the reply.
@@ -285,9 +303,9 @@ public class DepartmentsInteractor
         Result<DepartmentOutput[]> result = await _repository
             .Get(filterObject, token);
 
-        // The outcome depends only on the department update; the follow-up Get result's own code
-        // is not inspected.
-        return updateResult.Success switch
+        // The outcome depends on the collection changes and the department update; the follow-up
+        // Get result's own code is not inspected.
+        return outcome switch
         {
             ResultCode.Success => new
             Option<Ixraren.Am.DepartmentDescriptor[]>(
