@@ -51,6 +51,13 @@ namespace ixraren.interactions.am.module.interactors
 		var options = _mapper.Map<TimezoneIntervalFilterOptions>(filter);
 
 		var request = await _repository.List(options, token);
+		if (request.Success != ResultCode.Ok)
+			return request.Success switch
+			{
+				ResultCode.NotFound => new Option<Ixraren.Am.ListTimezoneIntervalsResponse>( false, 404, null, "", "" ),
+				ResultCode.Conflict => new Option<Ixraren.Am.ListTimezoneIntervalsResponse>( false, 409, null, "", "" ),
+				_ => new Option<Ixraren.Am.ListTimezoneIntervalsResponse>( false, 500, null, "", "" )
+			};
 
 		var result = new Ixraren.Am.ListTimezoneIntervalsResponse();
 		result.Intervals.AddRange(_mapper.Map< Ixraren.Am.IntervalDescriptor[] >(request.Value));
@@ -65,9 +72,8 @@ namespace ixraren.interactions.am.module.interactors
 			Size = request.ResponseToken.Count
 		};
 
-		// Listing never inspects the store's success code: any outcome is reported as 200, and a
-		// failed store result that carries no value or response token would throw here instead of
-		// becoming 404, 409 or 500.
+		// Only a successful store result reaches this point, and it is reported as 200; failures
+		// have already become 404, 409 or 500 above.
 		return new Option<Ixraren.Am.ListTimezoneIntervalsResponse> { Success = true, ResultCode = 200, Model = result };
     }
 
