@@ -37,6 +37,13 @@ public class LevelsInteractor
         _mapper = mapper;
     }
 
+    private static int StatusOf(ResultCode code) => code switch
+    {
+        ResultCode.NotFound => 404,
+        ResultCode.Conflict => 409,
+        _ => 500
+    };
+
     /// <summary>
     /// Retrieves a level by its unique identifier.
     /// </summary>
@@ -74,10 +81,11 @@ public class LevelsInteractor
     {
         var mapFilter = _mapper.Map<LevelFilterOptions>(filter);
         var result = await _repository.List(mapFilter, token);
+        if (result.Success != ResultCode.Ok)
+            return new Option<ListLevelsResponse>(false, StatusOf(result.Success), null, "", "");
         
         var model = new ListLevelsResponse();
-        // result.Success is never checked here, so a failed listing still returns 200 with
-        // whatever Value and ResponseToken the repository supplied.
+        // A failed listing returns its status code above with no model.
         model.Levels.AddRange(_mapper.Map<AccessLevelDescriptor[]>(result.Value));
         // Echoes the repository's paging back so the caller can ask for the next page; Size
         // carries the repository's Count.
@@ -106,43 +114,47 @@ public class LevelsInteractor
             .Select(x => x.AccessLevel);
         
         // Removals run before additions, so a packet that removes and re-adds the same access
-        // point ends with that point present. Each delete result is not checked, and a failed
-        // delete does not stop the loop.
+        // point ends with that point present. A failed delete ends the update without committing.
         foreach ((var id, var packets) in request.AccessLevelsPackets.Select(x => (x.ModelCase == UpdateLevelsRequest.Types.LevelUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.AccessLevel.Id, x.Removed)))
         {
-            if (packets is {} collections)
+            if (packets is { AccessPoints.Count: > 0 } collections)
             {
                 var apOutRemove = _mapper.Map<AccessPointOutput[]>(collections.AccessPoints);
-                await apRepo.Delete(token, apOutRemove);
+                var removed = await apRepo.Delete(token, apOutRemove);
+                if (removed.Success != ResultCode.Ok)
+                    return new Option<AccessLevelDescriptor[]>(false, StatusOf(removed.Success), null, "", "");
             }
         }
         // Added points are stamped with their level's id before mapping, so each new access point
         // joins the level named by its packet's Guid or by its AccessLevel.Id.
         foreach ((var id, var packets) in request.AccessLevelsPackets.Select(x => (x.ModelCase == UpdateLevelsRequest.Types.LevelUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.AccessLevel.Id, x.Added)))
         {
-            if (packets is {} collections)
+            if (packets is { AccessPoints.Count: > 0 } collections)
             {
                 foreach (var descriptor in collections.AccessPoints)
                     descriptor.AccessLevelId = id;
                 var apOutAdd = _mapper.Map<AccessPointOutput[]>(collections.AccessPoints);
-                await apRepo.Create(token, apOutAdd);
+                var added = await apRepo.Create(token, apOutAdd);
+                if (added.Success != ResultCode.Ok)
+                    return new Option<AccessLevelDescriptor[]>(false, StatusOf(added.Success), null, "", "");
             }
         }
         
         // Stays default when no packet carries an AccessLevel, so Success is the enum's default
-        // value and the switch below yields that value's mapping, not a report of the access-point
-        // changes.
+        // value and the switch below reports 200 with no levels once the access-point changes
+        // are committed.
         Result<LevelOutput[]> result = default;
         
         if (lvlOutputs.Any())
         {
             var lvlOutAdd = _mapper.Map<LevelOutput[]>(lvlOutputs);
             result = await _repository.Update(token, lvlOutAdd);
+            if (result.Success != ResultCode.Ok)
+                return new Option<AccessLevelDescriptor[]>(false, StatusOf(result.Success), null, "", "");
         }
 
-        // Commit comes after every repository call, including a failed Update, so access-point
-        // changes are committed whatever the level update returned. If an exception escapes before
-        // this line, the using disposes the uncommitted transaction.
+        // Commit comes only after every repository call succeeded. If the method returns or an
+        // exception escapes before this line, the using disposes the uncommitted transaction.
         await _repositoriesCollection.CommitTransaction(token);
         
         // Each ResultCode maps to an HTTP-style code: Ok 200, NotFound 404, Conflict 409, and any
