@@ -75,14 +75,16 @@ public class PersonPassagesInteractor
         }
 
         // Each link is written in its own call, so one that fails leaves the ones before it in
-        // place. The exception is logged but does not set the error flag.
+        // place. A failed result or an exception sets the error flag; the exception is logged.
         try
         {
             foreach (var x in regionPersonLinks)
-                await regionPersonLink.Update(token, [x]);
+                if ((await regionPersonLink.Update(token, [x])).Success != ResultCode.Success)
+                    hasError = true;
         }
         catch (Exception e)
         {
+            hasError = true;
             _logger.LogError(e, e.Message);
         }
         
