@@ -53,6 +53,15 @@ public class PhotosInteractor
         var options = _mapper.Map<PhotoFilterOptions>(filter);
         
         var result = await _repository.List(options, token);
+        if (result.Success != ResultCode.Success)
+        {
+            return new Option<Ixraren.Am.ListPhotosResponse>(false, result.Success switch
+            {
+                ResultCode.NotFound => 404,
+                ResultCode.Constraint => 409,
+                _ => 500
+            }, null, "", "");
+        }
         var response = new Ixraren.Am.ListPhotosResponse();
 
         // The page token reports the repository's count as the size, alongside the offset and page
@@ -162,12 +171,22 @@ public class PhotosInteractor
             PersonId = id,
         }, token);
 
+        if (list.Success != ResultCode.Success)
+        {
+            return new Option<Ixraren.Am.PhotoDescriptor>(false, list.Success switch
+            {
+                ResultCode.NotFound => 404,
+                ResultCode.Constraint => 409,
+                _ => 500
+            }, null, "", "");
+        }
+
         if (list.Success == ResultCode.Success && list.Value.Length == 0)
         {
             return new Option<Ixraren.Am.PhotoDescriptor>(false, 404, null, "", "");
         }
         
-        // A failed list that is not empty is still returned as 200.
+        // A successful list that is not empty is returned as 200.
         return new Option<Ixraren.Am.PhotoDescriptor>(true, 200, _mapper.Map<Ixraren.Am.PhotoDescriptor>(list.Value[0]), "", "");
     }
     
@@ -182,6 +201,16 @@ public class PhotosInteractor
         {
             PersonId = id,
         }, token);
+
+        if (list.Success != ResultCode.Success)
+        {
+            return new Option<Ixraren.Am.ThumbnailDescriptor>(false, list.Success switch
+            {
+                ResultCode.NotFound => 404,
+                ResultCode.Constraint => 409,
+                _ => 500
+            }, null, "", "");
+        }
 
         if (list.Success == ResultCode.Success && list.Value.Length == 0)
         {
