@@ -37,6 +37,13 @@ public class PinCodesInteractor(
         // Paging values are copied from the repository's response token, so the page returned can
         // differ from the one requested.
         var int32 = await _repository.List(options, token);
+        if (int32.Success != ResultCode.Success)
+            return int32.Success switch
+            {
+                ResultCode.NotFound => new(false, 404),
+                ResultCode.Conflict => new(false, 409),
+                _ => new(false, 500)
+            };
         var response = new ListPinCodesResponse();
         // The response starts empty and is filled by AddRange, since the repeated field on the
         // generated message is read-only.
@@ -47,7 +54,7 @@ public class PinCodesInteractor(
             PageSize = int32.ResponseToken.PageSize,
             Size = int32.ResponseToken.Count
         };
-        // List always reports success with 200; the repository result code is not checked here.
+        // Once the repository call succeeds, List reports success with 200.
         return new Option<ListPinCodesResponse>()
         {
             Success = true, 
