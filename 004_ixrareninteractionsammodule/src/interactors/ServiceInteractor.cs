@@ -46,9 +46,9 @@ public class ServiceInteractor
     public async Task CreateBackup(CancellationToken token)
     {
         await Task.Yield();
-        // The returned value is not awaited, so the backup's completion and errors are not seen by
+        // The returned value is awaited, so the backup's completion and errors are seen by
         // the caller.
-        _migration?.UseFunction("am_migro", "backup", "");
+        await (_migration?.UseFunction("am_migro", "backup", "") ?? Task.CompletedTask);
     }
 
     public IAsyncEnumerable<byte[]> DownloadBackup(string name, CancellationToken token)
