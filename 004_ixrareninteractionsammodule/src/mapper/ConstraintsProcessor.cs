@@ -77,6 +77,9 @@ internal class ConstraintsProcessor : IValueResolver<Ixraren.Am.PropertyDescript
 		if (constraints!.RangeConstraint != null)
 		{
 			destination.RangeConstraint = context.Mapper.Map<Ixraren.Am.RangeConstraint>(constraints.RangeConstraint);
+			return;
 		}
+
+		destination.NullConstraint = Google.Protobuf.WellKnownTypes.NullValue.NullValue;
 	}
 }
