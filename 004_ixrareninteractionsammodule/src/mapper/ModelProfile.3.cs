@@ -60,10 +60,10 @@ namespace ixraren.interactions.am.module.mapper {
 
 			CreateMap<TimezoneOutput, csGrpc.TimezoneDescriptorNoLinks>()
 				.ForMember(dest => dest.CreatedAt, opt => {
-					opt.PreCondition(x => { _ = x.CreatedAt; return true; });
+					opt.PreCondition(x => x.CreatedAt != default);
 				})
 				.ForMember(dest => dest.UpdatedAt, opt => {
-					opt.PreCondition(x => { _ = x.UpdatedAt; return true; });
+					opt.PreCondition(x => x.UpdatedAt != default);
 				});
 			;
 
