@@ -10,7 +10,7 @@ namespace ixraren.interactions.am.module.mapper;
 /// Request-to-filter maps for list and stream queries. Each entity's list and stream requests share
 /// one filter type, so both query kinds select records under the same filter rules.
 /// </summary>
-public class ModelProfile : Profile
+public partial class ModelProfile : Profile
 {
 	public ModelProfile()
 	{
