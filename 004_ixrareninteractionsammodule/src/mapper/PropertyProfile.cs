@@ -27,7 +27,7 @@ public class PropertyProfile : Profile
             .AfterMap<ConstraintsProcessor>()
             .ForAllMembers(opt => opt.Condition((src, dst, srcMember) => srcMember != null));
 
-        // The precondition skips null source members, so unset default values and constraints
+        // The condition skips null resolved source members, so unset default values and constraints
         // leave existing destination fields intact on update mapping.
         CreateMap<Ixraren.Am.PropertyDescriptor, PropertySchemeOutput>()
             .ForMember(x => x.PropertyId, opt => opt.MapFrom(x => x.Id))
@@ -36,7 +36,7 @@ public class PropertyProfile : Profile
             .ForMember(x => x.Constraint, opt => opt.MapFrom<ConstraintsProcessor>())
             .ForMember(x => x.DefaultValue, opt => opt.MapFrom<ValueProcessor>())
             .ForMember(x => x.EntryType, opt => opt.MapFrom<EntryTypeResolver>())
-            .ForAllMembers(opt => opt.PreCondition((src, dst, srcMember) => srcMember != null));
+            .ForAllMembers(opt => opt.Condition((src, dst, srcMember) => srcMember != null));
 
         CreateMap<Ixraren.Am.PropertyCategoryDescriptor, PropertyCategoryOutput>().ReverseMap();
 
