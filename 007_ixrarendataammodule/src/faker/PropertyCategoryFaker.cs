@@ -58,7 +58,7 @@ internal class PropertyCategoryFaker : Faker<PropertyCategory>
     /// Property Category Faker
     /// </summary>
     /// <param name="options">Property Category Faker options</param>
-    public PropertyCategoryFaker(PropertyCategoryFakerOptions options)
+    public PropertyCategoryFaker(PropertyCategoryFakerOptions options) : this()
     {
         Options = options;
     }
@@ -66,8 +66,9 @@ internal class PropertyCategoryFaker : Faker<PropertyCategory>
     /// <summary>
     /// Property Category Faker
     /// </summary>
-    public PropertyCategoryFaker() : this(new PropertyCategoryFakerOptions())
+    public PropertyCategoryFaker()
     {
+        Options = new PropertyCategoryFakerOptions();
         RuleFor(x => x.Id,
             _ => Guid.Empty);
 
