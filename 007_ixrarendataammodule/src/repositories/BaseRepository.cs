@@ -143,7 +143,15 @@ internal abstract class BaseRepository<T, TFilter, TIn>(ILogger logger, AmContex
         {
             // The stub built from the incoming model is refreshed from the database first, so the
             // returned records hold stored values rather than caller input.
-            Context.Attach(entity).Reload();
+            var attached = Context.Attach(entity);
+            attached.Reload();
+            if (attached.State == EntityState.Detached)
+            {
+                return new Result<T[]>()
+                {
+                    Success = ResultCode.NotFound
+                };
+            }
             var rem = Context.Remove(entity);
             removedEntities.Add(rem.Entity);
 
