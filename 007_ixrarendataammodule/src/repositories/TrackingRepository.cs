@@ -32,6 +32,10 @@ internal class TrackingRepository(
     /// first registered. Entries are dropped in Push once 10 minutes old.
     /// </summary>
     private ConcurrentDictionary<Guid, DateTimeOffset> _requests = [];
+    /// <summary>
+    /// Time of the last read per subscription, used by Push to expire subscriptions unread for 10 minutes.
+    /// </summary>
+    private ConcurrentDictionary<Guid, DateTimeOffset> _lastRead = [];
 
     /// <summary>
     /// Stored JSON holds the entity type T2, which is then mapped to the output type T. A null
@@ -194,6 +198,7 @@ internal class TrackingRepository(
     /// </summary>
     public async ValueTask<ChangesResponse> GetUpdates(ChangesRequest<Guid> request, CancellationToken token)
     {
+        _lastRead[request.Request] = DateTimeOffset.UtcNow;
         if (!_requests.TryGetValue(request.Request, out DateTimeOffset dt))
         {
             dt = DateTimeOffset.UtcNow;
@@ -230,8 +235,8 @@ internal class TrackingRepository(
             RequestedSize = size,
         };
 
-        // The cursor advances only when something was returned. Reading it also refreshes the
-        // entry's age, which keeps an active subscription from expiring.
+        // The cursor advances only when something was returned. Every read refreshes the
+        // subscription's last-read time, which keeps an active subscription from expiring.
         if (remains is not 0)
         {
             _requests[request.Request] =
@@ -304,13 +309,14 @@ internal class TrackingRepository(
             hash = Guid.NewGuid().ToString("N");
         }
 
-        // Expires subscriptions whose cursor has not moved in 10 minutes. An expired id
+        // Expires subscriptions that have not been read in 10 minutes. An expired id
         // re-registers at the current time on its next read, and changes made in between are
         // skipped for it.
-        foreach (Guid _ in _requests.Where(x => DateTime.Now - x.Value > TimeSpan.FromMinutes(10))
+        foreach (Guid _ in _lastRead.Where(x => DateTimeOffset.UtcNow - x.Value > TimeSpan.FromMinutes(10))
                      .Select(x => x.Key).ToArray())
         {
             _requests.Remove(_, out DateTimeOffset dt);
+            _lastRead.Remove(_, out dt);
             _logger.LogInformation("Removed out of date subscription {guid}", _);
         }
 
