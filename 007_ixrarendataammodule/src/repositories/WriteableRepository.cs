@@ -63,8 +63,9 @@ internal abstract class WriteableRepository<T, TIn>: IWriteableRepository<T> whe
                 {
                     // Foreign keys that hold their default value are left unmarked, so an unloaded
                     // reference does not overwrite the stored relation.
-                    if (prop.Metadata.IsForeignKey() && prop.CurrentValue != null) 
-                        prop.IsModified = ! prop.CurrentValue.Equals(prop.Metadata.GetDefaultValue());
+                    if (prop.Metadata.IsForeignKey()) 
+                        prop.IsModified = prop.CurrentValue != null && ! prop.CurrentValue.Equals(
+                            prop.Metadata.ClrType.IsValueType ? Activator.CreateInstance(prop.Metadata.ClrType) : null);
                     // A column the database fills (created_at, updated_at) keeps its stored value
                     // when the model leaves it unset.
                     if (prop.Metadata.GetDefaultValueSql() != null && Equals(prop.CurrentValue, prop.Metadata.Sentinel))
