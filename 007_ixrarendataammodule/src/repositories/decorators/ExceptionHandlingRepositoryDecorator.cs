@@ -129,7 +129,7 @@ internal class ExceptionHandlingRepositoryDecorator<T, TFilter>(
 
     public override async IAsyncEnumerable<ListResult<T[]>> StreamData(ListFilter<TFilter> filter, [EnumeratorCancellation] CancellationToken token)
     {
-        IAsyncEnumerator<ListResult<T[]>> enumerator = repository.StreamData(filter, token).GetAsyncEnumerator(token);
+        await using IAsyncEnumerator<ListResult<T[]>> enumerator = repository.StreamData(filter, token).GetAsyncEnumerator(token);
         bool hasNext;
 
         // A yield cannot sit inside a try that has a catch, so each step is captured into result
