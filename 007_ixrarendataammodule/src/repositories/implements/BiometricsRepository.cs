@@ -88,6 +88,8 @@ namespace ixraren.data.am.module.repositories.implements
                         BiometricId = model.BiometricId,
                         AccessLevelId = model.AccessLevelId
                     };
+                else if (_context.Entry(entity).State != EntityState.Deleted)
+                    continue;
 
                 _context.BiometricLevels.Add(entity);
             }
