@@ -34,11 +34,11 @@ internal class DepartmentLevelRepository(
 
 	public override async ValueTask<ListResult<DepartmentLevelOutput[]>> List(BindingFilterOutput filter, CancellationToken token)
 	{
-		// The query reads People even though the entity type is DepartmentLevel; the mapping to
+		// The query reads DepartmentLevel entities; the mapping to
 		// DepartmentLevelOutput decides the shape.
-		IQueryable<Person> query = Context.People.AsNoTracking();
+		IQueryable<DepartmentLevel> query = Context.Set<DepartmentLevel>().AsNoTracking();
 		// Total count is taken before paging so the response reports the full size, synchronously.
-		var size = query.Select(x => x.Id).Count();
+		var size = query.Count();
 
 		// No ordering is applied, so page contents depend on database order. A page size of zero
 		// means 100 rows.
