@@ -34,10 +34,10 @@ internal class PersonLevelRepository(
 
 	public override async ValueTask<ListResult<PersonLevelOutput[]>> List(BindingFilterOutput filter, CancellationToken token)
 	{
-		// The query reads People and maps them to PersonLevelOutput.
-		IQueryable<Person> query = Context.People.AsNoTracking();
+		// The query reads PersonLevel rows and maps them to PersonLevelOutput.
+		IQueryable<PersonLevel> query = Context.Set<PersonLevel>().AsNoTracking();
 		// Counted before Skip and Take so Count reflects all rows, not the page.
-		var size = query.Select(x => x.Id).Count();
+		var size = query.Count();
 
 		// Zero page size falls back to 100; without an OrderBy, paging is not stable across calls.
 		query = query.Skip(filter.Token.PageOffset)
