@@ -67,7 +67,7 @@ internal class RegionPersonLinksRepository(
             await Context.SaveChangesAsync(token);
             await Tracking.Push(chs);
         }
-        catch (DbException err)
+        catch (Exception err) when (err is DbException or DbUpdateException)
         {
             // Any PostgreSQL error is reported as a duplicate, not only unique-key violations.
             if (err.InnerException is PostgresException pex)
@@ -129,8 +129,8 @@ internal class RegionPersonLinksRepository(
         query = query.Include(x => x.Region);
 
         // A page size of zero takes 100 rows, while the response echoes the requested zero.
-        query = query.Skip(filter.Token.PageOffset).Take(filter.Token.PageSize is 0 ? 100 : filter.Token.PageSize)
-            .OrderBy(x => x.PassageTime);
+        query = query.OrderBy(x => x.PassageTime)
+            .Skip(filter.Token.PageOffset).Take(filter.Token.PageSize is 0 ? 100 : filter.Token.PageSize);
         await query.LoadAsync(token);
 
         return new()
