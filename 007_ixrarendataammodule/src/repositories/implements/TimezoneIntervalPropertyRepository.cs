@@ -20,8 +20,7 @@ static file class TimezoneIntervalPropertyExtensions
 
     public static IQueryable<TimezoneIntervalProperty> GetQuery(this IQueryable<TimezoneIntervalProperty> query)
     {
-        var filter = new PropertyBindingFilterOutput();
-        return query.GetQuery(filter);
+        return query.AsNoTracking().Include(x => x.PropertySchema);
     }
 
     public static IQueryable<TimezoneIntervalProperty> GetQuery(this IQueryable<TimezoneIntervalProperty> query, PropertyBindingFilterOutput filter)
@@ -31,8 +30,7 @@ static file class TimezoneIntervalPropertyExtensions
         // The schema is loaded eagerly so each property can be mapped together with its schema.
         query = query.Include(x => x.PropertySchema);
 
-        // The entry condition is always applied. The parameterless overload passes a freshly
-        // created filter, so it matches that filter's EntryId.
+        // The entry condition is always applied here; the parameterless overload has none.
         query = query.Where(x => x.EntryId == filter.EntryId);
 
         return query;
