@@ -43,6 +43,7 @@ internal class ThumbnailWorker : IJob
     {
         // Tags this run's log lines so successive runs can be told apart.
         var guid = Guid.NewGuid();
+        var failedIds = new List<Guid>();
 
         _logger.LogInformation("[{Key}] {guid} has started", Key, guid);
 
@@ -65,7 +66,8 @@ internal class ThumbnailWorker : IJob
 
             // Selects photos lacking a thumbnail or changed since it was made; at most ten per
             // batch.
-            var photos = exceptLinq.Where(x => x.Thumbnail == null || x.Thumbnail.UpdatedAt < x.Photo.UpdatedAt)
+            var photos = exceptLinq.Where(x => (x.Thumbnail == null || x.Thumbnail.UpdatedAt < x.Photo.UpdatedAt)
+                                               && !failedIds.Contains(x.Photo.Id))
                 .Take(10)
                 .ToList();
 
@@ -89,8 +91,8 @@ internal class ThumbnailWorker : IJob
                 catch (Exception e)
                 {
                     _logger.LogError(e, "[{Key}] Failed to process photo into thumbnail. Photo: {0}", Key, photo.Id);
-                    // A failed photo still matches the filter, so it is picked up again by the
-                    // next batch.
+                    // A failed photo is left out of the remaining batches of this run.
+                    failedIds.Add(photo.Id);
                     continue;
                 }
 
