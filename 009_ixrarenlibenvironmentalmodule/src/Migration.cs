@@ -68,6 +68,11 @@ public class Migration(PgCreds builder)
         });
 
         await Task.WhenAll(t1, t2);
+        await process.WaitForExitAsync();
+        if (process.ExitCode != 0)
+        {
+            throw new InvalidOperationException($"Migration tool exited with code {process.ExitCode}.");
+        }
 
         Console.WriteLine("===================== MIGRATION END =====================");
     }
