@@ -4,6 +4,7 @@ using ixraren.data.em.module.interfaces;
 using ixraren.data.em.module.models;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
+using System.Linq;
 
 namespace ixraren.data.em.module.repositories;
 
@@ -49,22 +50,33 @@ internal abstract class BaseRepository<T, TFilter, TIn> : IRepository<T, TFilter
     protected string Login => Session?.UserClaims?.Login ?? "";
 
 
+    private object?[] KeyOf(TIn entity)
+    {
+        var entry = Context.Entry(entity);
+        return entry.Metadata.FindPrimaryKey()!.Properties.Select(p => entry.Property(p.Name).CurrentValue).ToArray();
+    }
+
+
     public virtual async ValueTask<ListResult<T[]>> Get(T[] models, CancellationToken token)
     {
         var entities = AutoMapper.Map<TIn[]>(models);
+        var found = new List<TIn>(entities.Length);
 
-        foreach (var entity in entities)
+        foreach (var mapped in entities)
         {
-            // Attach marks the mapped entity as tracked so Reload can overwrite its fields from
-            // the database; attaching two entities with the same key throws.
-            Context.Set<TIn>().Attach(entity);
+            // FindAsync returns the instance already tracked for the key, or loads it, so Reload
+            // can overwrite its fields from the database; keys without a row are skipped.
+            var entity = await Context.Set<TIn>().FindAsync(KeyOf(mapped), token);
+            if (entity == null) continue;
             // Synchronous loads run inside an async method, so the token is not honoured here.
             Context.Entry(entity).Reload();
+            if (Context.Entry(entity).State == EntityState.Detached) continue;
             foreach (var collection in Context.Entry(entity).Collections) collection.Load();
             foreach (var reference in Context.Entry(entity).References) reference.Load();
+            found.Add(entity);
         }
 
-        var data = AutoMapper.Map<T[]>(entities);
+        var data = AutoMapper.Map<T[]>(found.ToArray());
 
         return new ListResult<T[]>
         {
@@ -110,6 +122,9 @@ internal abstract class BaseRepository<T, TFilter, TIn> : IRepository<T, TFilter
     public virtual async ValueTask<Result<T[]>> Delete(CancellationToken token, params T[] models)
     {
         var entities = AutoMapper.Map<TIn[]>(models);
+        for (var i = 0; i < entities.Length; i++)
+            entities[i] = await Context.Set<TIn>().FindAsync(KeyOf(entities[i]), token) ?? entities[i];
+        var states = entities.Select(e => Context.Entry(e).State).ToArray();
 
         Context.Set<TIn>().RemoveRange(entities);
         try
@@ -118,6 +133,7 @@ internal abstract class BaseRepository<T, TFilter, TIn> : IRepository<T, TFilter
         }
         catch (Exception ex)
         {
+            for (var i = 0; i < entities.Length; i++) Context.Entry(entities[i]).State = states[i];
             Logger.LogError(ex, "");
             return new Result<T[]>(ResultCode.InternalError, [], ex.Message, "");
         }
