@@ -21,12 +21,11 @@ internal static class AccessPointPropertyQueryExtensions
     }
     
     /// <summary>
-    /// A default filter is used here, so single and batch lookups also filter on its EntryId.
+    /// No entry condition is applied here, so single and batch lookups match on their own keys.
     /// </summary>
     public static IQueryable<AccessPointProperty> GetQuery(this IQueryable<AccessPointProperty> query)
     {
-        var filter = new PropertyBindingFilterOutput();
-        return query.GetQuery(filter);
+        return query.AsNoTracking().Include(x => x.PropertySchema);
     }
 
     public static IQueryable<AccessPointProperty> GetQuery(this IQueryable<AccessPointProperty> query, PropertyBindingFilterOutput filter)

@@ -29,13 +29,11 @@ internal static class IdentifierPropertyQueryExtensions
     }
 
     /// <summary>
-    /// The default filter leaves EntryId at its default value, so GetQuery without a filter only
-    /// returns properties whose entry id equals that default.
+    /// Without a filter no entry condition is applied, so lookups match on their own keys.
     /// </summary>
     public static IQueryable<IdentifierProperty> GetQuery(this IQueryable<IdentifierProperty> query)
     {
-        var filter = new PropertyBindingFilterOutput();
-        return query.GetQuery(filter);
+        return query.AsNoTracking().Include(x => x.PropertySchema);
     }
 
     public static IQueryable<IdentifierProperty> GetQuery(this IQueryable<IdentifierProperty> query,
@@ -60,8 +58,7 @@ internal class IdentifierPropertyRepository : ReadableRepository<EntryPropertyOu
     }
 
     /// <summary>
-    /// The lookup goes through GetQuery without a filter, so it also carries that query's entry-id
-    /// condition alongside the key match.
+    /// The lookup goes through GetQuery without a filter, so only the key match applies.
     /// </summary>
     protected override async ValueTask<IdentifierProperty> Get(IdentifierProperty model, CancellationToken token)
     {

@@ -20,10 +20,8 @@ internal static class LevelPropertyQueryExtensions
 
     public static IQueryable<LevelProperty> GetQuery(this IQueryable<LevelProperty> query)
     {
-        // The default EntryId limits the results to properties whose entry id equals its default
-        // value.
-        var filter = new PropertyBindingFilterOutput();
-        return query.GetQuery(filter);
+        // No entry condition; the lookups add their own key match.
+        return query.AsNoTracking().Include(x => x.PropertySchema);
     }
 
     public static IQueryable<LevelProperty> GetQuery(this IQueryable<LevelProperty> query,

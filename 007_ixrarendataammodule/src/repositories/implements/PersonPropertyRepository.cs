@@ -27,10 +27,8 @@ internal static class PersonPropertyRepositoryQueryExtensions
 
 	public static IQueryable<PersonProperty> GetQuery(this IQueryable<PersonProperty> query)
 	{
-		// A default filter carries the default EntryId, so this overload matches only rows with
-		// that EntryId.
-		var filter = new PropertyBindingFilterOutput();
-		return query.GetQuery(filter);
+		// No entry condition; the lookups add their own key match.
+		return query.AsNoTracking().Include(x => x.PropertySchema);
 	}
 
 	public static IQueryable<PersonProperty> GetQuery(this IQueryable<PersonProperty> query,

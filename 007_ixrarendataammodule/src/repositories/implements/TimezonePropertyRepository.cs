@@ -20,8 +20,7 @@ static file class TimezonePropertyExtensions
 
     public static IQueryable<TimezoneProperty> GetQuery(this IQueryable<TimezoneProperty> query)
     {
-        var filter = new PropertyBindingFilterOutput();
-        return query.GetQuery(filter);
+        return query.AsNoTracking().Include(x => x.PropertySchema);
     }
 
     public static IQueryable<TimezoneProperty> GetQuery(this IQueryable<TimezoneProperty> query, PropertyBindingFilterOutput filter)
@@ -31,7 +30,7 @@ static file class TimezonePropertyExtensions
         // The schema is loaded eagerly so that mapping to the output has it.
         query = query.Include(x => x.PropertySchema);
 
-        // Always restricts to one entry. The parameterless overload uses a new filter's EntryId.
+        // Always restricts to one entry; the parameterless overload has no entry condition.
         query = query.Where(x => x.EntryId == filter.EntryId);
 
         return query;

@@ -21,12 +21,11 @@ internal static class TimezoneShiftworkIntervalPropertyQueryExtensions
     }
 
     /// <summary>
-    /// Uses a default filter, so rows are limited to whatever EntryId that default carries.
+    /// No entry condition is applied here; the lookups add their own key match.
     /// </summary>
     public static IQueryable<TimezoneShiftworkIntervalProperty> GetQuery(this IQueryable<TimezoneShiftworkIntervalProperty> query)
     {
-        var filter = new PropertyBindingFilterOutput();
-        return query.GetQuery(filter);
+        return query.AsNoTracking().Include(x => x.PropertySchema);
     }
 
     public static IQueryable<TimezoneShiftworkIntervalProperty> GetQuery(this IQueryable<TimezoneShiftworkIntervalProperty> query,

@@ -22,9 +22,7 @@ namespace ixraren.data.am.module.repositories.implements
         /// </summary>
         public static IQueryable<DepartmentProperty> GetQuery(this IQueryable<DepartmentProperty> query)
         {
-            var filter = new PropertyBindingFilterOutput();
-
-            return GetQuery(query, filter);
+            return query.AsNoTracking().Include(x => x.PropertySchema);
         }
 
         public static IQueryable<DepartmentProperty> GetQuery(this IQueryable<DepartmentProperty> query, PropertyBindingFilterOutput filter)
