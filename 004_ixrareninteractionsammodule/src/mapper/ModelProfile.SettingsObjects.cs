@@ -40,8 +40,8 @@ public partial class ModelProfile : Profile
         .ConstructUsing(x => (new TimezoneOutput()));
 
         CreateMap<TimezoneOutput, TimezoneDescriptorNoLinks>()
-            .ForMember(x => x.CreatedAt, opt => opt.PreCondition(x => { var dummy = x.CreatedAt; return(true); }))
-            .ForMember(x => x.UpdatedAt, opt => opt.PreCondition(x => { var dummy = x.UpdatedAt; return(true); }))
+            .ForMember(x => x.CreatedAt, opt => opt.PreCondition(x => x.CreatedAt != default))
+            .ForMember(x => x.UpdatedAt, opt => opt.PreCondition(x => x.UpdatedAt != default))
         ;
         CreateMap<TimezoneDescriptorNoLinks, TimezoneOutput>()
             .ForMember(x => x.CreatedAt, opt => opt.PreCondition(x => x.CreatedAt != default))
