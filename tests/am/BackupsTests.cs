@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Am;
 
-/// <summary>Backups through am_migro: create, list, download, upload, apply, remove.</summary>
+/// <summary>am_migro: the migration at start, and backups: create, list, download, upload, apply, remove.</summary>
 public class BackupsTests(AmHost am) : IClassFixture<AmHost>
 {
     [Fact]
@@ -17,16 +17,10 @@ public class BackupsTests(AmHost am) : IClassFixture<AmHost>
         var departments = new DepartmentManagement.DepartmentManagementClient(am.Host.Channel);
         var before = await AmSeed.Department(am.Host.Channel, "Before");
 
-        // CreateBackup returns before am_migro is done: wait for a whole dump.
+        // CreateBackup returns once am_migro has written the whole dump.
         await service.CreateBackupAsync(new Empty());
-        string created = "";
-        byte[] dump = [];
-        for (var i = 0; i < 60 && !System.Text.Encoding.UTF8.GetString(dump).Contains("dump complete"); i++)
-        {
-            await Task.Delay(500);
-            created = (await service.ListBackupsAsync(new())).BackupInfos.SingleOrDefault()?.Name ?? "";
-            if (created != "") dump = await Download(service, created);
-        }
+        var created = Assert.Single((await service.ListBackupsAsync(new())).BackupInfos).Name;
+        var dump = await Download(service, created);
         Assert.Contains("dump complete", System.Text.Encoding.UTF8.GetString(dump));
 
         var after = await AmSeed.Department(am.Host.Channel, "After");
@@ -55,6 +49,15 @@ public class BackupsTests(AmHost am) : IClassFixture<AmHost>
         await service.RemoveBackupAsync(new() { Name = created });
         await service.RemoveBackupAsync(new() { Name = uploaded });
         Assert.Empty((await service.ListBackupsAsync(new())).BackupInfos);
+    }
+
+    [Fact]
+    public async Task Start_WithAFailingMigration_Exits()
+    {
+        var env = new Dictionary<string, string?> { ["IXRAREN_ENV"] = "development",
+            ["IXRAREN.APP.AM_NGP_DATABASE_CONNECTION"] = "user=postgres password=wrong host=localhost port=5432 dbname=am_never" };
+        var e = await Assert.ThrowsAsync<InvalidOperationException>(() => ProgramHost.StartAsync(ProgramHost.ProgramPath("006_part", "Am.dll"), env));
+        Assert.Contains("password authentication failed", e.Message);
     }
 
     private static async Task<byte[]> Download(Service.ServiceClient service, string name)

@@ -48,6 +48,16 @@ public class DepartmentsTests(AmHost am) : IClassFixture<AmHost>
         Assert.Single(got.People);
         Assert.Empty(got.ExtendedParams);
 
+        // A rename beside the removal of a level the department no longer holds is refused whole.
+        packet = new() { Department = new() { Id = root.Id, Name = "Root 3" }, Removed = new() { AccessLevels = { level } } };
+        var refused = await Assert.ThrowsAsync<RpcException>(async () => await client.UpdateDepartmentsAsync(new() { DepartmentPackets = { packet } }));
+        Assert.Equal(StatusCode.NotFound, refused.StatusCode);
+        Assert.Equal("Root 2", (await client.GetDepartmentsAsync(new() { Id = root.Id })).Department.Name);
+        // A packet with one collection only.
+        packet = new() { Guid = root.Id, Added = new() { AccessLevels = { level } } };
+        await client.UpdateDepartmentsAsync(new() { DepartmentPackets = { packet } });
+        Assert.Equal(level.Id, Assert.Single((await client.GetDepartmentsAsync(new() { Id = root.Id })).Department.AccessLevels).Id);
+
         var deleted = await client.DeleteDepartmentsAsync(new() { Ids = { root.Id } });
         Assert.Equal(root.Id, Assert.Single(deleted.Departments).Id);
         var e = await Assert.ThrowsAsync<RpcException>(async () => await client.GetDepartmentsAsync(new() { Id = child.Id }));

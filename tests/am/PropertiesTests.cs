@@ -49,7 +49,8 @@ public class PropertiesTests(AmHost am) : IClassFixture<AmHost>
             {
                 Properties =
                 {
-                    new PropertyDescriptor { Id = "badge", Name = kind + " badge", Type = "string", ValueString = "none", PropertyCategoryId = category.Id },
+                    new PropertyDescriptor { Id = "badge", Name = kind + " badge", Type = "string", ValueString = "none", PropertyCategoryId = category.Id,
+                        NullConstraint = Google.Protobuf.WellKnownTypes.NullValue.NullValue },
                     new PropertyDescriptor { Id = "floor", Name = kind + " floor", Type = "int32", ValueInt32 = 1,
                         RangeConstraint = new() { MinInt = 1, MaxInt = 9 } },
                 },
@@ -59,6 +60,7 @@ public class PropertiesTests(AmHost am) : IClassFixture<AmHost>
             var read = (await list(new() { Token = new() { PageSize = 10 } })).Properties.OrderBy(x => x.Id).ToArray();
             Assert.Equal(new[] { "badge", "floor" }, read.Select(x => x.Id));
             Assert.Equal((kind + " badge", "none", category.Id), (read[0].Name, read[0].ValueString, read[0].PropertyCategoryId));
+            Assert.Equal(PropertyDescriptor.ConstraintsOneofCase.NullConstraint, read[0].ConstraintsCase);
             Assert.Equal((1, 9), (read[1].RangeConstraint.MinInt, read[1].RangeConstraint.MaxInt));
 
             // Upsert by the parameter's id: the second write changes the scheme in place.
