@@ -135,7 +135,7 @@ namespace ixraren.interactions.am.module.interactors
 		/// cancellation token is bound to the enumerator, so a token passed to WithCancellation
 		/// reaches StreamData.
 		/// </summary>
-		internal async IAsyncEnumerable<Option<StreamBiometricsResponse>> SrteamBiometrics(StreamBiometricsRequest filter, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken token)
+		internal async IAsyncEnumerable<Option<StreamBiometricsResponse>> StreamBiometrics(StreamBiometricsRequest filter, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken token)
 		{
 			var options = mapper.Map<ListFilter<BiometricFilterOptions>>(filter);
 

@@ -72,7 +72,7 @@ public class PeopleInteractor {
     /// Each repository page becomes one stream message, and cancellation is passed to StreamData,
     /// which is the only thing ending the loop early.
     /// </summary>
-    internal async IAsyncEnumerable<Option<StreamPeopleResponse>> SrteamPeople(StreamPeopleRequest filter, CancellationToken token) {
+    internal async IAsyncEnumerable<Option<StreamPeopleResponse>> StreamPeople(StreamPeopleRequest filter, CancellationToken token) {
         var filterOptions = _mapper.Map<PersonFilterOptions>(filter);
         await foreach (var data in _repository.StreamData(filterOptions, token)) {
             var response = new StreamPeopleResponse();

@@ -179,7 +179,7 @@ public class BiometricsManagementService : BiometricsManagement.BiometricsManage
         IServerStreamWriter<StreamBiometricsResponse> responseStream,
         ServerCallContext context)
     {
-       await foreach(var p in _biometricsInteractor.SrteamBiometrics(request, context.CancellationToken)) 
+       await foreach(var p in _biometricsInteractor.StreamBiometrics(request, context.CancellationToken)) 
        {
         if(p.Model != null){
             await responseStream.WriteAsync(p.Model);

@@ -195,7 +195,7 @@ public class PeopleManagementService(
     {
         // Results without a model are skipped rather than ending the stream, so a gap in the data
         // does not cut off the rest.
-        await foreach (var result in _peopleInteractor.SrteamPeople(request, context.CancellationToken))
+        await foreach (var result in _peopleInteractor.StreamPeople(request, context.CancellationToken))
         {
             if (result.Model is not { } model)
             {
