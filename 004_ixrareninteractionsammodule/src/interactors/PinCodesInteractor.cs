@@ -36,9 +36,9 @@ public class PinCodesInteractor(
         var options = mapper.Map<PinCodeFilterOptions>(filter);
         // Paging values are copied from the repository's response token, so the page returned can
         // differ from the one requested.
-        var int32 = await _repository.List(options, token);
-        if (int32.Success != ResultCode.Success)
-            return int32.Success switch
+        var result = await _repository.List(options, token);
+        if (result.Success != ResultCode.Success)
+            return result.Success switch
             {
                 ResultCode.NotFound => new(false, 404),
                 ResultCode.Conflict => new(false, 409),
@@ -47,12 +47,12 @@ public class PinCodesInteractor(
         var response = new ListPinCodesResponse();
         // The response starts empty and is filled by AddRange, since the repeated field on the
         // generated message is read-only.
-        response.PinCodes.AddRange(mapper.Map<PinCodeDescriptor[]>(int32.Value));
+        response.PinCodes.AddRange(mapper.Map<PinCodeDescriptor[]>(result.Value));
         response.Token = new Ixraren.Am.PageToken()
         {
-            PageOffset = int32.ResponseToken.PageOffset,
-            PageSize = int32.ResponseToken.PageSize,
-            Size = int32.ResponseToken.Count
+            PageOffset = result.ResponseToken.PageOffset,
+            PageSize = result.ResponseToken.PageSize,
+            Size = result.ResponseToken.Count
         };
         // Once the repository call succeeds, List reports success with 200.
         return new Option<ListPinCodesResponse>()
