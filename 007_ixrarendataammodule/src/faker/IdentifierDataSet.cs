@@ -25,7 +25,7 @@ internal class IdentifierDataSet : DataSet
     public int Size { get; private set; }
     public string Code { get; private set; } = "";
     
-    public IdentifierDataSet NextIndentifier()
+    public IdentifierDataSet NextIdentifier()
     {
         // Only the first entry is used, so every code has type 1 and 3 bytes.
         var type = _identifierTypes[0];
@@ -55,6 +55,6 @@ internal static class IdentifierExtensions
     public static IdentifierDataSet Identifier(this Faker faker)
     {
         // GetOrSet keeps one dataset per faker, but the sequence is still the shared static one.
-        return Bogus.Premium.ContextHelper.GetOrSet(faker, () => new IdentifierDataSet()).NextIndentifier();
+        return Bogus.Premium.ContextHelper.GetOrSet(faker, () => new IdentifierDataSet()).NextIdentifier();
     }
 }

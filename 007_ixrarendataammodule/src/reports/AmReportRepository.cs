@@ -20,10 +20,10 @@ internal class AmReportRepository(
     /// Local value at UTC+3, 10 May 00:00 local becomes 9 May 21:00 UTC. An Unspecified value is
     /// also treated as local by ToUniversalTime.
     /// </summary>
-    private static DateTime getCurrentStartDay(DateTime now)
+    private static DateTime getCurrentStartDay(DateTime date)
     {
-        var nd = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0, now.Kind);
-        return nd.ToUniversalTime();
+        var midnight = new DateTime(date.Year, date.Month, date.Day, 0, 0, 0, date.Kind);
+        return midnight.ToUniversalTime();
     }
     /// <summary>
     /// For today's UTC date it returns the current UTC time, so an open day is measured up to now.
@@ -37,8 +37,8 @@ internal class AmReportRepository(
         {
             return utcNow.ToUniversalTime();
         }
-        var nd = new DateTime(probe.Year, probe.Month, probe.Day, 0, 0, 0, probe.Kind);
-        return nd.AddDays(1).ToUniversalTime();
+        var midnight = new DateTime(probe.Year, probe.Month, probe.Day, 0, 0, 0, probe.Kind);
+        return midnight.AddDays(1).ToUniversalTime();
     }
 
     public async Task<Report<Presence>> ReportSimplePresence(
@@ -85,7 +85,7 @@ internal class AmReportRepository(
         var byDepartments = byPeople.Where(x => baseFilter.Departments.Length == 0 || baseFilter.Departments.Contains(x.Person.DepartmentId));
 
         // Выбираем только нужные поля для эффективности
-        var testQ = byDepartments
+        var projected = byDepartments
             .Select(p => new
             {
                 PersonId = p.PersonId,
@@ -101,7 +101,7 @@ internal class AmReportRepository(
             });
 
         // Проходим по каждому сотруднику с ОДНИМ запросом
-        var res = testQ
+        var res = projected
             .AsEnumerable()
             .GroupBy((x) => x.PersonId);
 
@@ -216,7 +216,7 @@ internal class AmReportRepository(
         var byDepartments = byPeople.Where(x => baseFilter.Departments.Length == 0 || baseFilter.Departments.Contains(x.Person.DepartmentId));
 
         // Выбираем только нужные поля для эффективности
-        var testQ = byDepartments.Select(x => new
+        var projected = byDepartments.Select(x => new
         {
             PersonId = x.PersonId,
             DepartmentId = x.Person.DepartmentId,
@@ -230,18 +230,16 @@ internal class AmReportRepository(
             PassageTime = x.PassageTime,
         });
 
-        var testQS = testQ.ToQueryString();
-
         // Проходим по каждому сотруднику с ОДНИМ запросом
-        var personPassages = testQ.AsEnumerable()
+        var personPassages = projected.AsEnumerable()
             .GroupBy(x => x.PersonId)
             .Skip(filter.PageToken.Offset).Take(filter.PageToken.Size);
 
         var presences = Array.Empty<Presence>().AsEnumerable();
 
-        foreach (var personPassag in personPassages)
+        foreach (var personGroup in personPassages)
         {
-            var firstPassage = personPassag.FirstOrDefault();
+            var firstPassage = personGroup.FirstOrDefault();
 
             var dayInfos = Array.Empty<DayInfo>().AsEnumerable();
             var personPresences = new Presence
@@ -261,7 +259,7 @@ internal class AmReportRepository(
             var tasks = new List<Task<DayInfo>>();
 
             // Группируем по дням этого сотрудника
-            var dayPassages = personPassag.GroupBy(x =>
+            var dayPassages = personGroup.GroupBy(x =>
             {
                 var pt = x.PassageTime;
                 pt = pt.ToLocalTime();
@@ -285,10 +283,10 @@ internal class AmReportRepository(
                     DateTime? exit = null;
 
                     double presence = 0;
-                    DateTime? regFirstEntryTime = null, regLastExitTime = null;
-                    // isEntr is null before any event, true after an entry and false after an
+                    DateTime? regFirstEntryTime = null, stayStartTime = null;
+                    // isInside is null before any event, true after an entry and false after an
                     // exit.
-                    bool? isEntr = null;
+                    bool? isInside = null;
                     foreach (var regEvent in regEvents)
                     {
                         enter ??= getCurrentStartDay(regEvent.PassageTime);
@@ -299,34 +297,34 @@ internal class AmReportRepository(
                             regFirstEntryTime ??= regEvent.PassageTime;
                             // An entry starts a stay unless the person is already inside, so the
                             // stay counts from its first entry.
-                            if (isEntr != true) regLastExitTime = regEvent.PassageTime;
-                            isEntr = true;
+                            if (isInside != true) stayStartTime = regEvent.PassageTime;
+                            isInside = true;
                             continue;
                         }
                         // This adds the span from the stored time to this exit. It only runs when
                         // an entry was seen and a time was stored.
-                        if (isEntr == true && regLastExitTime != null)
+                        if (isInside == true && stayStartTime != null)
                         {
                             exit = regEvent.PassageTime;
-                            presence += (regEvent.PassageTime - regLastExitTime.Value).TotalSeconds;
-                            isEntr = false;
+                            presence += (regEvent.PassageTime - stayStartTime.Value).TotalSeconds;
+                            isInside = false;
                             continue;
                         }
                         // An exit with no earlier entry that day counts from the start of the day.
                         // This covers someone who was inside since before midnight.
-                        if (isEntr == null)
+                        if (isInside == null)
                         {
                             exit = regEvent.PassageTime;
                             presence += (regEvent.PassageTime - enter.Value).TotalSeconds;
-                            isEntr = false;
+                            isInside = false;
                             continue;
                         }
                     }
                     // The day ends while the person is still inside. The open span is closed at
                     // the day end.
-                    if (isEntr == true && regLastExitTime != null)
+                    if (isInside == true && stayStartTime != null)
                     {
-                        presence += (getCurrentEndDay(regLastExitTime.Value) - regLastExitTime.Value).TotalSeconds;
+                        presence += (getCurrentEndDay(stayStartTime.Value) - stayStartTime.Value).TotalSeconds;
                     }
 
                     // regEvents is deferred, so this filters and orders the day's passages again.
@@ -529,7 +527,7 @@ internal class AmReportRepository(
             .ThenInclude(x => x.Department)
             .Where(x => filter.Regions.Length == 0 || filter.Regions.Contains(x.RegionId));
 
-        var peopleOrRArr = await iq
+        var personDepartments = await iq
             .Where(x => filter.People.Length == 0 || filter.People.Contains(x.Person.Id))
             .Where(x => allDeps.Count == 0 || allDeps.Contains(x.Person.DepartmentId)) // <- Ищем только указанные отделы.
             .Select(x => new
@@ -541,7 +539,7 @@ internal class AmReportRepository(
 
         // Each department counts distinct persons, so repeated links for the same person count
         // once.
-        var grouped = peopleOrRArr.GroupBy(x => x.DepartmentId);
+        var grouped = personDepartments.GroupBy(x => x.DepartmentId);
 
         departments = [.. grouped.Select(g => new DepartmentStat
         {
@@ -560,7 +558,7 @@ internal class AmReportRepository(
 
                 // Counts distinct people across the root's whole subtree, so a root with 2 own
                 // people and 3 in a child reports 5. Children keep their own entries.
-                var own = peopleOrRArr
+                var subtreeCount = personDepartments
                     .Where(x => allIds.Contains(x.DepartmentId))
                     .Select(x => x.PersonId).Distinct().Count();
 
@@ -568,13 +566,13 @@ internal class AmReportRepository(
                 if (idx >= 0)
                 {
                     var cur = departments[idx];
-                    cur.PeopleCount = own; // заменяем намеренно
+                    cur.PeopleCount = subtreeCount; // заменяем намеренно
                     departments[idx] = cur;
                 }
                 else
                 {
                     // A root with no direct members still gets a row with the subtree total.
-                    departments.Add(new DepartmentStat { Id = parentId, PeopleCount = own });
+                    departments.Add(new DepartmentStat { Id = parentId, PeopleCount = subtreeCount });
                 }
             }
         }

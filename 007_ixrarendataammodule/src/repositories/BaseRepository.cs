@@ -194,8 +194,8 @@ internal abstract class BaseRepository<T, TFilter, TIn>(ILogger logger, AmContex
 
             // With duplicate ids in the batch, the first matching model supplies the values for
             // each entry.
-            var am = models.FirstOrDefault(x => ((dynamic)x).Id == ((dynamic)internalModel).Id);
-            AutoMapper.Map(am, internalModel);
+            var source = models.FirstOrDefault(x => ((dynamic)x).Id == ((dynamic)internalModel).Id);
+            AutoMapper.Map(source, internalModel);
             
             Context.Attach(internalModel);
             internalModels = internalModels.Append(internalModel);

@@ -227,7 +227,7 @@ internal class TrackingRepository(
         // Counts every pending match, not just this page. ActualSize minus RequestedSize tells the
         // caller how much is still waiting.
         int remains = total.Count();
-        var resA = await total.Take(size).ToArrayAsync(token);
+        var page = await total.Take(size).ToArrayAsync(token);
 
         ResponseChangeToken responseToken = new ResponseChangeToken()
         {
@@ -240,12 +240,12 @@ internal class TrackingRepository(
         if (remains is not 0)
         {
             _requests[request.Request] =
-                resA.Last().CreatedAt;
+                page.Last().CreatedAt;
             _logger.LogDebug("Request {Request} from {dt}", request.Request, dt);
         }
 
         List<ChangesWrapper> changes = new List<ChangesWrapper>();
-        changes.AddRange(resA.Select(Convert));
+        changes.AddRange(page.Select(Convert));
 
         ChangesResponse response = new ChangesResponse(responseToken, changes);
         return response;
@@ -272,7 +272,7 @@ internal class TrackingRepository(
         }
 
         int remains = total.Count();
-        var resA = await total.Take(size).ToArrayAsync(token);
+        var page = await total.Take(size).ToArrayAsync(token);
 
         ResponseChangeToken responseToken = new ResponseChangeToken()
         {
@@ -281,7 +281,7 @@ internal class TrackingRepository(
         };
 
         List<ChangesWrapper> changes = new List<ChangesWrapper>();
-        changes.AddRange(resA.Select(Convert));
+        changes.AddRange(page.Select(Convert));
 
         ChangesResponse response = new ChangesResponse(responseToken, changes);
         return response;
@@ -312,18 +312,18 @@ internal class TrackingRepository(
         // Expires subscriptions that have not been read in 10 minutes. An expired id
         // re-registers at the current time on its next read, and changes made in between are
         // skipped for it.
-        foreach (Guid _ in _lastRead.Where(x => DateTimeOffset.UtcNow - x.Value > TimeSpan.FromMinutes(10))
+        foreach (Guid subscriptionId in _lastRead.Where(x => DateTimeOffset.UtcNow - x.Value > TimeSpan.FromMinutes(10))
                      .Select(x => x.Key).ToArray())
         {
-            _requests.Remove(_, out DateTimeOffset dt);
-            _lastRead.Remove(_, out dt);
-            _logger.LogInformation("Removed out of date subscription {guid}", _);
+            _requests.Remove(subscriptionId, out DateTimeOffset dt);
+            _lastRead.Remove(subscriptionId, out dt);
+            _logger.LogInformation("Removed out of date subscription {guid}", subscriptionId);
         }
 
         // Uses the runtime type of whichever side exists, because deletes have no NewOne. This
         // name is the key Convert switches on. The projection is deferred, so each enumeration
         // builds new objects.
-        IEnumerable<DynamicChanges> changeWrappers = changes.Select(x => new DynamicChanges()
+        IEnumerable<DynamicChanges> rows = changes.Select(x => new DynamicChanges()
         {
             ChangeType = (x.NewOne ?? x.OldOne)!.GetType().Name,
             NewOne = Serialize<T>(x.NewOne),
@@ -339,19 +339,19 @@ internal class TrackingRepository(
         // entries.
         await db.DynamicChanges.Where(e => e.CreatedAt < DateTime.UtcNow.AddDays(-5)).ExecuteDeleteAsync();
         // The spread materializes the projection here, and these are the instances that get saved.
-        db.DynamicChanges.AddRange([..changeWrappers]);
+        db.DynamicChanges.AddRange([..rows]);
         await db.SaveChangesAsync();
 
         // Re-runs the projection, but only ChangeType is read, so the check sees the same types
         // that were saved.
-        if (changeWrappers.Any(x => x.ChangeType == nameof(Photo)))
+        if (rows.Any(x => x.ChangeType == nameof(Photo)))
         {
             var jobKey = ThumbnailWorker.Key;
             var triggerKey = new TriggerKey("ThumbnailWorker-trigger");
-            var sherduler = await _schedulerFactory.GetScheduler();
+            var jobScheduler = await _schedulerFactory.GetScheduler();
             // Only one pending thumbnail trigger exists at a time. Photo pushes that arrive before
             // it fires are covered by that same run, not separate ones.
-            if (!(await sherduler.CheckExists(triggerKey)))
+            if (!(await jobScheduler.CheckExists(triggerKey)))
             { 
                 JobDataMap dataMap = new JobDataMap();
                 dataMap.Add("triggeredBy", "Manual");
@@ -364,7 +364,7 @@ internal class TrackingRepository(
                     .StartAt(DateBuilder.FutureDate(15, IntervalUnit.Second))
                     .WithPriority(1)
                     .Build();
-                await sherduler.ScheduleJob(trigger);
+                await jobScheduler.ScheduleJob(trigger);
             }
         }
     }

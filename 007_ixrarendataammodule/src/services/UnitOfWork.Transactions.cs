@@ -23,12 +23,12 @@ internal partial class UnitOfWork
     public async ValueTask SaveChanges(CancellationToken token)
     {
         var collection = new List<Changes<object>>();
-        collection.AddRange(tx.DetectChanges());
+        collection.AddRange(_context.DetectChanges());
         var changes = collection.ToArray();
-        await tx.SaveChangesAsync(token);
+        await _context.SaveChangesAsync(token);
         // Tracking is pushed only after the save returns without throwing; a failed save leaves
         // the tracking store untouched.
-        await tz.Push(changes);
+        await _trackingRepository.Push(changes);
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ internal partial class UnitOfWork
     /// </summary>
     public async ValueTask<IAsyncDisposable> RunTransaction(CancellationToken token)
     {
-        _transaction = await tx.Database.BeginTransactionAsync(token);
+        _transaction = await _context.Database.BeginTransactionAsync(token);
         return _transaction;
     }
 

@@ -18,17 +18,17 @@ internal partial class UnitOfWork : IUnitOfWork
     /// All repositories resolved below share this context only if the container gives them the same
     /// scoped instance; SaveChanges and the transaction act on this context alone.
     /// </summary>
-    private AmContext tx;
+    private AmContext _context;
 
     /// <summary>
     /// Each repository property asks this provider on its first read and keeps the answer, so the
     /// provider's lifetime must cover every first read.
     /// </summary>
-    private IServiceProvider ty;
+    private IServiceProvider _serviceProvider;
     /// <summary>
     /// Receives the changes detected on each save, after the database write has completed.
     /// </summary>
-    private ITrackingRepository tz;
+    private ITrackingRepository _trackingRepository;
 
     // structure branch
     private  IDepartmentRepository _departmentsRepository;
@@ -141,214 +141,214 @@ internal partial class UnitOfWork : IUnitOfWork
     public UnitOfWork(AmContext context, IServiceProvider serviceProvider, ITrackingRepository trackingRepository)
     {
         // store ref
-        tx = context;
+        _context = context;
         // The provider is stored rather than used here, so building a unit of work resolves no
         // repositories at all.
-        ty = serviceProvider;
+        _serviceProvider = serviceProvider;
         // The tracking repository is resolved once, at construction, unlike the repositories,
         // which are created on first use.
-        tz = trackingRepository;
+        _trackingRepository = trackingRepository;
     }
 
     #region repositories for unit of work
     /// <inheritdoc />
     public IDepartmentRepository DepartmentsRepository => 
-        _departmentsRepository ?? (_departmentsRepository = ty.GetRequiredService<IDepartmentRepository>());
+        _departmentsRepository ?? (_departmentsRepository = _serviceProvider.GetRequiredService<IDepartmentRepository>());
     
     /// <inheritdoc />
     public IDepartmentPropertyRepository DepartmentPropertyRepository => 
-        _departmentPropertyRepository ?? (_departmentPropertyRepository = ty.GetRequiredService<IDepartmentPropertyRepository>());
+        _departmentPropertyRepository ?? (_departmentPropertyRepository = _serviceProvider.GetRequiredService<IDepartmentPropertyRepository>());
 
     /// <inheritdoc />
     public IDepartmentDepartmentLinkRepository DepartmentDepartmentLinkRepository => 
-        _departmentDepartmentLinkRepository ?? (_departmentDepartmentLinkRepository = ty.GetRequiredService<IDepartmentDepartmentLinkRepository>());
+        _departmentDepartmentLinkRepository ?? (_departmentDepartmentLinkRepository = _serviceProvider.GetRequiredService<IDepartmentDepartmentLinkRepository>());
 
     /// <inheritdoc />
     public IDepartmentPersonLinkRepository DepartmentPersonLinkRepository => 
-        _departmentPersonLinkRepository ?? (_departmentPersonLinkRepository = ty.GetRequiredService<IDepartmentPersonLinkRepository>());
+        _departmentPersonLinkRepository ?? (_departmentPersonLinkRepository = _serviceProvider.GetRequiredService<IDepartmentPersonLinkRepository>());
     
     /// <inheritdoc />
     public IDepartmentLevelLinkRepository DepartmentLevelLinkRepository => 
-        _departmentLevelLinkRepository ?? (_departmentLevelLinkRepository = ty.GetRequiredService<IDepartmentLevelLinkRepository>());
+        _departmentLevelLinkRepository ?? (_departmentLevelLinkRepository = _serviceProvider.GetRequiredService<IDepartmentLevelLinkRepository>());
     
     /// <inheritdoc />
     public IDepartmentPropertySchemaRepository DepartmentPropertySchemaRepository => 
-        _departmentPropertySchemaRepository ?? (_departmentPropertySchemaRepository = ty.GetRequiredService<IDepartmentPropertySchemaRepository>());
+        _departmentPropertySchemaRepository ?? (_departmentPropertySchemaRepository = _serviceProvider.GetRequiredService<IDepartmentPropertySchemaRepository>());
 
     /// <inheritdoc />
     public IDepartmentPropertyLinkRepository DepartmentPropertyLinkRepository => 
-        _departmentPropertyLinkRepository ?? (_departmentPropertyLinkRepository = ty.GetRequiredService<IDepartmentPropertyLinkRepository>());
+        _departmentPropertyLinkRepository ?? (_departmentPropertyLinkRepository = _serviceProvider.GetRequiredService<IDepartmentPropertyLinkRepository>());
 
     /// <inheritdoc />
     public IDepartmentPropertySchemaLinkRepository DepartmentPropertySchemaLinkRepository => 
-        _departmentPropertySchemaLinkRepository ?? (_departmentPropertySchemaLinkRepository = ty.GetRequiredService<IDepartmentPropertySchemaLinkRepository>());
+        _departmentPropertySchemaLinkRepository ?? (_departmentPropertySchemaLinkRepository = _serviceProvider.GetRequiredService<IDepartmentPropertySchemaLinkRepository>());
 
     /// <inheritdoc />
     public IPersonRepository PersonRepository => 
-        _personRepository ?? (_personRepository = ty.GetRequiredService<IPersonRepository>());
+        _personRepository ?? (_personRepository = _serviceProvider.GetRequiredService<IPersonRepository>());
     
     /// <inheritdoc />
     public IPersonPropertyRepository PersonPropertyRepository => 
-        _personPropertyRepository ?? (_personPropertyRepository = ty.GetRequiredService<IPersonPropertyRepository>());
+        _personPropertyRepository ?? (_personPropertyRepository = _serviceProvider.GetRequiredService<IPersonPropertyRepository>());
     
     /// <inheritdoc />
     public IPersonPropertyLinkRepository PersonPropertyLinkRepository => 
-        _personPropertyLinkRepository ?? (_personPropertyLinkRepository = ty.GetRequiredService<IPersonPropertyLinkRepository>());
+        _personPropertyLinkRepository ?? (_personPropertyLinkRepository = _serviceProvider.GetRequiredService<IPersonPropertyLinkRepository>());
 
     /// <inheritdoc />
     public IPersonPropertySchemaRepository PersonPropertySchemaRepository => 
-        _personPropertySchemaRepository ?? (_personPropertySchemaRepository = ty.GetRequiredService<IPersonPropertySchemaRepository>());
+        _personPropertySchemaRepository ?? (_personPropertySchemaRepository = _serviceProvider.GetRequiredService<IPersonPropertySchemaRepository>());
     
     /// <inheritdoc />
     public IPersonPropertySchemaLinkRepository PersonPropertySchemaLinkRepository => 
-        _personPropertySchemaLinkRepository ?? (_personPropertySchemaLinkRepository = ty.GetRequiredService<IPersonPropertySchemaLinkRepository>());
+        _personPropertySchemaLinkRepository ?? (_personPropertySchemaLinkRepository = _serviceProvider.GetRequiredService<IPersonPropertySchemaLinkRepository>());
     
     /// <inheritdoc />
     public IPersonLevelLinkRepository PersonLevelLinkRepository => 
-        _personLevelLinkRepository ?? (_personLevelLinkRepository = ty.GetRequiredService<IPersonLevelLinkRepository>());
+        _personLevelLinkRepository ?? (_personLevelLinkRepository = _serviceProvider.GetRequiredService<IPersonLevelLinkRepository>());
     
     /// <inheritdoc />
     public IPersonIdentifierLinkRepository PersonIdentifierLinkRepository => 
-        _personIdentifierLinkRepository ?? (_personIdentifierLinkRepository = ty.GetRequiredService<IPersonIdentifierLinkRepository>());
+        _personIdentifierLinkRepository ?? (_personIdentifierLinkRepository = _serviceProvider.GetRequiredService<IPersonIdentifierLinkRepository>());
 
     /// <inheritdoc />
     public IBiometricRepository BiometricsRepository => 
-        _biometricRepository ?? (_biometricRepository = ty.GetRequiredService<IBiometricRepository>());
+        _biometricRepository ?? (_biometricRepository = _serviceProvider.GetRequiredService<IBiometricRepository>());
     
     /// <inheritdoc />
     public IBiometricLevelLinkRepository BiometricLevelLinkRepository => 
-        _biometricLevelLinkRepository ?? (_biometricLevelLinkRepository = ty.GetRequiredService<IBiometricLevelLinkRepository>());
+        _biometricLevelLinkRepository ?? (_biometricLevelLinkRepository = _serviceProvider.GetRequiredService<IBiometricLevelLinkRepository>());
     
     /// <inheritdoc />
     public IIdentifierRepository IdentifiersRepository => 
-        _identifiersRepository ?? (_identifiersRepository = ty.GetRequiredService<IIdentifierRepository>());
+        _identifiersRepository ?? (_identifiersRepository = _serviceProvider.GetRequiredService<IIdentifierRepository>());
     
     /// <inheritdoc />
     public IIdentifierPropertySchemaRepository IdentifierPropertySchemaRepository => 
-        _identifierPropertySchemaRepository ?? (_identifierPropertySchemaRepository = ty.GetRequiredService<IIdentifierPropertySchemaRepository>());
+        _identifierPropertySchemaRepository ?? (_identifierPropertySchemaRepository = _serviceProvider.GetRequiredService<IIdentifierPropertySchemaRepository>());
     
     /// <inheritdoc />
     public IIdentifierPropertyRepository IdentifierPropertyRepository => 
-        _identifierPropertyRepository ?? (_identifierPropertyRepository = ty.GetRequiredService<IIdentifierPropertyRepository>());
+        _identifierPropertyRepository ?? (_identifierPropertyRepository = _serviceProvider.GetRequiredService<IIdentifierPropertyRepository>());
 
     /// <inheritdoc />
     public IIdentifierLevelLinkRepository IdentifierLevelLinkRepository => 
-        _identifierLevelLinkRepository ?? (_identifierLevelLinkRepository = ty.GetRequiredService<IIdentifierLevelLinkRepository>());
+        _identifierLevelLinkRepository ?? (_identifierLevelLinkRepository = _serviceProvider.GetRequiredService<IIdentifierLevelLinkRepository>());
 
     /// <inheritdoc />
     public IIdentifierPropertySchemaLinkRepository IdentifierPropertySchemaLinkRepository => 
-        _identifierPropertySchemaLinkRepository ?? (_identifierPropertySchemaLinkRepository = ty.GetRequiredService<IIdentifierPropertySchemaLinkRepository>());
+        _identifierPropertySchemaLinkRepository ?? (_identifierPropertySchemaLinkRepository = _serviceProvider.GetRequiredService<IIdentifierPropertySchemaLinkRepository>());
     
     /// <inheritdoc />
     public IPhotoRepository PhotosRepository => 
-        _photosRepository ?? (_photosRepository = ty.GetRequiredService<IPhotoRepository>());
+        _photosRepository ?? (_photosRepository = _serviceProvider.GetRequiredService<IPhotoRepository>());
     
     /// <inheritdoc />
     public IPinCodeRepository PinCodesRepository => 
-        _pinCodesRepository ?? (_pinCodesRepository = ty.GetRequiredService<IPinCodeRepository>());
+        _pinCodesRepository ?? (_pinCodesRepository = _serviceProvider.GetRequiredService<IPinCodeRepository>());
     
     /// <inheritdoc />
     public IPropertyCategoryRepository PropertyCategoriesRepository => 
-        _propertyCategoriesRepository ?? (_propertyCategoriesRepository = ty.GetRequiredService<IPropertyCategoryRepository>());
+        _propertyCategoriesRepository ?? (_propertyCategoriesRepository = _serviceProvider.GetRequiredService<IPropertyCategoryRepository>());
     
     /// <inheritdoc />
     public IThumbnailRepository ThumbnailRepository => 
-        _thumbnailRepository ?? (_thumbnailRepository = ty.GetRequiredService<IThumbnailRepository>());
+        _thumbnailRepository ?? (_thumbnailRepository = _serviceProvider.GetRequiredService<IThumbnailRepository>());
     
     /// <inheritdoc />
     public IVehicleRepository VehicleRepository => 
-        _vehicleRepository ?? (_vehicleRepository = ty.GetRequiredService<IVehicleRepository>());
+        _vehicleRepository ?? (_vehicleRepository = _serviceProvider.GetRequiredService<IVehicleRepository>());
     
     /// <inheritdoc />
     public IPassageLogRepository PassageLogRepository =>
-        _passageLogsRepository ?? (_passageLogsRepository = ty.GetRequiredService<IPassageLogRepository>());
+        _passageLogsRepository ?? (_passageLogsRepository = _serviceProvider.GetRequiredService<IPassageLogRepository>());
 
     /// <inheritdoc />
     public IRegionRepository RegionsRepository => 
-        _regionsRepository ?? (_regionsRepository = ty.GetRequiredService<IRegionRepository>());
+        _regionsRepository ?? (_regionsRepository = _serviceProvider.GetRequiredService<IRegionRepository>());
     
     /// <inheritdoc />
     public IRegionPersonRepository RegionPersonRepository => 
-        _regionPersonRepository ?? (_regionPersonRepository = ty.GetRequiredService<IRegionPersonRepository>());
+        _regionPersonRepository ?? (_regionPersonRepository = _serviceProvider.GetRequiredService<IRegionPersonRepository>());
     
     /// <inheritdoc />
     public ITimezoneRepository TimezonesRepository =>
-        _timezonesRepository ?? (_timezonesRepository = ty.GetRequiredService<ITimezoneRepository>());
+        _timezonesRepository ?? (_timezonesRepository = _serviceProvider.GetRequiredService<ITimezoneRepository>());
     
     /// <inheritdoc />
     public ITimezonePropertySchemaRepository TimezonePropertySchemaRepository => 
-        _timezonePropertySchemaRepository ?? (_timezonePropertySchemaRepository = ty.GetRequiredService<ITimezonePropertySchemaRepository>());
+        _timezonePropertySchemaRepository ?? (_timezonePropertySchemaRepository = _serviceProvider.GetRequiredService<ITimezonePropertySchemaRepository>());
 
     /// <inheritdoc />
     public ITimezonePropertyRepository TimezonePropertyRepository => 
-        _timezonePropertyRepository ?? (_timezonePropertyRepository = ty.GetRequiredService<ITimezonePropertyRepository>());
+        _timezonePropertyRepository ?? (_timezonePropertyRepository = _serviceProvider.GetRequiredService<ITimezonePropertyRepository>());
     
     /// <inheritdoc />
     public ITimezonePropertySchemaLinkRepository TimezonePropertySchemaLinkRepository => 
-        _timezonePropertySchemaLinkRepository ?? (_timezonePropertySchemaLinkRepository = ty.GetRequiredService<ITimezonePropertySchemaLinkRepository>());
+        _timezonePropertySchemaLinkRepository ?? (_timezonePropertySchemaLinkRepository = _serviceProvider.GetRequiredService<ITimezonePropertySchemaLinkRepository>());
 
     /// <inheritdoc />
     public ITimezoneIntervalRepository TimezoneIntervalsRepository => 
-        _timezoneIntervalsRepository ?? (_timezoneIntervalsRepository = ty.GetRequiredService<ITimezoneIntervalRepository>());
+        _timezoneIntervalsRepository ?? (_timezoneIntervalsRepository = _serviceProvider.GetRequiredService<ITimezoneIntervalRepository>());
 
     /// <inheritdoc />
     public ITimezoneIntervalPropertySchemaRepository TimezoneIntervalPropertySchemaRepository => 
-        _timezoneIntervalPropertySchemaRepository ?? (_timezoneIntervalPropertySchemaRepository = ty.GetRequiredService<ITimezoneIntervalPropertySchemaRepository>());
+        _timezoneIntervalPropertySchemaRepository ?? (_timezoneIntervalPropertySchemaRepository = _serviceProvider.GetRequiredService<ITimezoneIntervalPropertySchemaRepository>());
 
     /// <inheritdoc />
     public ITimezoneIntervalPropertyRepository TimezoneIntervalPropertyRepository =>
-        _timezoneIntervalPropertyRepository ?? (_timezoneIntervalPropertyRepository = ty.GetRequiredService<ITimezoneIntervalPropertyRepository>());
+        _timezoneIntervalPropertyRepository ?? (_timezoneIntervalPropertyRepository = _serviceProvider.GetRequiredService<ITimezoneIntervalPropertyRepository>());
 
     /// <inheritdoc />
     public ITimezoneIntervalPropertySchemaLinkRepository TimezoneIntervalPropertySchemaLinkRepository =>
-        _timezoneIntervalPropertySchemaLinkRepository ?? (_timezoneIntervalPropertySchemaLinkRepository = ty.GetRequiredService<ITimezoneIntervalPropertySchemaLinkRepository>());
+        _timezoneIntervalPropertySchemaLinkRepository ?? (_timezoneIntervalPropertySchemaLinkRepository = _serviceProvider.GetRequiredService<ITimezoneIntervalPropertySchemaLinkRepository>());
 
     /// <inheritdoc />
     public ITimezoneShiftworkIntervalRepository TimezoneShiftworkIntervalsRepository => 
-        _timezoneShiftworkIntervalsRepository ?? (_timezoneShiftworkIntervalsRepository = ty.GetRequiredService<ITimezoneShiftworkIntervalRepository>());
+        _timezoneShiftworkIntervalsRepository ?? (_timezoneShiftworkIntervalsRepository = _serviceProvider.GetRequiredService<ITimezoneShiftworkIntervalRepository>());
 
     /// <inheritdoc />
     public ITimezoneShiftworkIntervalPropertySchemaRepository TimezoneShiftworkIntervalPropertySchemaRepository =>
-        _timezoneShiftworkIntervalPropertySchemaRepository ?? (_timezoneShiftworkIntervalPropertySchemaRepository = ty.GetRequiredService<ITimezoneShiftworkIntervalPropertySchemaRepository>());
+        _timezoneShiftworkIntervalPropertySchemaRepository ?? (_timezoneShiftworkIntervalPropertySchemaRepository = _serviceProvider.GetRequiredService<ITimezoneShiftworkIntervalPropertySchemaRepository>());
     
     /// <inheritdoc />
     public ITimezoneShiftworkIntervalPropertyRepository TimezoneShiftworkIntervalPropertyRepository =>
-        _timezoneShiftworkIntervalPropertyRepository ?? (_timezoneShiftworkIntervalPropertyRepository = ty.GetRequiredService<ITimezoneShiftworkIntervalPropertyRepository>());
+        _timezoneShiftworkIntervalPropertyRepository ?? (_timezoneShiftworkIntervalPropertyRepository = _serviceProvider.GetRequiredService<ITimezoneShiftworkIntervalPropertyRepository>());
         
     /// <inheritdoc />
     public ITimezoneShiftworkIntervalPropertySchemaLinkRepository TimezoneShiftworkIntervalPropertySchemaLinkRepository =>
-        _timezoneShiftworkIntervalPropertySchemaLinkRepository ?? (_timezoneShiftworkIntervalPropertySchemaLinkRepository = ty.GetRequiredService<ITimezoneShiftworkIntervalPropertySchemaLinkRepository>());
+        _timezoneShiftworkIntervalPropertySchemaLinkRepository ?? (_timezoneShiftworkIntervalPropertySchemaLinkRepository = _serviceProvider.GetRequiredService<ITimezoneShiftworkIntervalPropertySchemaLinkRepository>());
     
     /// <inheritdoc />
     public ILevelRepository LevelRepository =>
-        _levelRepository ?? (_levelRepository = ty.GetRequiredService<ILevelRepository>());
+        _levelRepository ?? (_levelRepository = _serviceProvider.GetRequiredService<ILevelRepository>());
 
     /// <inheritdoc />
     public ILevelPropertySchemaRepository LevelPropertySchemaRepository =>
-        _levelPropertySchemaRepository ?? (_levelPropertySchemaRepository = ty.GetRequiredService<ILevelPropertySchemaRepository>());
+        _levelPropertySchemaRepository ?? (_levelPropertySchemaRepository = _serviceProvider.GetRequiredService<ILevelPropertySchemaRepository>());
 
     /// <inheritdoc />
     public ILevelPropertyRepository LevelPropertyRepository =>
-        _levelPropertyRepository ?? (_levelPropertyRepository = ty.GetRequiredService<ILevelPropertyRepository>());
+        _levelPropertyRepository ?? (_levelPropertyRepository = _serviceProvider.GetRequiredService<ILevelPropertyRepository>());
     
     /// <inheritdoc />
     public ILevelPropertySchemaLinkRepository LevelPropertySchemaLinkRepository =>
-        _levelPropertySchemaLinkRepository ?? (_levelPropertySchemaLinkRepository = ty.GetRequiredService<ILevelPropertySchemaLinkRepository>());
+        _levelPropertySchemaLinkRepository ?? (_levelPropertySchemaLinkRepository = _serviceProvider.GetRequiredService<ILevelPropertySchemaLinkRepository>());
     
     /// <inheritdoc />
     public IAccessPointRepository AccessPointsRepository =>
-        _accessPointsRepository ?? (_accessPointsRepository = ty.GetRequiredService<IAccessPointRepository>());
+        _accessPointsRepository ?? (_accessPointsRepository = _serviceProvider.GetRequiredService<IAccessPointRepository>());
     
     /// <inheritdoc />
     public IAccessPointPropertySchemaRepository AccessPointPropertySchemaRepository =>
-        _accessPointPropertySchemaRepository ?? (_accessPointPropertySchemaRepository = ty.GetRequiredService<IAccessPointPropertySchemaRepository>());
+        _accessPointPropertySchemaRepository ?? (_accessPointPropertySchemaRepository = _serviceProvider.GetRequiredService<IAccessPointPropertySchemaRepository>());
 
     /// <inheritdoc />
     public IAccessPointPropertyRepository AccessPointPropertyRepository =>
-        _accessPointPropertyRepository ?? (_accessPointPropertyRepository = ty.GetRequiredService<IAccessPointPropertyRepository>());
+        _accessPointPropertyRepository ?? (_accessPointPropertyRepository = _serviceProvider.GetRequiredService<IAccessPointPropertyRepository>());
     
     /// <inheritdoc />
     public IAccessPointPropertySchemaLinkRepository AccessPointPropertySchemaLinkRepository =>
-        _accessPointPropertySchemaLinkRepository ?? (_accessPointPropertySchemaLinkRepository = ty.GetRequiredService<IAccessPointPropertySchemaLinkRepository>());
+        _accessPointPropertySchemaLinkRepository ?? (_accessPointPropertySchemaLinkRepository = _serviceProvider.GetRequiredService<IAccessPointPropertySchemaLinkRepository>());
     #endregion
 }

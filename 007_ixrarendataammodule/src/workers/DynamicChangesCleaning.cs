@@ -16,10 +16,10 @@ internal class DynamicChangesCleaning : IJob
     private readonly IDbContextFactory<DynamicContext> _dbContextFactory;
     private readonly ILogger _logger;
 
-    public DynamicChangesCleaning(ILogger<DynamicChangesCleaning> logger, IDbContextFactory<DynamicContext> amContext)
+    public DynamicChangesCleaning(ILogger<DynamicChangesCleaning> logger, IDbContextFactory<DynamicContext> dbContextFactory)
     {
         _logger = logger;
-        _dbContextFactory = amContext;
+        _dbContextFactory = dbContextFactory;
     }
 
     internal static JobKey Key => new("DynamicChangesCleaning");

@@ -60,13 +60,13 @@ internal class ThumbnailWorker : IJob
                 select new { Photo = photo, Thumbnails = thumbnails };
             // DefaultIfEmpty turns the group join into a left outer join, keeping photos with no
             // thumbnail.
-            var exceptLinq =
+            var photosWithThumbnails =
                 linq.SelectMany(x => x.Thumbnails.DefaultIfEmpty(),
                     (x, thumbnail) => new PhotoWithThumbnail { Photo = x.Photo, Thumbnail = thumbnail });
 
             // Selects photos lacking a thumbnail or changed since it was made; at most ten per
             // batch.
-            var photos = exceptLinq.Where(x => (x.Thumbnail == null || x.Thumbnail.UpdatedAt < x.Photo.UpdatedAt)
+            var photos = photosWithThumbnails.Where(x => (x.Thumbnail == null || x.Thumbnail.UpdatedAt < x.Photo.UpdatedAt)
                                                && !failedIds.Contains(x.Photo.Id))
                 .Take(10)
                 .ToList();

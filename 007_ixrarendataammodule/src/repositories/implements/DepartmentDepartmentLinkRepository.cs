@@ -32,28 +32,28 @@ namespace ixraren.data.am.module.repositories.implements
         /// </summary>
         public async ValueTask Link(CancellationToken token, params DepartmentDepartmentsOutput[] models)
         {
-            var triggers = models.Select(x =>
+            var links = models.Select(x =>
             {
                 // Find checks tracked entities and otherwise queries the database synchronously.
                 var parentEntity = _context.Departments.Local.FirstOrDefault(l => l.Id == x.Id)
                                    ?? _context.Departments.Find(x.Id);
                 return (Parent: parentEntity, Children: x.Departments);
             });
-            foreach (var x in triggers)
+            foreach (var x in links)
             {
                 if (x.Parent != null)
-                    foreach (var z in x.Children)
+                    foreach (var child in x.Children)
                     {
-                        var dept = _mapper.Map<Department>(z);
+                        var dept = _mapper.Map<Department>(child);
                         // Attach tracks the mapped child; only the parent column is marked
                         // modified so its other columns are left as stored.
-                        var dd = _context.Departments.Attach(dept);
+                        var entry = _context.Departments.Attach(dept);
                         // Attach marks a child without a set key as Added; such a child is staged
                         // as new and gets no parent here.
-                        if (dd.State != EntityState.Added)
+                        if (entry.State != EntityState.Added)
                         {
                             dept.DepartmentId = x.Parent.Id;
-                            dd.Property(x => x.DepartmentId).IsModified = true;
+                            entry.Property(x => x.DepartmentId).IsModified = true;
                         }
                     }
             }

@@ -23,13 +23,13 @@ internal class PersonPropertyLinkRepository(AmContext context, IMapper mapper) :
 			// from the database.
 			if (innerModel.PropertySchemaId == Guid.Empty)
 			{
-				var shema = context.PersonPropertySchemas.Local.FirstOrDefault(x => x.PropertyId == model.PropertyId);
-				shema ??= await context.PersonPropertySchemas.AsNoTracking()
+				var schema = context.PersonPropertySchemas.Local.FirstOrDefault(x => x.PropertyId == model.PropertyId);
+				schema ??= await context.PersonPropertySchemas.AsNoTracking()
 					.FirstOrDefaultAsync(x => x.PropertyId == model.PropertyId);
 				// If no schema matches, PropertySchemaId stays empty.
-				if (shema is not null)
+				if (schema is not null)
 				{
-					innerModel.PropertySchemaId = shema.Id;
+					innerModel.PropertySchemaId = schema.Id;
 				}
 			}
 
