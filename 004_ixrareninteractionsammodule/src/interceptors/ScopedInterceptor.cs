@@ -24,14 +24,12 @@ namespace ixraren.interactions.am.module.interceptors
 		public override async Task<TResponse> UnaryServerHandler<TRequest, TResponse>(TRequest request, ServerCallContext context, UnaryServerMethod<TRequest, TResponse> continuation)
 		{
 			setupContext(context);
-			var result = await continuation(request, context);
-			return result;
+			return await continuation(request, context);
 		}
 		public override async Task<TResponse> ClientStreamingServerHandler<TRequest, TResponse>(IAsyncStreamReader<TRequest> requestStream, ServerCallContext context, ClientStreamingServerMethod<TRequest, TResponse> continuation)
 		{
 			setupContext(context);
-			var result = await continuation(requestStream, context);
-			return result;
+			return await continuation(requestStream, context);
 		}
 		public override async Task ServerStreamingServerHandler<TRequest, TResponse>(TRequest request, IServerStreamWriter<TResponse> responseStream, ServerCallContext context, ServerStreamingServerMethod<TRequest, TResponse> continuation)
 		{

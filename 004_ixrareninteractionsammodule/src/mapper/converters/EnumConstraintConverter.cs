@@ -164,9 +164,7 @@ namespace ixraren.interactions.am.module.mapper.converters
                 _ => ""
             };
 
-            var v = new EnumerationItem(source.Name, result);
-
-            return v;
+            return new EnumerationItem(source.Name, result);
         }
 
         /// <summary>

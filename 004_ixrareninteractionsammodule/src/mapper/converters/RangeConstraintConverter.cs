@@ -33,14 +33,13 @@ namespace ixraren.interactions.am.module.mapper.converters
             double defValue = source.DefaultCase switch
             {
                 Ixraren.Am.RangeConstraint.DefaultOneofCase.DefaultInt => (double)source.DefaultInt,
-                Ixraren.Am.RangeConstraint.DefaultOneofCase.DefaultDouble => (double)source.DefaultDouble,
+                Ixraren.Am.RangeConstraint.DefaultOneofCase.DefaultDouble => source.DefaultDouble,
                 Ixraren.Am.RangeConstraint.DefaultOneofCase.DefaultInt64 => (double)source.DefaultInt64,
                 Ixraren.Am.RangeConstraint.DefaultOneofCase.DefaultUint64 => (double)source.DefaultUint64,
                 _ => 0
             };
 
-            var result = new RangeConstraint(minValue, maxValue, defValue);
-            return result;
+            return new RangeConstraint(minValue, maxValue, defValue);
         }
 
         /// <summary>

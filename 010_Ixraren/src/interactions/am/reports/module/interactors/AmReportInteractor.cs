@@ -125,9 +125,7 @@ public class AmReportInteractor
         DepartmentConstraint[] constraints,
         CancellationToken token)
     {
-        var result = await _repository.StatArea(filter, constraints, token);
-
-        return result;
+        return await _repository.StatArea(filter, constraints, token);
     }
 
 
