@@ -106,8 +106,8 @@ namespace ixraren.interactions.am.module.interactors
 		internal async ValueTask<Option<ListBiometricsResponse>> ListBiometric(ListBiometricsRequest filter, CancellationToken token)
 		{
 			var options = mapper.Map<ListFilter<BiometricFilterOptions>>(filter);
-			var deviceList = await unitOfWork.BiometricsRepository.List(options, token);
-			var response = mapper.Map<BiometricDescriptor[]>(deviceList.Value);
+			var listResult = await unitOfWork.BiometricsRepository.List(options, token);
+			var response = mapper.Map<BiometricDescriptor[]>(listResult.Value);
 
 			var result = new ListBiometricsResponse();
 			result.Biometrics.AddRange(response);
@@ -116,12 +116,12 @@ namespace ixraren.interactions.am.module.interactors
 			// becomes Size.
 			result.Token = new Ixraren.Am.PageToken()
 			{
-				PageOffset = deviceList.ResponseToken.PageOffset,
-				PageSize = deviceList.ResponseToken.PageSize,
-				Size = deviceList.ResponseToken.Count
+				PageOffset = listResult.ResponseToken.PageOffset,
+				PageSize = listResult.ResponseToken.PageSize,
+				Size = listResult.ResponseToken.Count
 			};
 
-			// Success is reported with code 200 without checking deviceList's own status.
+			// Success is reported with code 200 without checking listResult's own status.
 			return new()
 			{
 				Success = true,

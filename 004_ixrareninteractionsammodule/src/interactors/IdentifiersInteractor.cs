@@ -86,7 +86,7 @@ public class IdentifiersInteractor
     internal async ValueTask<Option<IdentifierDescriptor[]>> UpdateIdentifier(UpdateIdentifiersRequest request, CancellationToken token)
     {
         using IDisposable? transaction = await _repositoriesCollection.RunTransaction(token);
-        IRepository<IdentifierLevelOutput, BindingFilterOutput> depLevelRepo = _repositoriesCollection.GetRepository<IdentifierLevelOutput, BindingFilterOutput>();
+        IRepository<IdentifierLevelOutput, BindingFilterOutput> identifierLevelRepo = _repositoriesCollection.GetRepository<IdentifierLevelOutput, BindingFilterOutput>();
         // Only packets that carry a full identifier are passed on to the field update. Packets
         // that carry only a Guid change level links only.
         IEnumerable<IdentifierDescriptorNoLinks> idOutputs = request.IdentifierPackets.Where(x => x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Identifier).Select(x => x.Identifier);
@@ -102,7 +102,7 @@ public class IdentifiersInteractor
                 continue;
 
             IdentifierLevelOutput[] entities = added.AccessLevels.Select(x => new IdentifierLevelOutput(Guid.Parse(id), Guid.Parse(x.Id))).ToArray();
-            await depLevelRepo.Create(token, entities);
+            await identifierLevelRepo.Create(token, entities);
         }
 
         foreach ((string id, UpdateIdentifiersRequest.Types.IdentifierCollections? removed) in request.IdentifierPackets.Select(x => (x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.Identifier.Id,
@@ -112,7 +112,7 @@ public class IdentifiersInteractor
                 continue;
 
             IdentifierLevelOutput[] entities = removed.AccessLevels.Select(x => new IdentifierLevelOutput(Guid.Parse(id), Guid.Parse(x.Id))).ToArray();
-            await depLevelRepo.Delete(token, entities);
+            await identifierLevelRepo.Delete(token, entities);
         }
 
         // Stays default when no packet carries a full identifier. In that case the result falls

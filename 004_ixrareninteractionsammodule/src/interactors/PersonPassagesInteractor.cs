@@ -34,7 +34,7 @@ public class PersonPassagesInteractor
 
         var hasError = false;
         var passageLogRepository = _repositoriesCollection.GetRepository<PassageLogOutput, PassageLogFilterOptions>();
-        var regionPersonLink = _repositoriesCollection.GetRepository<RegionPersonLinkOutput, RegionPersonLinkFilterOptions>();
+        var regionPersonLinkRepository = _repositoriesCollection.GetRepository<RegionPersonLinkOutput, RegionPersonLinkFilterOptions>();
 
         var logResult = await passageLogRepository.Create(token, _mapper.Map<PassageLogOutput[]>(request.Passages));
         // A count mismatch marks the response as failed, but the created entries are still
@@ -79,7 +79,7 @@ public class PersonPassagesInteractor
         try
         {
             foreach (var x in regionPersonLinks)
-                if ((await regionPersonLink.Update(token, [x])).Success != ResultCode.Success)
+                if ((await regionPersonLinkRepository.Update(token, [x])).Success != ResultCode.Success)
                     hasError = true;
         }
         catch (Exception e)

@@ -85,11 +85,11 @@ public class PhotosInteractor
     internal async ValueTask<Option<Ixraren.Am.PhotoDescriptor[]>> UpdatePhotos(Ixraren.Am.UpdatePhotosRequest photos, CancellationToken token)
     {
         var image = _mapper.Map<PhotoOutput[]>(photos.Photos);
-        var get = await _repository.Update(token, image);
+        var updated = await _repository.Update(token, image);
 
-        var result = get.Success switch
+        var result = updated.Success switch
         {
-            ResultCode.Success => new Option<Ixraren.Am.PhotoDescriptor[]>(true, 200, _mapper.Map<Ixraren.Am.PhotoDescriptor[]>(get.Value), "", ""),
+            ResultCode.Success => new Option<Ixraren.Am.PhotoDescriptor[]>(true, 200, _mapper.Map<Ixraren.Am.PhotoDescriptor[]>(updated.Value), "", ""),
             ResultCode.NotFound => new Option<Ixraren.Am.PhotoDescriptor[]>(false, 404, null, "", ""),
             ResultCode.Constraint => new Option<Ixraren.Am.PhotoDescriptor[]>(false, 409, null, "", ""),
             _ => new Option<Ixraren.Am.PhotoDescriptor[]>(false, 500, null, "", "")
@@ -106,11 +106,11 @@ public class PhotosInteractor
 
         }).ToArray();
         
-        var get = await _repository.Delete(token, images);
+        var deleted = await _repository.Delete(token, images);
 
-        var result = get.Success switch
+        var result = deleted.Success switch
         {
-            ResultCode.Success => new Option<Ixraren.Am.PhotoDescriptor[]>(true, 200, _mapper.Map<Ixraren.Am.PhotoDescriptor[]>(get.Value), "", ""),
+            ResultCode.Success => new Option<Ixraren.Am.PhotoDescriptor[]>(true, 200, _mapper.Map<Ixraren.Am.PhotoDescriptor[]>(deleted.Value), "", ""),
             ResultCode.NotFound => new Option<Ixraren.Am.PhotoDescriptor[]>(false, 404, null, "", ""),
             ResultCode.Constraint => new Option<Ixraren.Am.PhotoDescriptor[]>(false, 409, null, "", ""),
             _ => new Option<Ixraren.Am.PhotoDescriptor[]>(false, 500, null, "", "")

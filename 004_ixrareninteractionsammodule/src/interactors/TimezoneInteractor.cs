@@ -46,18 +46,18 @@ public class TimezoneInteractor
         CancellationToken token)
     {
         var filterOptions = _mapper.Map<TimezoneFilterOptions>(filter);
-        var filteredUsers = await _repository.List(filterOptions, token);
+        var listResult = await _repository.List(filterOptions, token);
         
         var response = new ListTimezonesResponse();
-        response.Timezones.AddRange(_mapper.Map<TimezoneDescriptor[]>(filteredUsers.Value));
+        response.Timezones.AddRange(_mapper.Map<TimezoneDescriptor[]>(listResult.Value));
 
         // The page token echoes the repository's offset and size. Size carries the repository's
         // Count.
         response.Token = new Ixraren.Am.PageToken
         {
-            PageOffset = filteredUsers.ResponseToken.PageOffset,
-            PageSize = filteredUsers.ResponseToken.PageSize,
-            Size = filteredUsers.ResponseToken.Count
+            PageOffset = listResult.ResponseToken.PageOffset,
+            PageSize = listResult.ResponseToken.PageSize,
+            Size = listResult.ResponseToken.Count
         };
 
         // Listing always reports 200 with whatever page the repository returned.

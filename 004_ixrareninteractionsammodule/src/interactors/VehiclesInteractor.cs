@@ -96,9 +96,9 @@ public class VehiclesInteractor
     {
         // Each id becomes a bare output model, so deletion goes by Id alone; an empty id array
         // sends an empty batch.
-        var users = ids.Select(x => new VehicleOutput() { Id = x}).ToArray();
+        var vehicles = ids.Select(x => new VehicleOutput() { Id = x}).ToArray();
             
-        var dResult = await _repository.Delete(token, users);
+        var dResult = await _repository.Delete(token, vehicles);
 
         return dResult.Success switch
         {

@@ -90,11 +90,11 @@ public class PeopleInteractor {
             // Every repository here is taken from the collection after RunTransaction, so its
             // deletes, creates and updates belong to that transaction and are only kept once
             // CommitTransaction runs.
-            var depLevelRepo = _repositoriesCollection.GetRepository<PersonLevelOutput, BindingFilterOutput>();
+            var personLevelRepo = _repositoriesCollection.GetRepository<PersonLevelOutput, BindingFilterOutput>();
             var propertyRepository = _repositoriesCollection.GetKeyedRepository<EntryPropertyOutput, PropertyBindingFilterOutput>("PersonPropertyRepository");
             // This query is lazy and is evaluated twice, by Any and by Map, and it only yields
             // packets whose oneof holds a full Person record.
-            var depOutputs = request.PersonPackets.Where(x => x.ModelCase == UpdatePeopleRequest.Types.PersonUpdatePacket.ModelOneofCase.Person).Select(x => x.Person);
+            var personDescriptors = request.PersonPackets.Where(x => x.ModelCase == UpdatePeopleRequest.Types.PersonUpdatePacket.ModelOneofCase.Person).Select(x => x.Person);
             foreach (var (id, col) in request.PersonPackets.Select(x =>
                 (x.ModelCase == UpdatePeopleRequest.Types.PersonUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.Person.Id, x.Removed))) {
                 // Removals for every packet run before any additions, so a level or property both
@@ -102,7 +102,7 @@ public class PeopleInteractor {
                 if (col is not null) {
                     if (col.AccessLevels is not null) {
                         var g = col.AccessLevels.Select(x => new PersonLevelOutput(System.Guid.Parse(id), System.Guid.Parse(x.Id))).ToArray();
-                        await depLevelRepo.Delete(token, g);
+                        await personLevelRepo.Delete(token, g);
                     }
                     if (col.ExtendedParams is not null) {
                         var g = _mapper.Map<EntryPropertyOutput[]>(col.ExtendedParams);
@@ -120,7 +120,7 @@ public class PeopleInteractor {
                 if (col is not null) {
                     if (col.AccessLevels is not null) {
                         var g = col.AccessLevels.Select(x => new PersonLevelOutput(System.Guid.Parse(id), System.Guid.Parse(x.Id))).ToArray();
-                        await depLevelRepo.Create(token, g);
+                        await personLevelRepo.Create(token, g);
                     } 
                     if (col.ExtendedParams is not null) {
                         var g = _mapper.Map<EntryPropertyOutput[]>(col.ExtendedParams);
@@ -137,8 +137,8 @@ public class PeopleInteractor {
             // Stays at its default when no packet carries a full Person, so the final switch then
             // depends on the default value of Success.
             Result<PersonOutput[]> result = new();
-            if (depOutputs.Any()) {
-                var add = _mapper.Map<PersonOutput[]>(depOutputs);
+            if (personDescriptors.Any()) {
+                var add = _mapper.Map<PersonOutput[]>(personDescriptors);
                 result = await _repository.Update(token, add);
             }
 

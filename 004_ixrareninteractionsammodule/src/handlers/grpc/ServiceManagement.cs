@@ -25,20 +25,20 @@ public class ServiceManagement : Service.ServiceBase
 
     public ServiceManagement(
         ILogger<PassageManagementService> logger,
-        ServiceInteractor personPassages)
+        ServiceInteractor interactor)
     {
         _logger = logger;
-        _interactor = personPassages;
+        _interactor = interactor;
     }
 
     [Authorize(Policy = "Read")]
     public override async Task<ListBackupResponse> ListBackups(ListBackupRequest request, ServerCallContext context)
     {
-        var b = await _interactor.ListBackups(context.CancellationToken);
+        var backups = await _interactor.ListBackups(context.CancellationToken);
         var response = new ListBackupResponse();
         // Each tuple maps as name first, then time converted to a protobuf Timestamp; an empty
         // list yields an empty response.
-        response.BackupInfos.AddRange(b.Select(x => new BackupInfo()
+        response.BackupInfos.AddRange(backups.Select(x => new BackupInfo()
         {
             Name = x.Item1,
             Timestamp = x.Item2.ToTimestamp()

@@ -59,11 +59,11 @@ public class AreaReportService : AreaReportsStream.AreaReportsStreamBase
                 request.Token.PageOffset,
                 request.Token.PageSize);
 
-            foreach (var peoplChunk in reportServiceResponse.Records.Chunk(chunkSize))
+            foreach (var peopleChunk in reportServiceResponse.Records.Chunk(chunkSize))
             {
 
                 var response = new GetAreaInfoResponse();
-                foreach (var person in peoplChunk)
+                foreach (var person in peopleChunk)
                 {
                     response.People.Add(person.ToGrpc());
                 }
