@@ -5,11 +5,11 @@ using System.Runtime.CompilerServices;
 
 namespace ixraren.lib.environmental.module;
 
-public class Migration(PgCreds builder)
+public class Migration(PgCreds creds)
 {
     const int CHUNK_SIZE = 128024;
 
-    PgCreds _pg = builder;
+    PgCreds _pg = creds;
 
     internal string WORKING_DIR => Environment.GetEnvironmentVariable("NGP_IXRAREN_DATA_PATH") ?? AppContext.BaseDirectory;
 

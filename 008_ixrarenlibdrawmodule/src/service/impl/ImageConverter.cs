@@ -34,10 +34,10 @@ internal class ImageConverter : IImageConverter
         // Both sides set means an exact box; MagickGeometry with one zero scales the other side
         // proportionally, e.g. 400x0 on 1600x1200 gives 400x300.
         if( targetX > 0 && targetY > 0)
-            image.Resize((uint)targetX, (uint)targetY);
+            image.Resize(targetX, targetY);
         else
         {
-            var geometry = new MagickGeometry((uint)targetX, (uint)targetY)
+            var geometry = new MagickGeometry(targetX, targetY)
             {
                 IgnoreAspectRatio = false,
             };
@@ -49,9 +49,9 @@ internal class ImageConverter : IImageConverter
         // and resize but skips encoding.
         token.ThrowIfCancellationRequested();
 
-        var defines = getDefines(imageFormat);
+        var magickFormat = ToMagickFormat(imageFormat);
         
-        return image.ToByteArray(defines);
+        return image.ToByteArray(magickFormat);
     }
 
     public async ValueTask<byte[]> Resize(byte[] data, CancellationToken token)
@@ -61,7 +61,7 @@ internal class ImageConverter : IImageConverter
         using MagickImage image = new(data);
         
         if( _imageSettings.TargetX > 0 && _imageSettings.TargetY > 0)
-            image.Resize((uint)_imageSettings.TargetX, (uint)_imageSettings.TargetY);
+            image.Resize(_imageSettings.TargetX, _imageSettings.TargetY);
         else
         {
             // Either configured side being zero discards both and uses height 800, e.g. 1600x1200
@@ -76,9 +76,9 @@ internal class ImageConverter : IImageConverter
 
         token.ThrowIfCancellationRequested();
 
-        var defines = getDefines(_imageSettings.Format);
+        var magickFormat = ToMagickFormat(_imageSettings.Format);
         
-        return image.ToByteArray(defines);
+        return image.ToByteArray(magickFormat);
     }
 
     public byte[] Resize(byte[] data)
@@ -86,7 +86,7 @@ internal class ImageConverter : IImageConverter
         using MagickImage image = new(data);
         
         if( _imageSettings.TargetX > 0 && _imageSettings.TargetY > 0)
-            image.Resize((uint)_imageSettings.TargetX, (uint)_imageSettings.TargetY);
+            image.Resize(_imageSettings.TargetX, _imageSettings.TargetY);
         else
         {
             var geometry = new MagickGeometry(0, 800)
@@ -97,9 +97,9 @@ internal class ImageConverter : IImageConverter
             image.Resize(geometry);
         }
 
-        var defines = getDefines(_imageSettings.Format);
+        var magickFormat = ToMagickFormat(_imageSettings.Format);
         
-        return image.ToByteArray(defines);
+        return image.ToByteArray(magickFormat);
     }
 
     public byte[] Resize(byte[] data, uint targetX, uint targetY)
@@ -107,10 +107,10 @@ internal class ImageConverter : IImageConverter
         using MagickImage image = new(data);
         
         if( targetX > 0 && targetY > 0)
-            image.Resize((uint)targetX, (uint)targetY);
+            image.Resize(targetX, targetY);
         else
         {
-            var geometry = new MagickGeometry((uint)targetX, (uint)targetY)
+            var geometry = new MagickGeometry(targetX, targetY)
             {
                 IgnoreAspectRatio = false,
             };
@@ -119,15 +119,15 @@ internal class ImageConverter : IImageConverter
         }
      
         // This overload takes sizes from the caller but the format from configuration.
-        var defines = getDefines(_imageSettings.Format);
+        var magickFormat = ToMagickFormat(_imageSettings.Format);
         
-        return image.ToByteArray(defines);
+        return image.ToByteArray(magickFormat);
     }
     
     /// <summary>
     /// Unknown or null strings fall back to WebP instead of failing.
     /// </summary>
-    private MagickFormat getDefines(string format) => format switch
+    private MagickFormat ToMagickFormat(string format) => format switch
     {
         "jpg" => MagickFormat.Jpg,
         "webp" => MagickFormat.WebP,
@@ -135,7 +135,7 @@ internal class ImageConverter : IImageConverter
         _ => MagickFormat.WebP,
     };
     
-    private MagickFormat getDefines(ImageFormatsResult format) => format switch
+    private MagickFormat ToMagickFormat(ImageFormatsResult format) => format switch
     {
         ImageFormatsResult.Jpg => MagickFormat.Jpg,
         ImageFormatsResult.Webp => MagickFormat.WebP,
