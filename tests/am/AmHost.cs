@@ -15,7 +15,7 @@ public sealed class AmHost : IAsyncLifetime
     public async Task<ProgramHost> Start(Dictionary<string, string?> env, IEnumerable<string>? stdin = null)
     {
         env["IXRAREN.APP.AM_NGP_DATABASE_CONNECTION"] = $"user=postgres password=postgres host=localhost port=5432 dbname={Database}";
-        return Host = await ProgramHost.StartAsync(ProgramHost.ProgramPath("006_part", "Am.dll"), env, stdin);
+        return Host = await ProgramHost.StartAsync(ProgramHost.ProgramPath("Am", "Am.dll"), env, stdin);
     }
 
     public async Task InitializeAsync() => Host = await Start(new() { ["IXRAREN_ENV"] = "development" });

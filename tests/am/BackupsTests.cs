@@ -56,7 +56,7 @@ public class BackupsTests(AmHost am) : IClassFixture<AmHost>
     {
         var env = new Dictionary<string, string?> { ["IXRAREN_ENV"] = "development",
             ["IXRAREN.APP.AM_NGP_DATABASE_CONNECTION"] = "user=postgres password=wrong host=localhost port=5432 dbname=am_never" };
-        var e = await Assert.ThrowsAsync<InvalidOperationException>(() => ProgramHost.StartAsync(ProgramHost.ProgramPath("006_part", "Am.dll"), env));
+        var e = await Assert.ThrowsAsync<InvalidOperationException>(() => ProgramHost.StartAsync(ProgramHost.ProgramPath("Am", "Am.dll"), env));
         Assert.Contains("password authentication failed", e.Message);
     }
 

@@ -51,7 +51,7 @@ public sealed class AmDataFixture : IAsyncLifetime
         var services = new ServiceCollection();
         services.AddLogging();
         services.AddSingleton<IConfiguration>(configuration);
-        // Outside a gRPC call, as a test is (the program registers 004's GrpcContext).
+        // Outside a gRPC call, as a test is (the program registers ixraren.interactions.am.module's GrpcContext).
         services.AddSingleton<IGrpcContext, NoGrpcContext>();
         services.AddDataServices(configuration);
         Services = services.BuildServiceProvider();

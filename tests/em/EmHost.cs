@@ -9,7 +9,7 @@ public sealed class EmHost : IAsyncLifetime
     public static Task<ProgramHost> Start(Dictionary<string, string?> env, IEnumerable<string>? stdin = null, IEnumerable<string>? args = null)
     {
         env["IXRAREN.APP.EM_NGP_DATABASE_CONNECTION"] = "user=postgres password=postgres host=localhost port=5432 dbname=em_db";
-        return ProgramHost.StartAsync(ProgramHost.ProgramPath("012_part", "Em.dll"), env, stdin, args: args);
+        return ProgramHost.StartAsync(ProgramHost.ProgramPath("Em", "Em.dll"), env, stdin, args: args);
     }
 
     public async Task InitializeAsync() => Host = await Start(new() { ["IXRAREN_ENV"] = "development" });

@@ -24,7 +24,7 @@ internal class GrpcSession: IGrpcSession
         {
             var httpContext = grpcContextProvider.ServerCallContext?.Value?.GetHttpContext();
             SessionId = Guid.NewGuid();
-            // The claims reader of EM (003's GrpcUserClaims.cs, built into AM as well).
+            // The claims reader of EM (ixraren.interactions.em.module's GrpcUserClaims.cs, built into AM as well).
             UserClaims = new em.module.services.GrpcUserClaims(httpContext);
         }
         public Guid SessionId { get; }

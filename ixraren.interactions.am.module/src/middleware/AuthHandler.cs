@@ -7,7 +7,7 @@ using Microsoft.Extensions.Options;
 namespace ixraren.interactions.am.module.middleware;
 
 /// <summary>
-/// The AM authentication scheme: the same rules as the EM handler (003's AuthHandler.cs, built into AM
+/// The AM authentication scheme: the same rules as the EM handler (ixraren.interactions.em.module's AuthHandler.cs, built into AM
 /// as well), so development mode, the encrypted JWT header and the plugin permissions apply alike.
 /// </summary>
 public class AuthHandler(
