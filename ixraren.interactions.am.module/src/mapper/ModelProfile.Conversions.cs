@@ -13,7 +13,7 @@ namespace ixraren.interactions.am.module.mapper {
 	/// in both directions, and turns list and stream requests into ListFilter objects. Optional and
 	/// empty values are skipped so that unset message fields stay unset.
 	/// </summary>
-	public class ModelProfile: Profile {
+	public partial class ModelProfile: Profile {
 		
 		public ModelProfile() {
 			
