@@ -1,114 +1,63 @@
-using Bogus;
-using ixraren.data.am.module.faker.data;
 using ixraren.data.am.module.models;
-using ixraren.data.am.module.models.json_models;
-using Bogus.Premium;
-using System.Linq;
+using Bogus;
+using System;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
-namespace ixraren.data.am.module.faker;
-
-/// <summary>
-/// Property schema Faker options
-/// </summary>
-/// <param name="PropertyCount">Property schema count</param>
-internal record PropertySchemaFakerOptions
+namespace ixraren.data.am.module.faker
 {
     /// <summary>
-    /// Property schema count
+    /// Base for property schema fakers; subclasses supply the extended parameter rules through
+    /// RuleForExtendedParams.
     /// </summary>
-    public int PropertyCount { get; init; } = 5;
-}
-
-/// <summary>
-/// Context extensions for <see cref="Faker"/>
-/// </summary>
-internal static class PropertySchemaFakerExtensions
-{
-    /// <summary>
-    /// <see cref="PropertySchemaDataSet"/>
-    /// </summary>
-    /// <param name="faker">Faker</param>
-    /// <returns><see cref="PropertySchemaDataSet"/></returns>
-    public static PropertySchemaDataSet PropertySchema(this Faker faker) => Bogus.Premium.ContextHelper.GetOrSet(faker, () => new PropertySchemaDataSet());
-}
-
-/// <summary>
-/// Property schema data set
-/// </summary>
-internal class PropertySchemaDataSet : DataSet
-{
-    /// <summary>
-    /// Property type
-    /// </summary>
-    public string Type { get; private set; }
-
-    public PropertySchemaDataSet() : base()
+    internal abstract class PropertySchemaFaker<T> : Faker<T> where T : PropertySchema
     {
-        // The type is fixed when the data set is created. GetOrSet caches one data set per Faker
-        // context, so every Value call through that context uses the same type.
-        Type = Random.ArrayElement(PropertyTypes);
-    }
+        protected PropertySchemaFakerOptions Options;
 
-    /// <summary>
-    /// Constraint
-    /// </summary>
-    /// <returns></returns>
-    public string Constraint()
-    {
-        // Enumeration and range constraints are chosen with equal chance, from
-        // System.Random.Shared rather than the Bogus randomizer.
-        return (System.Random.Shared.Next(2)) switch
+        public PropertySchemaFaker() : this(new PropertySchemaFakerOptions())
         {
-            0 => JsonSerializer.Serialize(enumerationConstraint(this)),
-            _ => JsonSerializer.Serialize(rangeConstraint(this))
-        };
-    }
+            // One schema sample is drawn per faker instance, so every generated item shares its
+            // Type, and DefaultValue and Constraint are derived from that same sample.
+            var propertyScheme = FakerHub.PropertySchema();
 
-    /// <summary>
-    /// Value
-    /// </summary>
-    public object Value()
-    {
-        // Each call draws a new value of the data set's type. "int64" draws from 0 to
-        // uint.MaxValue. An unknown type yields an empty string.
-        object value = Type switch
+            RuleFor(x => x.Id, x => Guid.Empty);
+            RuleFor(x => x.PropertyId, x => x.Database.Random.Guid().ToString());
+            RuleFor(x => x.FriendlyName, x => x.Lorem.Word());
+            RuleFor(x => x.Description, x => x.Lorem.Slug(3).OrDefault(x, 0.5f, string.Empty));
+            RuleFor(x => x.Type, x => propertyScheme.Type);
+            RuleFor(x => x.Readonly, x => x.Random.Bool());
+            RuleFor(x => x.Internal, x => x.Random.Bool());
+            // The default value is stored as a JSON string rather than as a typed value.
+            RuleFor(x => x.DefaultValue, x => JsonSerializer.Serialize(propertyScheme.Value()));
+            RuleFor(x => x.Constraint, x => propertyScheme.Constraint());
+            RuleFor(x => x.PropertyCategoryId, x => null);
+
+            RuleFor(x => x.CreatedAt, x => x.Date.Past(1, DateTime.UtcNow));
+            RuleFor(x => x.UpdatedAt, x => x.Date.Future(1, DateTime.UtcNow));
+
+            RuleSet("PropertySchema.ExtendedParams", x =>
+            {
+                RuleForExtendedParams();
+            });
+
+            // The "*" rule set passes "default, *" down so the nested property fakers also apply
+            // their default and "*" rules.
+            RuleSet("*", x =>
+            {
+                const string currRuleSet = "default, *";
+
+                RuleForExtendedParams(currRuleSet);
+            });
+        }
+
+        /// <summary>
+        /// This constructor registers no rules; it only stores the options.
+        /// </summary>
+        public PropertySchemaFaker(PropertySchemaFakerOptions options)
         {
-            "string" => Random.String2(1, 255, "abcdefghijklmnopqrstuvwxyz"),
-            "int32" => Random.Int(int.MinValue, int.MaxValue),
-            "int64" => Random.UInt(0, uint.MaxValue),
-            "bool" => Random.Bool(),
-            "double" => Random.Double(0, 1),
-            _ => ""
-        };
+            Options = options;
+        }
 
-        return value;
-    }
-
-    private static readonly string[] PropertyTypes = [ "string", "int32", "int64", "bool", "double" ];
-
-    private static EnumerationConstraint enumerationConstraint(PropertySchemaDataSet dataSet)
-    {
-        // The default and each item value come from separate Value calls, so the default need not
-        // match any item. The item count is 1 to 5, inclusive.
-        return new EnumerationConstraint()
-        {
-            Default = dataSet.Value(),
-            Items = Enumerable
-                .Range(0, dataSet.Random.Int(1, 5))
-                .Select(x => new EnumerationItem(dataSet.Random.Word(), dataSet.Value()))
-                .ToArray()
-        };
-    }
-
-    private static RangeConstraint rangeConstraint(PropertySchemaDataSet dataSet)
-    {
-        // Default, Min and Max are drawn independently of one another.
-        return new RangeConstraint()
-        {
-            Default = dataSet.Value(),
-            Min = dataSet.Value(),
-            Max = dataSet.Value()
-        };
+        internal abstract void RuleForExtendedParams(string? childRuleSet = null);
     }
 }
