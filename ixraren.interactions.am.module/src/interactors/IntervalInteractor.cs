@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 using ixraren.interactions.am.module.models;
+using ixraren.interactions.am.module.extensions;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.interfaces;
 
@@ -52,12 +53,7 @@ namespace ixraren.interactions.am.module.interactors
 
 		var request = await _repository.List(options, token);
 		if (request.Success != ResultCode.Ok)
-			return request.Success switch
-			{
-				ResultCode.NotFound => new Option<Ixraren.Am.ListTimezoneIntervalsResponse>( false, 404, null, "", "" ),
-				ResultCode.Conflict => new Option<Ixraren.Am.ListTimezoneIntervalsResponse>( false, 409, null, "", "" ),
-				_ => new Option<Ixraren.Am.ListTimezoneIntervalsResponse>( false, 500, null, "", "" )
-			};
+			return request.MakeResponse(default(Ixraren.Am.ListTimezoneIntervalsResponse));
 
 		var result = new Ixraren.Am.ListTimezoneIntervalsResponse();
 		result.Intervals.AddRange(_mapper.Map< Ixraren.Am.IntervalDescriptor[] >(request.Value));

@@ -2,6 +2,7 @@ using Ixraren.Am;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.interfaces;
 using ixraren.interactions.am.module.models;
+using ixraren.interactions.am.module.extensions;
 using FluentValidation;
 using Grpc.Core;
 using Microsoft.Extensions.Logging;
@@ -36,13 +37,6 @@ public class LevelsInteractor
         _repository = repositoriesCollection.GetRepository<LevelOutput, LevelFilterOptions>();
         _mapper = mapper;
     }
-
-    private static int StatusOf(ResultCode code) => code switch
-    {
-        ResultCode.NotFound => 404,
-        ResultCode.Conflict => 409,
-        _ => 500
-    };
 
     /// <summary>
     /// Retrieves a level by its unique identifier.
@@ -82,7 +76,7 @@ public class LevelsInteractor
         var mapFilter = _mapper.Map<LevelFilterOptions>(filter);
         var result = await _repository.List(mapFilter, token);
         if (result.Success != ResultCode.Ok)
-            return new Option<ListLevelsResponse>(false, StatusOf(result.Success), null, "", "");
+            return result.MakeResponse(default(ListLevelsResponse));
         
         var model = new ListLevelsResponse();
         // A failed listing returns its status code above with no model.
@@ -122,7 +116,7 @@ public class LevelsInteractor
                 var apOutRemove = _mapper.Map<AccessPointOutput[]>(collections.AccessPoints);
                 var removed = await apRepo.Delete(token, apOutRemove);
                 if (removed.Success != ResultCode.Ok)
-                    return new Option<AccessLevelDescriptor[]>(false, StatusOf(removed.Success), null, "", "");
+                    return removed.MakeResponse(default(AccessLevelDescriptor[]));
             }
         }
         // Added points are stamped with their level's id before mapping, so each new access point
@@ -136,7 +130,7 @@ public class LevelsInteractor
                 var apOutAdd = _mapper.Map<AccessPointOutput[]>(collections.AccessPoints);
                 var added = await apRepo.Create(token, apOutAdd);
                 if (added.Success != ResultCode.Ok)
-                    return new Option<AccessLevelDescriptor[]>(false, StatusOf(added.Success), null, "", "");
+                    return added.MakeResponse(default(AccessLevelDescriptor[]));
             }
         }
         
@@ -150,7 +144,7 @@ public class LevelsInteractor
             var lvlOutAdd = _mapper.Map<LevelOutput[]>(lvlOutputs);
             result = await _repository.Update(token, lvlOutAdd);
             if (result.Success != ResultCode.Ok)
-                return new Option<AccessLevelDescriptor[]>(false, StatusOf(result.Success), null, "", "");
+                return result.MakeResponse(default(AccessLevelDescriptor[]));
         }
 
         // Commit comes only after every repository call succeeded. If the method returns or an

@@ -1,6 +1,7 @@
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.interfaces;
 using ixraren.interactions.am.module.models;
+using ixraren.interactions.am.module.extensions;
 using ixraren.lib.draw.module.service;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
@@ -55,12 +56,7 @@ public class PhotosInteractor
         var result = await _repository.List(options, token);
         if (result.Success != ResultCode.Success)
         {
-            return new Option<Ixraren.Am.ListPhotosResponse>(false, result.Success switch
-            {
-                ResultCode.NotFound => 404,
-                ResultCode.Constraint => 409,
-                _ => 500
-            }, null, "", "");
+            return result.MakeResponse(default(Ixraren.Am.ListPhotosResponse));
         }
         var response = new Ixraren.Am.ListPhotosResponse();
 
@@ -173,12 +169,7 @@ public class PhotosInteractor
 
         if (list.Success != ResultCode.Success)
         {
-            return new Option<Ixraren.Am.PhotoDescriptor>(false, list.Success switch
-            {
-                ResultCode.NotFound => 404,
-                ResultCode.Constraint => 409,
-                _ => 500
-            }, null, "", "");
+            return list.MakeResponse(default(Ixraren.Am.PhotoDescriptor));
         }
 
         if (list.Success == ResultCode.Success && list.Value.Length == 0)
@@ -204,12 +195,7 @@ public class PhotosInteractor
 
         if (list.Success != ResultCode.Success)
         {
-            return new Option<Ixraren.Am.ThumbnailDescriptor>(false, list.Success switch
-            {
-                ResultCode.NotFound => 404,
-                ResultCode.Constraint => 409,
-                _ => 500
-            }, null, "", "");
+            return list.MakeResponse(default(Ixraren.Am.ThumbnailDescriptor));
         }
 
         if (list.Success == ResultCode.Success && list.Value.Length == 0)

@@ -2,6 +2,7 @@ using Ixraren.Am;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.interfaces;
 using ixraren.interactions.am.module.models;
+using ixraren.interactions.am.module.extensions;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 
@@ -38,12 +39,7 @@ public class PinCodesInteractor(
         // differ from the one requested.
         var result = await _repository.List(options, token);
         if (result.Success != ResultCode.Success)
-            return result.Success switch
-            {
-                ResultCode.NotFound => new(false, 404),
-                ResultCode.Conflict => new(false, 409),
-                _ => new(false, 500)
-            };
+            return result.MakeResponse(default(ListPinCodesResponse));
         var response = new ListPinCodesResponse();
         // The response starts empty and is filled by AddRange, since the repeated field on the
         // generated message is read-only.
