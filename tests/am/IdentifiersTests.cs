@@ -51,6 +51,13 @@ public class IdentifiersTests(AmHost am) : IClassFixture<AmHost>
         await client.UpdateIdentifiersAsync(removal);
         Assert.Empty((await client.GetIdentifierAsync(new() { Id = first.Id })).Identifier.AccessLevels);
 
+        // A level added beside the removal of a level the second identifier never held is not kept.
+        var failing = new UpdateIdentifiersRequest();
+        failing.IdentifierPackets.Add(new UpdateIdentifiersRequest.Types.IdentifierUpdatePacket { Guid = first.Id, Added = new() { AccessLevels = { level } } });
+        failing.IdentifierPackets.Add(new UpdateIdentifiersRequest.Types.IdentifierUpdatePacket { Guid = second.Id, Removed = new() { AccessLevels = { level } } });
+        await Assert.ThrowsAsync<RpcException>(() => client.UpdateIdentifiersAsync(failing).ResponseAsync);
+        Assert.Empty((await client.GetIdentifierAsync(new() { Id = first.Id })).Identifier.AccessLevels);
+
         await client.DeleteIdentifiersAsync(new() { Ids = { first.Id, second.Id } });
         var missing = await Assert.ThrowsAsync<RpcException>(() => client.GetIdentifierAsync(new() { Id = first.Id }).ResponseAsync);
         Assert.Equal(StatusCode.NotFound, missing.StatusCode);

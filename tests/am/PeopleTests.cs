@@ -64,6 +64,12 @@ public class PeopleTests(AmHost am) : IClassFixture<AmHost>
         Assert.Empty(got.AccessLevels);
         Assert.Empty(got.ExtendedParams);
 
+        // A rename beside the removal of a level the person no longer holds is refused whole.
+        packet = new() { Person = new() { Id = got.Id, Name = "P1", Surname = "Jones", DepartmentId = department.Id }, Removed = new() { AccessLevels = { level } } };
+        var refused = await Assert.ThrowsAsync<RpcException>(async () => await client.UpdatePeopleAsync(new() { PersonPackets = { packet } }));
+        Assert.Equal(StatusCode.NotFound, refused.StatusCode);
+        Assert.Equal("Smith", (await client.GetPeopleAsync(new() { Id = got.Id })).Person.Surname);
+
         Assert.Equal(2, (await client.DeletePeopleAsync(new() { Ids = { people[0].Id, people[1].Id } })).People.Count);
         Assert.Equal(4, (await client.ListPeopleAsync(new())).People.Count);
         var e = await Assert.ThrowsAsync<RpcException>(async () => await client.GetPeopleAsync(new() { Id = people[0].Id }));

@@ -66,6 +66,17 @@ public class TimezonesTests(AmHost am) : IClassFixture<AmHost>
         got = (await client.GetTimezoneAsync(new() { Id = weekly.Id })).Timezone;
         Assert.Equal("Morning", Assert.Single(got.WeeklySchedule.Intervals).Name);
 
+        // An interval added beside the update of an unknown timezone is not kept.
+        var failing = new UpdateTimezonesRequest();
+        failing.TimezonePackets.Add(new UpdateTimezonesRequest.Types.TimezoneUpdatePacket
+        {
+            Guid = weekly.Id, Added = new() { WeeklySchedule = new() { Intervals = { Interval("Late", 18, 20) } } },
+        });
+        failing.TimezonePackets.Add(new UpdateTimezonesRequest.Types.TimezoneUpdatePacket { Timezone = new() { Id = Guid.NewGuid().ToString(), Name = "Ghost" } });
+        await Assert.ThrowsAsync<RpcException>(() => client.UpdateTimezonesAsync(failing).ResponseAsync);
+        got = (await client.GetTimezoneAsync(new() { Id = weekly.Id })).Timezone;
+        Assert.Equal("Morning", Assert.Single(got.WeeklySchedule.Intervals).Name);
+
         var deleted = await client.DeleteTimezonesAsync(new() { Ids = { weekly.Id, shift.Id } });
         Assert.Equal(2, deleted.Timezones.Count);
         var missing = await Assert.ThrowsAsync<RpcException>(() => client.GetTimezoneAsync(new() { Id = weekly.Id }).ResponseAsync);

@@ -1,6 +1,7 @@
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.interfaces;
 using ixraren.interactions.am.module.models;
+using ixraren.interactions.am.module.extensions;
 
 using Ixraren.Am;
 
@@ -97,22 +98,26 @@ public class IdentifiersInteractor
         foreach ((string id, UpdateIdentifiersRequest.Types.IdentifierCollections? added) in request.IdentifierPackets.Select(x => (x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.Identifier.Id,
                                                                                                                                    x.Added)))
         {
-            // Packets without an Added collection or its AccessLevels are skipped.
-            if (added is not { AccessLevels: not null })
+            // Packets without an Added collection or with no AccessLevels in it are skipped.
+            if (added is not { AccessLevels.Count: > 0 })
                 continue;
 
             IdentifierLevelOutput[] entities = added.AccessLevels.Select(x => new IdentifierLevelOutput(Guid.Parse(id), Guid.Parse(x.Id))).ToArray();
-            await identifierLevelRepo.Create(token, entities);
+            Result<IdentifierLevelOutput[]> created = await identifierLevelRepo.Create(token, entities);
+            if (created.Success != ResultCode.Ok)
+                return created.MakeResponse(default(IdentifierDescriptor[]));
         }
 
         foreach ((string id, UpdateIdentifiersRequest.Types.IdentifierCollections? removed) in request.IdentifierPackets.Select(x => (x.ModelCase == UpdateIdentifiersRequest.Types.IdentifierUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.Identifier.Id,
                                                                                                                                      x.Removed)))
         {
-            if (removed is not { AccessLevels: not null })
+            if (removed is not { AccessLevels.Count: > 0 })
                 continue;
 
             IdentifierLevelOutput[] entities = removed.AccessLevels.Select(x => new IdentifierLevelOutput(Guid.Parse(id), Guid.Parse(x.Id))).ToArray();
-            await identifierLevelRepo.Delete(token, entities);
+            Result<IdentifierLevelOutput[]> deleted = await identifierLevelRepo.Delete(token, entities);
+            if (deleted.Success != ResultCode.Ok)
+                return deleted.MakeResponse(default(IdentifierDescriptor[]));
         }
 
         // Stays default when no packet carries a full identifier. In that case the result falls
@@ -123,9 +128,10 @@ public class IdentifiersInteractor
             result = await _repository.Update(token, entities);
         }
 
-        // The commit comes before the status mapping. Link changes are therefore committed even
-        // when the field update reports NotFound or Conflicted.
-        await _repositoriesCollection.CommitTransaction(token);
+        // Link changes are committed only with a successful field update; on NotFound or
+        // Conflicted the transaction is disposed uncommitted.
+        if (result.Success == ResultCode.Ok)
+            await _repositoriesCollection.CommitTransaction(token);
 
         return result.Success switch
                {

@@ -2,6 +2,7 @@ using Ixraren.Am;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.interfaces;
 using ixraren.interactions.am.module.models;
+using ixraren.interactions.am.module.extensions;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 
@@ -97,7 +98,7 @@ public class TimezoneInteractor
         {
             if (schedule != null)
             {
-                if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.WeeklySchedule)
+                if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.WeeklySchedule && schedule.WeeklySchedule.Intervals.Count > 0)
                 {
                     // Weekly removals need only the ids. Guid.Parse throws on a malformed id,
                     // which leaves the transaction uncommitted.
@@ -106,15 +107,19 @@ public class TimezoneInteractor
                         Id = Guid.Parse(x.Id)
                     }).ToArray();
                     
-                    await tzIntervalRepo.Delete(token, intervalsToDelete);
+                    var deleted = await tzIntervalRepo.Delete(token, intervalsToDelete);
+                    if (deleted.Success != ResultCode.Success)
+                        return deleted.MakeResponse(default(TimezoneDescriptor[]));
                 }
-                else if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.ShiftSchedule)
+                else if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.ShiftSchedule && schedule.ShiftSchedule.Intervals.Count > 0)
                 {
                     // Shift-work removals map the whole interval descriptors rather than building
                     // id-only outputs.
                     var intervalsToDelete = _mapper.Map<TimezoneShiftworkIntervalOutput[]>(schedule.ShiftSchedule.Intervals);
                     
-                    await shiftworkRepo.Delete(token, intervalsToDelete);
+                    var deleted = await shiftworkRepo.Delete(token, intervalsToDelete);
+                    if (deleted.Success != ResultCode.Success)
+                        return deleted.MakeResponse(default(TimezoneDescriptor[]));
                 }
             }
         }
@@ -126,7 +131,7 @@ public class TimezoneInteractor
         {
             if (schedule != null)
             {
-                if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.WeeklySchedule)
+                if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.WeeklySchedule && schedule.WeeklySchedule.Intervals.Count > 0)
                 {
                     // Each interval is stamped with the packet's owning id before mapping, so the
                     // created rows belong to that timezone.
@@ -137,9 +142,11 @@ public class TimezoneInteractor
                     
                     var intervalsToAdd = _mapper.Map<TimezoneIntervalOutput[]>(schedule.WeeklySchedule.Intervals);
                     
-                    await tzIntervalRepo.Create(token, intervalsToAdd);
+                    var created = await tzIntervalRepo.Create(token, intervalsToAdd);
+                    if (created.Success != ResultCode.Success)
+                        return created.MakeResponse(default(TimezoneDescriptor[]));
                 }
-                else if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.ShiftSchedule)
+                else if (schedule.ScheduleCase == UpdateTimezonesRequest.Types.TimezoneCollections.ScheduleOneofCase.ShiftSchedule && schedule.ShiftSchedule.Intervals.Count > 0)
                 {
                     foreach (var intervalDescriptor in schedule.ShiftSchedule.Intervals)
                     {
@@ -148,7 +155,9 @@ public class TimezoneInteractor
                     
                     var intervalsToAdd = _mapper.Map<TimezoneShiftworkIntervalOutput[]>(schedule.ShiftSchedule.Intervals);
 
-                    await shiftworkRepo.Create(token, intervalsToAdd);
+                    var created = await shiftworkRepo.Create(token, intervalsToAdd);
+                    if (created.Success != ResultCode.Success)
+                        return created.MakeResponse(default(TimezoneDescriptor[]));
                 }
             }
         }
@@ -160,9 +169,9 @@ public class TimezoneInteractor
             result = await _repository.Update(token, timezonesToUpdate);
         }
 
-        // The commit runs before the result is inspected, so the interval edits are kept whatever
-        // status the update returns.
-        await _repositoriesCollection.CommitTransaction(token);
+        // The interval edits are committed only with a successful update; otherwise disposing the
+        // transaction drops them.
+        if (result.Success == ResultCode.Success) await _repositoriesCollection.CommitTransaction(token);
         
         // The update's outcome becomes the status code, using the same mapping as the other
         // operations.

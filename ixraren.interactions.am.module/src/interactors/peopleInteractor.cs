@@ -2,6 +2,7 @@ using Ixraren.Am;
 using ixraren.data.am.module.models;
 using AutoMapper;
 using ixraren.interactions.am.module.models;
+using ixraren.interactions.am.module.extensions;
 using Google.Protobuf;
 using ixraren.data.am.module.repositories.interfaces;
 using ixraren.lib.draw.module.service;
@@ -100,17 +101,19 @@ public class PeopleInteractor {
                 // Removals for every packet run before any additions, so a level or property both
                 // removed and added in one request ends up present.
                 if (col is not null) {
-                    if (col.AccessLevels is not null) {
+                    if (col.AccessLevels is { Count: > 0 }) {
                         var g = col.AccessLevels.Select(x => new PersonLevelOutput(System.Guid.Parse(id), System.Guid.Parse(x.Id))).ToArray();
-                        await personLevelRepo.Delete(token, g);
+                        var deleted = await personLevelRepo.Delete(token, g);
+                        if (deleted.Success != ResultCode.Success) return deleted.MakeResponse(default(PersonDescriptor[]));
                     }
-                    if (col.ExtendedParams is not null) {
+                    if (col.ExtendedParams is { Count: > 0 }) {
                         var g = _mapper.Map<EntryPropertyOutput[]>(col.ExtendedParams);
                         // Only EntryId and PropertySchemaId are carried over, so the delete
                         // matches a property by its owner and scheme and ignores the mapped
                         // values.
                         g = g.Select(x => new EntryPropertyOutput() { EntryId = System.Guid.Parse(id), PropertySchemaId = x.PropertySchemaId }).ToArray();
-                        await propertyRepository.Delete(token, g);
+                        var deleted = await propertyRepository.Delete(token, g);
+                        if (deleted.Success != ResultCode.Success) return deleted.MakeResponse(default(PersonDescriptor[]));
                     }
                      
                 }
@@ -118,17 +121,19 @@ public class PeopleInteractor {
             foreach (var (id, col) in request.PersonPackets.Select(x =>
                 (x.ModelCase == UpdatePeopleRequest.Types.PersonUpdatePacket.ModelOneofCase.Guid ? x.Guid : x.Person.Id, x.Added))) {
                 if (col is not null) {
-                    if (col.AccessLevels is not null) {
+                    if (col.AccessLevels is { Count: > 0 }) {
                         var g = col.AccessLevels.Select(x => new PersonLevelOutput(System.Guid.Parse(id), System.Guid.Parse(x.Id))).ToArray();
-                        await personLevelRepo.Create(token, g);
+                        var created = await personLevelRepo.Create(token, g);
+                        if (created.Success != ResultCode.Success) return created.MakeResponse(default(PersonDescriptor[]));
                     } 
-                    if (col.ExtendedParams is not null) {
+                    if (col.ExtendedParams is { Count: > 0 }) {
                         var g = _mapper.Map<EntryPropertyOutput[]>(col.ExtendedParams);
                         // Here the mapped objects are mutated in place and keep their values;
                         // Update is used for additions so an existing property value is
                         // overwritten.
                         g = g.Select(x => { x.EntryId = System.Guid.Parse(id); return x; }).ToArray();
-                        await propertyRepository.Update(token, g);
+                        var updated = await propertyRepository.Update(token, g);
+                        if (updated.Success != ResultCode.Success) return updated.MakeResponse(default(PersonDescriptor[]));
                     }
 
                 }
@@ -144,8 +149,8 @@ public class PeopleInteractor {
 
 
             // Commit happens before reading back the id-only packets, so that Get sees the
-            // committed access levels and properties.
-            await _repositoriesCollection.CommitTransaction(token);
+            // committed access levels and properties; a failed update commits nothing.
+            if (result.Success == ResultCode.Success) await _repositoriesCollection.CommitTransaction(token);
             // Packets that carried a full Person are already in result.Value; this reads only the
             // id-only packets, so no person appears twice in the response.
             var d = request.PersonPackets.Where(x => x.ModelCase == UpdatePeopleRequest.Types.PersonUpdatePacket.ModelOneofCase.Guid).Select(x => new PersonOutput() { Id = System.Guid.Parse(x.Guid) }).ToArray();
