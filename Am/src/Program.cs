@@ -92,15 +92,15 @@ internal class Program
         app.MapGrpcHealthChecksService();
         app.MapGrpcReflectionService();
         app.UseRouting();
-        app.UseAuthorization();
-        app.UseEndpoints(opts => { opts.MapControllers(); });
-
+        // Between routing and the endpoints, so the matched endpoints answer with CORS headers.
         app.UseCors(b =>
         {
             b.AllowAnyHeader();
             b.AllowAnyMethod();
             b.AllowAnyOrigin();
         });
+        app.UseAuthorization();
+        app.UseEndpoints(opts => { opts.MapControllers(); });
 
         app.AddAmReports();
         app.UseSwagger();

@@ -27,6 +27,15 @@ public class RegionsTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal(("First floor", building.Id), (got.Name, got.ParentId));
         Assert.Equal("Main", (await client.GetRegionsAsync(new() { Id = building.Id })).Region.Description);
 
+        // A packet naming the building by Guid adds a region to it and leaves its fields as they are.
+        var annex = (await client.CreateRegionsAsync(new() { Region = new() { Name = "Annex" } })).Region;
+        var adding = new UpdateRegionsRequest();
+        adding.RegionPackets.Add(new UpdateRegionsRequest.Types.RegionUpdatePacket { Guid = building.Id, Added = new() { Regions = { annex } } });
+        Assert.Equal(building.Id, Assert.Single((await client.UpdateRegionsAsync(adding)).Regions).ParentId);
+        Assert.Equal(building.Id, (await client.GetRegionsAsync(new() { Id = annex.Id })).Region.ParentId);
+        var kept = (await client.GetRegionsAsync(new() { Id = building.Id })).Region;
+        Assert.Equal(("Building", "Main"), (kept.Name, kept.Description));
+
         var list = await client.ListRegionsAsync(new() { Token = new() { PageSize = 10 } });
         Assert.Subset(list.Regions.Select(x => x.Name).ToHashSet(), new HashSet<string> { "Building", "First floor" });
         using var stream = client.StreamRegions(new() { Token = new() { PageSize = 10 } });

@@ -11,7 +11,10 @@ public class ServerInfoTests(AmHost am) : IClassFixture<AmHost>
     [Fact]
     public async Task ServerInfo_AndHealth_Answer()
     {
-        var info = await new ServerInfoManagement.ServerInfoManagementClient(am.Host.Channel).GetServerInfoAsync(new());
+        // A call from a browser origin is answered with CORS headers.
+        using var call = new ServerInfoManagement.ServerInfoManagementClient(am.Host.Channel).GetServerInfoAsync(new(), new Metadata { { "origin", "http://example.org" } });
+        Assert.Equal("*", (await call.ResponseHeadersAsync).GetValue("access-control-allow-origin"));
+        var info = await call;
         Assert.Equal(Environment.MachineName, info.NodeName);
         Assert.NotEmpty(info.Version);
 

@@ -108,22 +108,18 @@ namespace ixraren.interactions.am.module.handlers.grpc
 
             }
 
-            // Only packets that carry a full Region are mapped. Any other case becomes a bare
-            // RegionOutput built from packet.Guid with zero, empty and null fields, stamped with
-            // the current UTC time. That means packet.Guid must hold a valid GUID for those
-            // packets, or Guid.Parse throws.
-            var regions = request.RegionPackets.Select(packet => packet.ModelCase switch
+            // Only packets that carry a full Region update its fields; a packet that names its
+            // region by Guid leaves them as stored. The regions added to a packet are sent with
+            // that region as their parent, so packet.Guid must hold a valid GUID, or Guid.Parse
+            // throws.
+            var regions = request.RegionPackets.SelectMany(packet => (packet.ModelCase switch
             {
-                UpdateRegionsRequest.Types.RegionUpdatePacket.ModelOneofCase.Region => _mapper.Map<data.am.module.models.RegionOutput>(packet.Region),
-                _ => new data.am.module.models.RegionOutput(
-                    Guid.Parse(packet.Guid),
-                    0,
-                    "",
-                    null,
-                    null,
-                    null,
-                    DateTime.UtcNow)
-            }).ToArray();
+                UpdateRegionsRequest.Types.RegionUpdatePacket.ModelOneofCase.Region => [_mapper.Map<data.am.module.models.RegionOutput>(packet.Region)],
+                _ => Array.Empty<data.am.module.models.RegionOutput>()
+            }).Concat((packet.Added?.Regions ?? []).Select(added => _mapper.Map<data.am.module.models.RegionOutput>(added) with
+            {
+                ParentId = Guid.Parse(packet.ModelCase == UpdateRegionsRequest.Types.RegionUpdatePacket.ModelOneofCase.Region ? packet.Region.Id : packet.Guid)
+            }))).ToArray();
 
             var result = await _regionsInteractor.UpdateRegions(regions, context.CancellationToken);
             if (result is { Success: true, Model: not null })

@@ -98,12 +98,15 @@ public class ServiceManagement : Service.ServiceBase
                 // The interactor reads from the channel while the loop keeps writing to it; the
                 // two run concurrently.
                 uploadTask = _interactor.UploadBackup(channel.Reader.ReadAllAsync(context.CancellationToken), context.CancellationToken);
+                // When the interactor stops early, the channel is closed with its error, so a
+                // write waiting on a full channel fails instead of hanging.
+                _ = uploadTask.ContinueWith(t => channel.Writer.TryComplete(t.Exception), TaskScheduler.Default);
             }
             await channel.Writer.WriteAsync(req.Content.ToByteArray());
         }
         // Completing the channel ends the interactor's read, and awaiting it returns only once the
         // file is whole (its errors surface here).
-        channel.Writer.Complete();
+        channel.Writer.TryComplete();
         if (uploadTask != null) await uploadTask;
         return new Empty();
     }
