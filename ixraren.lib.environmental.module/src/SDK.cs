@@ -79,10 +79,10 @@ namespace ixraren.lib.environmental.module
         public string ConnectionString => $"postgres://{Username}:{Password}@{Hostname}:{Port}/{Database}";
 
         public string EFConnectionString =>
-            $"Host={Hostname};Port={Port};Username={Username};Password={Password};Database={Database};SSL Mode=disable;Include Error Detail=true";
+            $"Host={Hostname};Port={Port};Username={Username};Password={Password};Database={Database};SSL Mode={SslMode};Include Error Detail=true";
 
         public PostgreDbStringBuilder(string Username, string Password, string Hostname, string Port,
-            string Database, string SslMode = "enable")
+            string Database, string SslMode = "prefer")
         {
             this.Username = Username;
             this.Password = Password;

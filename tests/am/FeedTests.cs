@@ -39,6 +39,11 @@ public class FeedTests(AmHost am) : IClassFixture<AmHost>
         var renamed = Assert.Single((await feed.ListUpdatesAsync(new() { Uuid = subscription })).Updates).Department;
         Assert.Equal(("D1", "D1b"), (renamed.OldOne.Name, renamed.NewOne.Name));
 
+        // Changes stored at one time all arrive, even when a page ends among them.
+        await am.Sql("INSERT INTO dynamic_changes (id, change_type, tr_hash, created_at) SELECT gen_random_uuid(), 'Department', 't', now() + interval '1 second' FROM generate_series(1, 3)");
+        var pages = new[] { await feed.ListUpdatesAsync(new() { Uuid = subscription, Token = new() { PageSize = 2 } }), await feed.ListUpdatesAsync(new() { Uuid = subscription, Token = new() { PageSize = 2 } }) };
+        Assert.Equal(3, pages.Sum(p => p.Updates.Count));
+
         // Harmless mistake: a malformed uuid is refused (Guid.Parse throws in the handler).
         var e = await Assert.ThrowsAsync<RpcException>(async () => await feed.ListUpdatesAsync(new() { Uuid = "not-a-uuid" }));
         Assert.Equal(StatusCode.Unknown, e.StatusCode);

@@ -23,6 +23,7 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
             .CreateDepartmentsAsync(new() { Department = new() { Name = "Lab team", DepartmentId = root } })).Department.Id;
         var anna = await AmSeed.Person(channel, department, "Anna");
         var boris = await AmSeed.Person(channel, department, "Boris");
+        var vera = await AmSeed.Person(channel, await AmSeed.Department(channel, "Night shift"), "Vera");
         var hall = await AmSeed.Region(channel, "Hall");
         var lab = await AmSeed.Region(channel, "Lab");
         PassageRequest.Types.PassageLog P(string person, string into, string from, int hour, int minute) => new()
@@ -30,8 +31,9 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
             Id = Guid.NewGuid().ToString(), PersonId = person, RegionPassInId = into, RegionPassOutId = from,
             AccessPointId = "door", PassageTime = Day.AddHours(hour).AddMinutes(minute).ToTimestamp(),
         };
-        // Anna: into the hall at 10:00, on to the lab at 10:30; Boris: into the hall at 10:10, out at 11:10, in again at 12:10.
-        await new Passage.PassageClient(channel).PassAsync(new() { Passages = { P(anna, hall, "", 10, 0), P(anna, lab, hall, 10, 30), P(boris, hall, "", 10, 10), P(boris, "", hall, 11, 10), P(boris, hall, "", 12, 10) } });
+        // Anna: into the hall at 10:00, on to the lab at 10:30; Boris: into the hall at 10:10, out at 11:10, in again at 12:10;
+        // Vera: out of the lab at 9:00.
+        await new Passage.PassageClient(channel).PassAsync(new() { Passages = { P(anna, hall, "", 10, 0), P(anna, lab, hall, 10, 30), P(boris, hall, "", 10, 10), P(boris, "", hall, 11, 10), P(boris, hall, "", 12, 10), P(vera, "", lab, 9, 0) } });
         var start = Day.ToTimestamp();
         var end = Day.AddDays(1).ToTimestamp();
         var page = new PageToken { PageSize = 100 };
@@ -46,6 +48,10 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal(46200d, Assert.Single(full.Single(p => p.PersonId == boris).Days).PresenceHours);
         var simple = await Read(presence.StreamSimplePresenceReport(new() { PeopleIds = { anna }, RegionId = hall, StartDate = start, EndDate = end, Token = page }).ResponseStream, r => r.People, r => r.IsComplete);
         Assert.Equal(1800, Assert.Single(Assert.Single(simple).Days).PresenceHours);
+        // A row whose first passage leaves the region still names that region.
+        var leaving = new PresenceReportRequest { PeopleIds = { vera }, RegionId = lab, StartDate = start, EndDate = end, Token = page };
+        Assert.Equal(lab, Assert.Single(await Read(presence.StreamPresenceReport(leaving).ResponseStream, r => r.People, r => r.IsComplete)).RegionId);
+        Assert.Equal(lab, Assert.Single(await Read(presence.StreamSimplePresenceReport(leaving).ResponseStream, r => r.People, r => r.IsComplete)).RegionId);
 
         var passages = await Read(new PassageReportsStream.PassageReportsStreamClient(channel)
             .StreamPassagesReport(new() { DepartmentIds = { department }, StartDate = start, EndDate = end, Token = page }).ResponseStream, r => r.Passages, r => r.IsComplete);
@@ -64,7 +70,7 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
         // HTTP routes and the Swagger document, over h2c.
         using var http = new HttpClient { BaseAddress = new($"http://localhost:{am.Host.Port}"), DefaultRequestVersion = HttpVersion.Version20, DefaultVersionPolicy = HttpVersionPolicy.RequestVersionExact };
         var range = "from=2024-05-10T00:00:00Z&to=2024-05-11T00:00:00Z&size=100";
-        Assert.Equal(5, (await Records(http, $"/am/reports/passages/?{range}")).Length);
+        Assert.Equal(6, (await Records(http, $"/am/reports/passages/?{range}")).Length);
         Assert.Equal(2, (await Records(http, $"/am/reports/presence/departments/{department}?regionId={hall}&{range}")).Length);
         Assert.Equal("Boris", (await Records(http, $"/am/reports/regions/{hall}?{range}")).Single().GetProperty("name").GetString());
         // Dates without a zone, as the README gives them.

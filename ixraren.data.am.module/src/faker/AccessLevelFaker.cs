@@ -16,15 +16,14 @@ namespace ixraren.data.am.module.faker
 
     internal class AccessLevelFaker : Faker<AccessLevel>
     {
-        protected AccessLevelFakerOptions Options;
+        protected AccessLevelFakerOptions Options = new();
 
-        public AccessLevelFaker(AccessLevelFakerOptions options)
+        public AccessLevelFaker(AccessLevelFakerOptions options) : this()
         {
             Options = options;
         }
 
         public AccessLevelFaker()
-            : this(new AccessLevelFakerOptions())
         {
             // Guid.Empty leaves the key unset.
             RuleFor(x => x.Id, x => Guid.Empty);

@@ -12,18 +12,18 @@ internal record DepartmentFakerOptions
 
 internal class DepartmentFaker : Faker<Department>
 {
-    protected DepartmentFakerOptions Options;
+    protected DepartmentFakerOptions Options = new();
 
-    public DepartmentFaker(DepartmentFakerOptions options)
+    public DepartmentFaker(DepartmentFakerOptions options) : this()
     {
         Options = options;
     }
 
     /// <summary>
-    /// Only this constructor registers rules; a faker built through the options constructor has no
-    /// rules and keeps the default values.
+    /// Registers the rules; the options constructor runs it first, and the rules read Options when
+    /// records are generated.
     /// </summary>
-    public DepartmentFaker() : this(new DepartmentFakerOptions())
+    public DepartmentFaker()
     {
         RuleFor(x => x.Id,           x => Guid.Empty);
         RuleFor(x => x.Name,         x => x.Database.Random.Guid().ToString());

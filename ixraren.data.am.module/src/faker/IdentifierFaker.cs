@@ -10,17 +10,17 @@ internal record IdentifierFakerOptions
 
 internal class IdentifierFaker : Faker<Identifier>
 {
-    protected IdentifierFakerOptions Options;
+    protected IdentifierFakerOptions Options = new();
 
-    public IdentifierFaker(IdentifierFakerOptions options)
+    public IdentifierFaker(IdentifierFakerOptions options) : this()
     {
         Options = options;
     }
 
     /// <summary>
-    /// Rules are registered only here; the options constructor alone gives a faker with no rules.
+    /// Rules are registered here; the options constructor runs this one first.
     /// </summary>
-    public IdentifierFaker() : this(new IdentifierFakerOptions())
+    public IdentifierFaker()
     {
         // The code, type and size are set in the instantiator so that each record takes one
         // sequential identifier from the dataset.

@@ -12,9 +12,9 @@ namespace ixraren.data.am.module.faker
     /// </summary>
     internal abstract class PropertySchemaFaker<T> : Faker<T> where T : PropertySchema
     {
-        protected PropertySchemaFakerOptions Options;
+        protected PropertySchemaFakerOptions Options = new();
 
-        public PropertySchemaFaker() : this(new PropertySchemaFakerOptions())
+        public PropertySchemaFaker()
         {
             // One schema sample is drawn per faker instance, so every generated item shares its
             // Type, and DefaultValue and Constraint are derived from that same sample.
@@ -51,9 +51,10 @@ namespace ixraren.data.am.module.faker
         }
 
         /// <summary>
-        /// This constructor registers no rules; it only stores the options.
+        /// The rules come from the parameterless constructor, run first; this one stores the options
+        /// they read.
         /// </summary>
-        public PropertySchemaFaker(PropertySchemaFakerOptions options)
+        public PropertySchemaFaker(PropertySchemaFakerOptions options) : this()
         {
             Options = options;
         }

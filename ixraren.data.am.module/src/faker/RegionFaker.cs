@@ -15,9 +15,9 @@ namespace ixraren.data.am.module.faker
 
     internal class RegionFaker : Faker<Region>
     {
-        protected RegionFakerOptions Options;
+        protected RegionFakerOptions Options = new();
 
-        public RegionFaker(RegionFakerOptions options)
+        public RegionFaker(RegionFakerOptions options) : this()
         {
             Options = options;
         }
@@ -25,7 +25,7 @@ namespace ixraren.data.am.module.faker
         /// <summary>
         /// Identifiers stay Guid.Empty, presumably so the store assigns them on insert.
         /// </summary>
-        public RegionFaker() : this(new RegionFakerOptions())
+        public RegionFaker()
         {
             RuleFor(x => x.Id, x => Guid.Empty);
             RuleFor(x => x.Name, x => x.Database.Random.Guid().ToString());

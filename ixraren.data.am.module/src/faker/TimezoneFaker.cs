@@ -17,9 +17,9 @@ namespace ixraren.data.am.module.faker
 
     internal class TimezoneFaker : Faker<Timezone>
     {
-        protected TimezoneFakerOptions Options;
+        protected TimezoneFakerOptions Options = new();
         
-        public TimezoneFaker(TimezoneFakerOptions options)
+        public TimezoneFaker(TimezoneFakerOptions options) : this()
         {
             Options = options;
         }
@@ -28,7 +28,7 @@ namespace ixraren.data.am.module.faker
         /// Base fields only; child lists are filled only when one of the named rule sets below, or
         /// "*", is requested.
         /// </summary>
-        public TimezoneFaker() : this(new TimezoneFakerOptions())
+        public TimezoneFaker()
         {
             RuleFor(x => x.Id, x => Guid.Empty);
             RuleFor(x => x.Name, x => x.Database.Random.Guid().ToString());

@@ -210,7 +210,7 @@ internal class TrackingRepository(
 
         // A page size of 0 falls back to 30.
         var size = request.Token.PageSize != 0 ? request.Token.PageSize : 30;
-        IQueryable<DynamicChanges> total = db.DynamicChanges.AsNoTracking().OrderBy(x => x.CreatedAt)
+        IQueryable<DynamicChanges> total = db.DynamicChanges.AsNoTracking().OrderBy(x => x.CreatedAt).ThenBy(x => x.Id)
             .Where(x => x.CreatedAt > dt);
 
         // Includes takes precedence over Excludes. An empty array on either one means no type
@@ -228,6 +228,13 @@ internal class TrackingRepository(
         // caller how much is still waiting.
         int remains = total.Count();
         var page = await total.Take(size).ToArrayAsync(token);
+        // The cursor moves past the page's last time, so the rest of the changes stored at that
+        // same time come with this page.
+        if (page.Length == size)
+        {
+            var last = page[^1].CreatedAt;
+            page = [.. page, .. await total.Where(x => x.CreatedAt == last).Skip(page.Count(x => x.CreatedAt == last)).ToArrayAsync(token)];
+        }
 
         ResponseChangeToken responseToken = new ResponseChangeToken()
         {

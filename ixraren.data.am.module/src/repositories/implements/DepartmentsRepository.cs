@@ -110,12 +110,6 @@ namespace ixraren.data.am.module.repositories.implements
             foreach (var model in models)
             {
                 var innerModel = _mapper.Map<DepartmentProperty>(model);
-                // The lookup uses the schema id as mapped, so a model arriving with an empty
-                // schema id is looked up by that empty id before it is resolved below.
-                var entity =
-                    await _context.DepartmentProperties.FindAsync(
-                        new object[] { innerModel.EntryId, innerModel.PropertySchemaId }, token);
-
                 // An empty schema id means the caller named the property instead; it is resolved
                 // to the schema through PropertyId, first among tracked schemas and then in the
                 // database.
@@ -132,6 +126,12 @@ namespace ixraren.data.am.module.repositories.implements
                     }
                 }
                 
+                // The lookup uses the schema id once resolved, so a property named by its id finds
+                // its existing row.
+                var entity =
+                    await _context.DepartmentProperties.FindAsync(
+                        new object[] { innerModel.EntryId, innerModel.PropertySchemaId }, token);
+
                 if (entity != null)
                 {
                     // SetValues copies every mapped scalar onto the tracked row, so only changed

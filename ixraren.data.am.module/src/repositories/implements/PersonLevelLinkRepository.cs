@@ -3,6 +3,7 @@
 using ixraren.data.am.module.db;
 using ixraren.data.am.module.models;
 using ixraren.data.am.module.repositories.interfaces;
+using Microsoft.EntityFrameworkCore;
 
 #endregion
 
@@ -27,9 +28,10 @@ internal class PersonLevelLinkRepository(AmContext context) : IPersonLevelLinkRe
 					AccessLevelId = model.AccessLevelId
 				};
 			}
+			// A tracked link is added again only when it was removed; one already kept stays as it is.
+			else if (context.Entry(item).State != EntityState.Deleted)
+				continue;
 
-			// Add is called for both a found and a new item, so a tracked link is set to Added
-			// again.
 			context.PersonLevel.Add(item);
 		}
 	}

@@ -17,8 +17,6 @@ internal class PersonPropertyLinkRepository(AmContext context, IMapper mapper) :
 		foreach (var model in models)
 		{
 			var innerModel = mapper.Map<PersonProperty>(model);
-			// The lookup runs with the mapped key before any schema id is resolved below.
-			var entity = await context.PersonProperties.FindAsync(new object[] { innerModel.EntryId, innerModel.PropertySchemaId }, token);
 			// An empty schema id is resolved from PropertyId, first from tracked schemas, then
 			// from the database.
 			if (innerModel.PropertySchemaId == Guid.Empty)
@@ -33,6 +31,8 @@ internal class PersonPropertyLinkRepository(AmContext context, IMapper mapper) :
 				}
 			}
 
+			// The lookup runs with the key once any schema id is resolved above.
+			var entity = await context.PersonProperties.FindAsync(new object[] { innerModel.EntryId, innerModel.PropertySchemaId }, token);
 			if (entity is not null)
 			{
 				var entry = context.Entry(entity);

@@ -81,7 +81,7 @@ internal class RegionPersonLinksRepository(
         // A successful save returns this result code along with the saved links.
         return new Result<RegionPersonLinkOutput[]>
         {
-            Success = ResultCode.NotFound,
+            Success = ResultCode.Success,
             Value = AutoMapper.Map<RegionPersonLinkOutput[]>(entities),
         };
     }
