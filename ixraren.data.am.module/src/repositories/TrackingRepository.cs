@@ -224,8 +224,8 @@ internal class TrackingRepository(
             total = total.Where(x => request.Excludes.Length == 0 || !request.Excludes.Contains(x.ChangeType));
         }
 
-        // Counts every pending match, not just this page. ActualSize minus RequestedSize tells the
-        // caller how much is still waiting.
+        // Counts every pending match, not just this page. ActualSize minus the changes delivered
+        // tells the caller how much is still waiting.
         int remains = total.Count();
         var page = await total.Take(size).ToArrayAsync(token);
         // The cursor moves past the page's last time, so the rest of the changes stored at that

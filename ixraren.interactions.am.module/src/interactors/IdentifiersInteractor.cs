@@ -120,8 +120,8 @@ public class IdentifiersInteractor
                 return deleted.MakeResponse(default(IdentifierDescriptor[]));
         }
 
-        // Stays default when no packet carries a full identifier. In that case the result falls
-        // through to the default branch of the status mapping below.
+        // Stays default when no packet carries a full identifier. Its code is then Ok, so the link
+        // changes are committed and the mapping below answers 200.
         Result<IdentifierOutput[]> result = default;
         if (idOutputs.Any()) {
             IdentifierOutput[] entities = _mapper.Map<IdentifierOutput[]>(idOutputs);
