@@ -80,6 +80,28 @@ public class ReportsTests(AmHost am) : IClassFixture<AmHost>
         Assert.Equal(HttpStatusCode.BadRequest, (await http.GetAsync($"/am/reports/presence/departments/{department}?{range}")).StatusCode);
     }
 
+    [Fact]
+    public async Task SimplePresence_OpenStayToday_EndsNow_WhereTheLocalDateIsNotTheUtcDate()
+    {
+        // A zone whose date differs from UTC's at this hour: UTC-12 before 11:00 UTC, UTC+14 from then on.
+        var zoned = new AmHost();
+        await zoned.Start(new() { ["IXRAREN_ENV"] = "development", ["TZ"] = DateTime.UtcNow.Hour < 11 ? "Etc/GMT+12" : "Etc/GMT-14" });
+        try
+        {
+            var channel = zoned.Host.Channel;
+            var anna = await AmSeed.Person(channel, await AmSeed.Department(channel, "D"), "Anna");
+            var hall = await AmSeed.Region(channel, "Hall");
+            var entered = DateTime.UtcNow.AddMinutes(-10);
+            await new Passage.PassageClient(channel).PassAsync(new() { Passages = { new PassageRequest.Types.PassageLog
+                { Id = Guid.NewGuid().ToString(), PersonId = anna, RegionPassInId = hall, AccessPointId = "door", PassageTime = entered.ToTimestamp() } } });
+            var request = new PresenceReportRequest { PeopleIds = { anna }, RegionId = hall, StartDate = entered.AddHours(-1).ToTimestamp(), EndDate = entered.AddHours(1).ToTimestamp(), Token = new() { PageSize = 10 } };
+            var simple = await Read(new PresenceReportsStream.PresenceReportsStreamClient(channel).StreamSimplePresenceReport(request).ResponseStream, r => r.People, r => r.IsComplete);
+            // The stay that is still open today is measured up to now, not to the next midnight.
+            Assert.InRange(Assert.Single(Assert.Single(simple).Days).PresenceHours, 590, 900);
+        }
+        finally { await zoned.DisposeAsync(); }
+    }
+
     private static async Task<List<T>> Read<TResponse, T>(IAsyncStreamReader<TResponse> stream, Func<TResponse, IEnumerable<T>> items, Func<TResponse, bool> complete)
     {
         var all = new List<T>();

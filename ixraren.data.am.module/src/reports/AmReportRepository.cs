@@ -26,14 +26,14 @@ internal class AmReportRepository(
         return midnight.ToUniversalTime();
     }
     /// <summary>
-    /// For today's UTC date it returns the current UTC time, so an open day is measured up to now.
-    /// For any other date it returns the next midnight converted to UTC, for example 10 May becomes
-    /// 11 May 00:00 in the probe's Kind.
+    /// For today's local date, by which the days are grouped, it returns the current UTC time, so an
+    /// open day is measured up to now. For any other date it returns the next midnight converted to
+    /// UTC, for example 10 May becomes 11 May 00:00 in the probe's Kind.
     /// </summary>
     private static DateTime getCurrentEndDay(DateTime probe)
     {
         var utcNow = DateTime.UtcNow;
-        if (probe.Date == utcNow.Date)
+        if (probe.ToLocalTime().Date == DateTime.Now.Date)
         {
             return utcNow.ToUniversalTime();
         }

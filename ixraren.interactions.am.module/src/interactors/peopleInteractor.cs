@@ -79,7 +79,7 @@ public class PeopleInteractor {
             var response = new StreamPeopleResponse();
             response.People.AddRange(_mapper.Map<PersonDescriptor[]>(data.Value, x => x.State = filterOptions));
             response.Token = new Ixraren.Am.PageToken { PageOffset = data.ResponseToken.PageOffset, PageSize = data.ResponseToken.PageSize, Size = data.ResponseToken.Count };
-            yield return new Option<StreamPeopleResponse> { Model = response, ResultCode = 200 };
+            yield return new Option<StreamPeopleResponse> { Success = true, Model = response, ResultCode = 200 };
         }
 
     }
