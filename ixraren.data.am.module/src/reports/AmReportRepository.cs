@@ -33,7 +33,7 @@ internal class AmReportRepository(
     private static DateTime getCurrentEndDay(DateTime probe)
     {
         var utcNow = DateTime.UtcNow;
-        if (probe.ToLocalTime().Date == DateTime.Now.Date)
+        if (probe.ToLocalTime().Date == utcNow.ToLocalTime().Date)
         {
             return utcNow.ToUniversalTime();
         }
